@@ -1,0 +1,21 @@
+using UnityEngine;
+
+public class BlockZone : MonoBehaviour
+{
+
+    public float Radius;
+
+
+    private void Start()
+    {
+
+    }
+
+
+    private void Update()
+    {
+
+    }
+
+
+}

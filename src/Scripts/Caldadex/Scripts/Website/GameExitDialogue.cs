@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class GameExitDialogue : MonoBehaviour
+{
+	
+	public void Exit()
+    {
+        Application.Quit();
+    }
+
+    public void Cancel()
+    {
+        GetComponent<WarningWindow>().CloseWindow();
+    }
+}

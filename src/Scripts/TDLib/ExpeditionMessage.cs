@@ -1,0 +1,6 @@
+public class ExpeditionMessage
+{
+    public int expeditionID;
+    public int time;
+    public int eventNumber;
+}

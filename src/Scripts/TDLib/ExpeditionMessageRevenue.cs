@@ -1,0 +1,6 @@
+public class ExpeditionMessageRevenue
+{
+    public float exp;
+    public float expeditionValue;
+    public float revenueCount;
+}

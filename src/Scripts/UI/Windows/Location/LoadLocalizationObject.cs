@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class LoadLocalizationObject : ScriptableObject
+{
+    public string[] localization;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class PrefabInfo : MonoBehaviour {
+    public string ID;
+	// Use this for initialization
+	void Start () {
+		
+	}
+}
