@@ -6,7 +6,6 @@ using ULogger;
 using System;
 using Spine.Unity;
 using Spine;
-using DG.Tweening;
 
 /// <summary>
 /// Main class in battle. Initializes and controlls all battle.

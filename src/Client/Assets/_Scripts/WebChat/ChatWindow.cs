@@ -1,4 +1,3 @@
-using RTLTMPro;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,0 +1,11 @@
+// Replacement for the SimpleJSON plugin: the JSON entry point.
+namespace SimpleJSON
+{
+    public static class JSON
+    {
+        public static JSONNode Parse(string aJSON)
+        {
+            return JSONNode.Parse(aJSON);
+        }
+    }
+}
