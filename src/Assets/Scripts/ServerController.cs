@@ -12,6 +12,7 @@ using System.Text;
 using System.Net.Sockets;
 using System.Net;
 using UnityEngine.SocialPlatforms;
+using ServerStatus = Enums.ServerStatus;
 
 
 #region Server Types

@@ -1,0 +1,7 @@
+/// <summary>
+/// Layer numbers (GameObject.layer).
+/// </summary>
+public enum Layers
+{
+    UI = 5
+}
