@@ -1,0 +1,11 @@
+using System;
+
+namespace StaticClasses
+{
+    [Serializable]
+    public class Constants
+    {
+        public string name;
+        public float value;
+    }
+}

@@ -1,0 +1,5 @@
+public enum BuildWindowMode
+{
+    NotBuilded,
+    Builded
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace StaticClasses
+{
+    [Serializable]
+    public class UnitBoost
+    {
+        public int id;
+    }
+}

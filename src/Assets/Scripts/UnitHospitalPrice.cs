@@ -1,0 +1,10 @@
+using System;
+
+namespace StaticClasses
+{
+    [Serializable]
+    public class UnitHospitalPrice
+    {
+        public int id;
+    }
+}

@@ -1,0 +1,6 @@
+public class SpeedUpInfo
+{
+    public int TimeFrom;
+    public int TimeTo;
+    public int DonateCurrencyPrice;
+}

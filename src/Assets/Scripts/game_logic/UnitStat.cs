@@ -1,0 +1,6 @@
+public class UnitStat
+{
+    public int ID;
+    public string Name;
+    public string Description;
+}

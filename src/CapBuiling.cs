@@ -1,0 +1,4 @@
+public enum CapBuiling
+{
+    CityHall = BuildingTypes.TOWNHALL
+}

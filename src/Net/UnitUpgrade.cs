@@ -1,0 +1,5 @@
+public class UnitUpgrade
+{
+    public int UnitID;
+    public int UnitLevel;
+}

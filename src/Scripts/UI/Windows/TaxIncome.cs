@@ -1,0 +1,6 @@
+public struct TaxIncome
+{
+    public int GoldPerHour;
+    public int ProvisionPerHour;
+    public int Citizens;
+}
