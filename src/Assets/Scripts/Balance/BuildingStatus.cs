@@ -1,0 +1,6 @@
+public enum BuildingStatus
+{
+    NotAvaliable,
+    Avaliable,
+    Captured
+}

@@ -1,0 +1,5 @@
+public class LeagueReward
+{
+    public int donate_currency;
+    public int provision;
+}

@@ -1,0 +1,8 @@
+public enum BattleType
+{
+    CityCapture,
+    Quest,
+    PVP,
+    ClanWar,
+    Raid
+}

@@ -1,0 +1,9 @@
+public enum BuildRewardType
+{
+    Crystal,
+    Gold,
+    Exp,
+    Donat,
+    QuestPoints,
+    DustMagic
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class CellInfo : MonoBehaviour
+{
+    public int X;
+    public int Y;
+}

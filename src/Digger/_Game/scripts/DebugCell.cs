@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class DebugCell : MonoBehaviour
+{
+    public TextMesh Label;
+}

@@ -1,0 +1,11 @@
+public enum HeroState
+{
+    Idle,
+    Walk,
+    Shoot,
+    Reload,
+    NullReload,
+    Death,
+    Disappear,
+    Inactive
+}

@@ -1,0 +1,6 @@
+public enum NavigationType
+{
+    Free,
+    FindPlace,
+    FindPath
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+// Placement rectangle drawn under a squad before the battle starts.
+public class SquadRectComponent : MonoBehaviour
+{
+    public Squad SquadReference;
+}

@@ -1,0 +1,7 @@
+public enum RushState
+{
+    WIN,
+    LOOSE,
+    DEFENDED,
+    REVENGE
+}
