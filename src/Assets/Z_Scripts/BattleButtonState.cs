@@ -1,0 +1,6 @@
+public enum BattleButtonState
+{
+    Info,
+    Disabled,
+    Active
+}

@@ -1,0 +1,6 @@
+// Which clan list a ClanListUpdateGroup shows.
+public enum ClanListType
+{
+    Search,
+    Top
+}

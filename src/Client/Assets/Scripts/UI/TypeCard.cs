@@ -1,0 +1,7 @@
+using UnityEngine;
+
+// A join type entry of the clan search type list (a TextList member).
+public class TypeCard : MonoBehaviour
+{
+    public JoinType Type;
+}

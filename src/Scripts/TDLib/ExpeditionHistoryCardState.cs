@@ -1,0 +1,8 @@
+// State of an expedition history card; the value indexes ExpeditionHistoryCard.states.
+public enum ExpeditionHistoryCardState
+{
+    MESSAGE,
+    PREV,
+    NEXT,
+    FINISH
+}
