@@ -510,7 +510,7 @@ public class BattleInterface : MonoBehaviour
                                 && MainController.CurrentBattleType != BattleType.Quest
                                 )
                             {
-                                ArmyController.Instance.RemoveCounter(CurrentUnitID);
+                                ArmyController.Instance.RemoveCounter(CurrentUnitID, false);
                             }
                             touchState = 2;
                             DragImage.SetActive(false);

@@ -28,6 +28,8 @@ public class SoundStorageMain : MonoBehaviour
         Gems = 12,
         ArmyPoints = 13,
         ResParticles = 14,
+        CONTENT_WINDOW_OPEN = 15,
+        CONTENT_WINDOW_CLOSE = 16,
     }
 
     [SerializeField]

@@ -623,7 +623,7 @@ public class MapController : MonoBehaviour
 	public bool HasNextIslandMap()
 	{
 		string loadFileName = "Island" + (Player.IslandID+1) + "/Hex_" + (Player.IslandID+1);
-		TextAsset checkFile = TextController.LoadJsonFile (loadFileName);
+		SimpleJSON.JSONNode checkFile = TextController.LoadJsonFile (loadFileName);
 		return checkFile != null;
 	}
 

@@ -423,7 +423,7 @@ public class BarrackWindow : MonoBehaviour {
     {
         UnitInfo info = BalanceController.Instance.UnitsList[unitID];
 
-        RightCard.SetInfo(info, unitID);
+        RightCard.SetInfo(info, unitID, false);
         bool isReady = BalanceController.Instance.IsUnitOpened(unitID);
 
         if (isReady)

@@ -365,7 +365,7 @@ public class TutorialEngine : MonoBehaviour
 			CanDo = true;
 			CapitalMap.CurrentBuildingID = 2;
 			Interface.Instance.CloseCapitalBuild();
-			ServerController.Instance.StartCapitalBuilding(2);
+			ServerController.Instance.StartCapitalBuilding(2, CapitalMap.CurrentPlaceID);
 			break;
 		case 40:
 			ServerController.Instance.AddTurorialChainStep(CurStepID);

@@ -44,7 +44,7 @@ public class WarScienceCard : MonoBehaviour
 
         UnlockCondition = BalanceController.Instance.getConditionInfo(curUpgrade.UnlockConditionID);
 
-        var lvl = CapitalController.Instance.CheckBuildingLevel(UnlockCondition.CapitalBuildingID, level: 0);
+        var lvl = CapitalController.Instance.CheckBuildingLevel(UnlockCondition.CapitalBuildingID, 0, true);
 
         if (lvl >= UnlockCondition.CapitalBuildingLevel)
         {

@@ -457,7 +457,7 @@ public class Storage : MonoBehaviour
         Destroy(obj);
     }
 
-    public Sprite getUnitIco(int UnitID, bool isSmall)
+    public Sprite getUnitIco(int UnitID, bool isSmall = false)
     {
         if (isSmall == true)
             return UnitIconsSmall[UnitID - 1];

@@ -775,8 +775,18 @@ public class StaticData : MonoBehaviour {
         }
         return 0;
     }
-    public CapitalBuilder GetCapitalBuilder(int id) {
+    public StaticClasses.CapitalBuilder GetCapitalBuilder(int id) {
         return curData.inapp_builder[id - 1];
+    }
+    public int UnlimitedBuilderId {
+        get {
+            for (int i = 0; i < curData.inapp_builder.Length; i++) {
+                if (curData.inapp_builder[i].working_time == 0) {
+                    return curData.inapp_builder[i].id;
+                }
+            }
+            return 0;
+        }
     }
     public void ParseExpeditions() {
         for (int i = 0; i < curData.expedition_commander.Length; i++) {
