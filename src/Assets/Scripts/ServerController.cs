@@ -231,7 +231,13 @@ public class ServerController : MonoBehaviour
     /// </summary>
     public string CurIP(bool isIPv6 = false)
     {
-        return isIPv6 ? IPv6_URL[(int)serverType] : IPv4_URL[(int)serverType];
+        return ServerAddress ?? (isIPv6 ? IPv6_URL[(int)serverType] : IPv4_URL[(int)serverType]);
+    }
+
+    /// <summary>The server address setting (WARSPIRIT_SERVER_URL): when set, no fixed address is contacted.</summary>
+    public static string ServerAddress
+    {
+        get { return Environment.GetEnvironmentVariable("WARSPIRIT_SERVER_URL"); }
     }
 
 	public static string AppMarketUrl { 
@@ -252,7 +258,7 @@ public class ServerController : MonoBehaviour
 
             MainController.CurrentLanguage = PlayerPrefs.GetInt("LocalizationCode", 0);
 
-            ServerURL = CurIP(CheckIPType(IPv6_URL[(int)serverType]));
+            ServerURL = ServerAddress ?? CurIP(CheckIPType(IPv6_URL[(int)serverType]));
 
             if (MainController.CurrentLanguage == 0)
             {

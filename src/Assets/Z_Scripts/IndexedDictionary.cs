@@ -47,9 +47,10 @@ public class IndexedDictionary
         return keys.IndexOf(key);
     }
 
+    /// <summary>The key at the index; 0 when there is none (e.g. the last key of an empty one).</summary>
     public int KeyAtIndex(int index)
     {
-        return keys[index];
+        return index >= 0 && index < keys.Count ? keys[index] : 0;
     }
 
     public object ElementAtIndex(int index)

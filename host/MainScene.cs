@@ -1,0 +1,262 @@
+// The main scene as its scene file would hold it: the game's objects, components and references.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public static class MainScene
+    {
+        // The scene's objects, each with its components.
+        static readonly Type[][] Objects =
+        {
+            new[] { typeof(ServerController), typeof(ServerLoaderController), typeof(StaticData) },
+            new[] { typeof(OnlineBuffer) },
+            new[] { typeof(Interface), typeof(BackButtonController) },
+            new[] { typeof(MainPanel) },
+            new[] { typeof(MapController), typeof(GlobalZoom) },
+            new[] { typeof(Pathfinder) },
+            new[] { typeof(Storage) },
+            new[] { typeof(BalanceController) },
+            new[] { typeof(Player) },
+            new[] { typeof(BundleController) },
+            new[] { typeof(SoundManager), typeof(SoundStorageMain), typeof(UISound) },
+            new[] { typeof(TextController) },
+            new[] { typeof(CheatManager) },
+            new[] { typeof(GameServiceController) },
+            new[] { typeof(CapitalController) },
+            new[] { typeof(CapitalMap) },
+            new[] { typeof(ClanController) },
+            new[] { typeof(ClanWarController) },
+            new[] { typeof(ChatController) },
+            new[] { typeof(ChatAdditionalSystem) },
+            new[] { typeof(TutorialEngine) },
+            new[] { typeof(AdditionalTutor) },
+            new[] { typeof(LockController) },
+            new[] { typeof(StorylineController) },
+            new[] { typeof(ExpeditionController) },
+            new[] { typeof(RushController) },
+            new[] { typeof(BuilderController) },
+            new[] { typeof(LeagueController) },
+            new[] { typeof(ShopController) },
+            new[] { typeof(ArmyTimerController) },
+            new[] { typeof(ChainChestsController) },
+            new[] { typeof(ChestsBonusController) },
+            new[] { typeof(HospitalController) },
+            new[] { typeof(Shiner) },
+        };
+
+        // Interface's window fields and the class each window object holds (null: a window of no class of its own).
+        static readonly Dictionary<string, Type> Windows = new Dictionary<string, Type>
+        {
+            { "BarrackWindowObject", typeof(BarrackWindow) },
+            { "TownhallWindow", typeof(TownHallWindow) },
+            { "AcademiaWindow", typeof(AcademiaWindow) },
+            { "AlchemistWindow", typeof(AlchemistWindow) },
+            { "EmbassyWindow", typeof(EmbassyWindow) },
+            { "TreasuryWindow", typeof(TreasuryWindow) },
+            { "QuestWindow", typeof(QuestWindow) },
+            { "BuildCity", typeof(BuildWindow) },
+            { "BattleWindow", typeof(BattleWindow) },
+            { "LeagueJoinWindow", typeof(JoinLeagueWindow) },
+            { "LeagueRewardWindow", typeof(LeagueRewardWindow) },
+            { "AllLeaguesWindow", typeof(AllLeaguesWindow) },
+            { "LocationWindow", typeof(LocationWindow) },
+            { "RatingWindow", typeof(RatingTopWindow) },
+            { "ResourceMessage", typeof(NeedResourceWindow) },
+            { "ArmyPointsMessage", typeof(ArmyLimitWindow) },
+            { "LeagueAnnonceWindow", typeof(LeagueAnnounceWindow) },
+            { "LeagueListWindow", typeof(LeagueTopWindow) },
+            { "RatingListWindow", typeof(RankWindow) },
+            { "VictoryWindow", typeof(VictoryWindow) },
+            { "BattleStatisticsWindow", null },
+            { "LoseWindow", typeof(LooseWindow) },
+            { "ClanWindow", typeof(ClanWindow) },
+            { "ClanListWindow", typeof(ClanListWindow) },
+            { "ClanWarMain", typeof(ClanWarWindow) },
+            { "PremiumShopWindow", typeof(PremiumShop) },
+            { "CityCaptureWindow", typeof(CityCaptureWindow) },
+            { "CapitalBuildWindow", typeof(CapitalBuildingWindow) },
+            { "ArmyWindow", null },
+            { "SettingWindow", typeof(SettingWindow) },
+            { "ClanEditWindow", typeof(ClanEditor) },
+            { "HouseWindow", typeof(HouseBuildingWindow) },
+            { "LevelWindow", typeof(LevelWindow) },
+            { "ClanWarList", typeof(ClanWarListWindow) },
+            { "SupportWindow", null },
+            { "ProfileWindow", typeof(ProfileWindow) },
+            { "WarOffice", typeof(WarOfficeWindow) },
+            { "StockWindow", typeof(StockController) },
+            { "RushWindow", typeof(RushWindow) },
+            { "RushOpponentWindow", typeof(RushOpponent) },
+            { "RushHistoryWindow", typeof(RushHistory) },
+            { "RushRatingWindow", null },
+            { "rateUsMessage", null },
+            { "expeditionWindow", typeof(CurExpeditionWindow) },
+            { "newExpeditionWindow", typeof(NewExpeditionWindow) },
+            { "buildersWindow", null },
+            { "chainChestsWindow", typeof(ChainChestsWindow) },
+            { "bonusChestsWindow", null },
+            { "hospitalWindow", null },
+            { "helpWindow", typeof(InfoWindow) },
+        };
+
+        // Interface.MessageWindows: the codes the scripts show (MsgType, WarningWindowState, WindowMessegeType) and their class.
+        static readonly KeyValuePair<int, Type>[] MessageWindows =
+        {
+            new KeyValuePair<int, Type>(1, typeof(WarningWindow)),
+            new KeyValuePair<int, Type>(2, typeof(NextIslandMessage)),
+            new KeyValuePair<int, Type>(3, typeof(WarningWindow)),
+            new KeyValuePair<int, Type>(4, typeof(NeedBuildingWindow)),
+            new KeyValuePair<int, Type>(5, typeof(WarningWindow)),
+            new KeyValuePair<int, Type>(6, typeof(WarningWindow)),
+            new KeyValuePair<int, Type>(8, typeof(WarningWindow)),
+            new KeyValuePair<int, Type>(9, typeof(WarningWindow)),
+            new KeyValuePair<int, Type>(11, typeof(WarningWindow)),
+        };
+
+        // The tutorial's steps, one for each step id that TutorialEngine.SwitchMethods handles.
+        static readonly int[] TutorialSteps = { 1, 2, 3, 4, 10, 20, 30, 40, 50, 60, 70, 80, 90, 91, 100, 110, 120, 130, 140, 150, 160, 170, 180, 190, 200, 210, 220, 230, 240, 250, 260, 270, 300, 310, 320 };
+
+        const int Units = 31;
+        const int CapitalBuildings = 17;
+
+        // Arrays the scripts index, with the sizes they index.
+        static readonly Dictionary<string, int> Sizes = new Dictionary<string, int>
+        {
+            { "MainPanel.topPanelsMode", 2 },
+            { "BuilderController.builderCards", 4 },
+            { "BuilderCard.buyInfo", 2 },
+            { "Storage.iconBG", 3 },
+            { "Storage.LeagueIcons", 10 },
+            { "Storage.LeagueMiniIcons", 10 },
+            { "Storage.DivisionIcons", 3 },
+            { "Storage.LanguageIcons", 14 },
+            { "Storage.LeaguePlaceIcons", 3 },
+            { "Storage.UnitIconsSmall", Units },
+            { "Storage.UnitIconsBig", Units },
+            { "BarrackWindow.sound", 4 },
+            { "BarrackWindow.barrackCards", 8 },
+            { "AcademiaWindow.NavButtons", 4 },
+            { "AlchemistWindow.Branches", 4 },
+            { "CapitalBuildingWindow.icons", CapitalBuildings },
+            { "HouseBuildingWindow.icons", CapitalBuildings },
+            { "HouseBuildingWindow.soundData", 2 },
+            { "ChestsBonusController.cards", 2 },
+            { "TutorialEngine.Steps", TutorialSteps.Length },
+            { "SoundStorageMain.sounds", Enum.GetValues(typeof(SoundStorageMain.StorageSound)).Length },
+            { "SoundManager.MainMusicTrackList", 4 },
+        };
+
+        // The components of the objects of GameObject fields (prefabs among them) and of the game classes' own objects.
+        static readonly Dictionary<string, Type[]> Holds = new Dictionary<string, Type[]>
+        {
+            { "CapitalBuildingObject", new[] { typeof(SpriteRenderer), typeof(PolygonCollider2D) } },
+            { "FogModel.FogObject", new[] { typeof(MeshRenderer) } },
+            { "CityCircle", new[] { typeof(SpriteRenderer) } },
+            { "BarrackCard", new[] { typeof(Image) } },
+            { "ArmyTimerController.TimerCardPrefab", new[] { typeof(BarrackCardTimer) } },
+            { "Interface.CoinEffectPrefab", new[] { typeof(CollectEffect) } },
+            { "Interface.ProdEffectPrefab", new[] { typeof(CollectEffect) } },
+            { "MainPanel.AnimTextPrefabUp", new[] { typeof(Text) } },
+            { "MainPanel.AnimTextPrefabDown", new[] { typeof(Text) } },
+            { "MapController.RabbitPrefab", new[] { typeof(BirdAI) } },
+            { "MapController.CartPrefab", new[] { typeof(GlobalAI) } },
+            { "ChatController.MessagePrefab", new[] { typeof(MessageContainer) } },
+            { "ChatController.RequestMessagePrefab", new[] { typeof(RequestContainer) } },
+            { "ChatController.InviteMessagePrefab", new[] { typeof(InviteContainer) } },
+            { "EmbassyWindow.EmbassyCardPrefab", new[] { typeof(EmbassyCard) } },
+            { "QuestWindow.groupGardPrefab", new[] { typeof(QuestGroupCard) } },
+            { "AlchemistWindow.BigCardPrefab", new[] { typeof(CommonScienceUpgradeButton) } },
+            { "AlchemistWindow.CardPrefab", new[] { typeof(CommonScienceUpgradeButton) } },
+            { "LeagueAnnounceWindow.PlacePrefab", new[] { typeof(PlaceLine) } },
+            { "ClanTopList.CardPrefab", new[] { typeof(ClanCard) } },
+            { "LeagueTopList.CardPrefab", new[] { typeof(LeagueCard) } },
+            { "RatingTopList.CardPrefab", new[] { typeof(RatingCard) } },
+        };
+
+        const int HexTypes = 13;
+
+        public static void Build()
+        {
+            // MainController keeps its object (DontDestroyOnLoad); after a battle the main content (StaticContent's root) is still there too.
+            if (MainController.Instance == null)
+                new GameObject("MainController", typeof(MainController));
+            if (StaticContent.Instance != null)
+                return;
+
+            GameObject root = new GameObject("StaticContent", typeof(StaticContent));
+            foreach (Type[] types in Objects)
+                Child(root, types[0].Name, types);
+
+            // A fresh install's path: no fixed user id (register, then log in with the saved id).
+            root.GetComponentInChildren<ServerController>().FakeID = false;
+
+            Interface ui = root.GetComponentInChildren<Interface>();
+            foreach (KeyValuePair<string, Type> w in Windows)
+            {
+                GameObject window = (GameObject)typeof(Interface).GetField(w.Key, Flags).GetValue(ui);
+                window.AddComponent<CanvasGroup>();
+                if (w.Value != null)
+                    window.AddComponent(w.Value);
+                window.SetActive(false);
+            }
+            ui.LoadingPanel.AddComponent<LoaderController>();
+            ui.ChatWindowPanel.AddComponent<ChatWindow>();
+            ui.MessageWindows = new List<WarningWindow>();
+            foreach (KeyValuePair<int, Type> m in MessageWindows)
+            {
+                GameObject go = Child(ui.gameObject, "Message" + m.Key, typeof(CanvasGroup), m.Value);
+                WarningWindow window = (WarningWindow)go.GetComponent(m.Value);
+                window.Code = m.Key;
+                ui.MessageWindows.Add(window);
+                go.SetActive(false);
+            }
+
+            // The world map's prefabs: a hex for each hex type (named by its number), a city building for each city type.
+            GameObject holder = SceneWiring.PrefabHolder(root);
+            MapController map = root.GetComponentInChildren<MapController>();
+            map.HexesList = new GameObject[HexTypes];
+            for (int i = 0; i < HexTypes; i++)
+                map.HexesList[i] = Child(holder, (i + 1).ToString(), typeof(SpriteRenderer), typeof(CellInfo));
+            foreach (Enums.CityType type in Enum.GetValues(typeof(Enums.CityType)))
+            {
+                GameObject building = Child(holder, type.ToString(), typeof(SpriteRenderer), typeof(Building));
+                building.GetComponent<Building>().BuildingType = (int)type;
+                map.BuildingList.Add(building);
+            }
+
+            SceneWiring.Wire(root, Sizes, Holds);
+
+            TutorialEngine tutorial = root.GetComponentInChildren<TutorialEngine>();
+            for (int i = 0; i < TutorialSteps.Length; i++)
+                tutorial.Steps[i].StepId = TutorialSteps[i];
+
+            // The small unit icons are found by their names (unit<id>).
+            Storage storage = root.GetComponentInChildren<Storage>();
+            for (int i = 0; i < storage.UnitIconsSmall.Length; i++)
+                storage.UnitIconsSmall[i].name = "unit" + (i + 1);
+
+            // The sound table: a sound for each StorageSound.
+            SoundStorageMain.SoundStorageData[] sounds = (SoundStorageMain.SoundStorageData[])typeof(SoundStorageMain).GetField("sounds", Flags).GetValue(root.GetComponentInChildren<SoundStorageMain>());
+            for (int i = 0; i < sounds.Length; i++)
+                sounds[i].soundName = (SoundStorageMain.StorageSound)i;
+
+            // The builder cards are the builders window's content.
+            GameObject buildersWindow = (GameObject)typeof(Interface).GetField("buildersWindow", Flags).GetValue(ui);
+            foreach (BuilderCard card in (BuilderCard[])typeof(BuilderController).GetField("builderCards", Flags).GetValue(root.GetComponentInChildren<BuilderController>()))
+                card.transform.SetParent(buildersWindow.transform, false);
+        }
+
+        const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+        static GameObject Child(GameObject parent, string name, params Type[] types)
+        {
+            GameObject go = new GameObject(name, types);
+            go.transform.SetParent(parent.transform, false);
+            return go;
+        }
+    }
+}

@@ -1,0 +1,90 @@
+// Stand-in for the War Spirit game server: one player's state, kept in memory.
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+    public class User
+    {
+        public int Id;
+        public string AuthKey = System.Guid.NewGuid().ToString("N");
+        public string Name = string.Empty;
+        public string CountryCode = "EN";
+        public int Gold, Gems, DonateCurrency, MagicDust, QuestPoint, Exp, Level = 1, IslandId = 1;
+        public int LeagueId, TournamentPoints, Trophies, DefCommandPoints;
+        public int ExpeditionExp, ExpeditionLevel = 1, ClanId;
+        public long LastTaxTimestamp, LastQuestPointTimestamp;
+        public List<JsonObject> CapitalBuildings = new List<JsonObject>();
+        public List<JsonObject> Units = new List<JsonObject>();
+        public List<JsonObject> Cities = new List<JsonObject>();
+        public List<JsonObject> QuestGroups = new List<JsonObject>();
+        public List<JsonObject> Tutorial = new List<JsonObject>();
+        int nextId = 1;
+        readonly JsonObject data;
+
+        public int NextId() => nextId++;
+
+        /// <summary>A new player: the resources of level 1, the default capital buildings, one squad of each unit open at level 1.</summary>
+        public User(int id, JsonObject data)
+        {
+            Id = id;
+            this.data = data;
+            LastTaxTimestamp = LastQuestPointTimestamp = Server.Now;
+            var level = data["exp_level"].AsArray().First(l => (int)l["level"] == 1);
+            Gold = (int)level["reward_gold"];
+            Gems = (int)level["reward_gems"];
+            DonateCurrency = (int)level["reward_donate_currency"];
+            int place = 0;
+            foreach (var building in data["capital_building"].AsArray())
+                if ((int)building["is_default"] == 1)
+                    CapitalBuildings.Add(new JsonObject
+                    {
+                        ["id"] = NextId(), ["user_id"] = id, ["capital_building_id"] = (int)building["id"],
+                        ["level"] = 1, ["upgrade_timestamp"] = 0, ["position_x"] = place++, ["position_y"] = 0
+                    });
+            var conditions = data["conditions"].AsArray().ToDictionary(c => (int)c["id"]);
+            foreach (var unit in data["units"].AsArray())
+                if (!conditions.TryGetValue((int)unit["unlock_condition_id"], out var condition) || (int)condition["user_level"] <= Level)
+                    Units.Add(new JsonObject { ["id"] = NextId(), ["unit_id"] = (int)unit["id"], ["is_built"] = 1, ["building_timestamp"] = 0 });
+            foreach (var group in data["quest_groups"].AsArray())
+                if ((int)group["condition_quest_group_id"] == 0)
+                    QuestGroups.Add(new JsonObject { ["id"] = NextId(), ["quest_group_id"] = (int)group["id"], ["reputation"] = 0 });
+        }
+
+        public JsonObject Model()
+        {
+            return new JsonObject
+            {
+                ["id"] = Id, ["name"] = Name, ["country_code"] = CountryCode,
+                ["gold"] = Gold, ["gems"] = Gems, ["donate_currency"] = DonateCurrency, ["magic_dust"] = MagicDust,
+                ["quest_point"] = QuestPoint, ["exp"] = Exp, ["level"] = Level, ["island_id"] = IslandId,
+                ["last_tax_timestamp"] = LastTaxTimestamp, ["last_quest_point_timestamp"] = LastQuestPointTimestamp,
+                ["league_id"] = LeagueId, ["tournament_points"] = TournamentPoints, ["trophies"] = Trophies,
+                ["command_points"] = CommandPoints(), ["def_command_points"] = DefCommandPoints,
+                ["expedition_exp"] = ExpeditionExp, ["expedition_level"] = ExpeditionLevel,
+                ["clan_leave_timestamp"] = 0, ["rush_attacker_rating"] = 0, ["rush_defender_rating"] = 0,
+                ["rush_battles_won"] = 0, ["rush_battles_loose"] = 0, ["rush_gold_grabbed_total"] = 0,
+                ["rush_gold_grabbed_week"] = 0, ["rush_cooldown"] = 0, ["rush_shield_timestamp"] = 0
+            };
+        }
+
+        /// <summary>The command points the capital gives: the "Command points" stat (9) of each building at its level.</summary>
+        public int CommandPoints()
+        {
+            int points = 0;
+            foreach (var owned in CapitalBuildings)
+            {
+                var building = data["capital_building"].AsArray().First(b => (int)b["id"] == (int)owned["capital_building_id"]);
+                foreach (var level in building["levels"].AsArray().Where(l => (int)l["capital_building_level"] == (int)owned["level"]))
+                    points += level["stats"].AsArray().Where(st => (int)st["capital_building_stat_id"] == 9).Sum(st => (int)st["value"]);
+            }
+            return points;
+        }
+
+        public static JsonArray List(IEnumerable<JsonObject> items)
+        {
+            return new JsonArray(items.Select(i => (JsonNode)i.DeepClone()).ToArray());
+        }
+    }
+}
