@@ -175,6 +175,7 @@ namespace Host
             { "ClanTopList.CardPrefab", new[] { typeof(ClanCard) } },
             { "LeagueTopList.CardPrefab", new[] { typeof(LeagueCard) } },
             { "RatingTopList.CardPrefab", new[] { typeof(RatingCard) } },
+            { "CityCaptureWindow.CaptureButton", new[] { typeof(Image) } },
         };
 
         const int HexTypes = 13;

@@ -19,8 +19,8 @@ namespace Host
         /// points at that component on the object or its parents, else at the one placed in the scene, else at a new
         /// child holding one; plain [Serializable] classes and structs, strings, arrays and lists are never null; arrays
         /// and lists named in sizes ("Class.field") get that many blank elements; holds names the components that a
-        /// GameObject field's object ("Class.field") or a game class's own object ("Class") holds; a GameObject field
-        /// named as a prefab is kept under an inactive holder.
+        /// GameObject field's object ("Class.field") or a game class's own object ("Class") holds (none: a reference set at
+        /// run time, left empty); a GameObject field named as a prefab is kept under an inactive holder.
         /// </summary>
         public static void Wire(GameObject root, IDictionary<string, int> sizes, IDictionary<string, Type[]> holds)
         {
@@ -102,7 +102,8 @@ namespace Host
                             f.SetValue(target, value);
                             continue;
                         }
-                        if (value != null)
+                        Type[] none;
+                        if (value != null || holds.TryGetValue(key, out none) && none.Length == 0)
                             continue;
                         int size;
                         sizes.TryGetValue(key, out size);

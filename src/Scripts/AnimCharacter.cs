@@ -84,9 +84,10 @@ public class AnimCharacter : MonoBehaviour
         }
     }
 
+    // An animation repeats while its state holds (as the examples loop: a melee unit strikes each cycle); death plays once.
     public static bool IsLooping(string animName)
     {
-        return animName == "Walk" || animName == "Idle";
+        return animName != "Dead";
     }
 
     public void SetExapleCode(string code)

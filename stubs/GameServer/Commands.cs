@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
+using System.Linq;
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -22,6 +23,9 @@ namespace GameServer
                 ["chat_global_get"] = (u, f) => Chat("global"),
                 ["chat_locale_get"] = (u, f) => Chat(f["locale"]),
                 ["clan_war_status"] = (u, f) => new JsonObject { ["user_model"] = u.Model(), ["clan_war_phase"] = 0 },
+                ["city_capture_start"] = CityCaptureStart,
+                ["city_capture_finish"] = CityCaptureFinish,
+                ["unit_removemass"] = RemoveUnits,
             };
         }
 
@@ -83,6 +87,65 @@ namespace GameServer
                 ["units_hospital"] = new JsonArray()
             };
             return new JsonObject { ["auth_key"] = user.AuthKey, ["gamestate"] = state };
+        }
+
+        /// <summary>A capture of an open city (its condition city captured, itself not yet) starts: the city is under attack.</summary>
+        JsonObject CityCaptureStart(User user, NameValueCollection form)
+        {
+            int cityId = Int(form["city_id"]);
+            var city = Static["islands"].AsArray().SelectMany(i => i["cities"].AsArray()).FirstOrDefault(c => (int)c["id"] == cityId);
+            if (city == null)
+                return Error(301, "city not found");
+            int condition = (int)city["condition_city_id"];
+            if (condition > 0 && !user.Cities.Any(c => (int)c["city_id"] == condition && (int)c["is_under_attack"] == 0))
+                return Error(302, "city not open yet");
+            var owned = user.Cities.FirstOrDefault(c => (int)c["city_id"] == cityId);
+            if (owned != null && (int)owned["is_under_attack"] == 0)
+                return Error(303, "city already captured");
+            if (owned == null)
+            {
+                owned = new JsonObject { ["id"] = user.NextId(), ["user_id"] = user.Id, ["city_id"] = cityId, ["capture_timestamp"] = 0, ["buildings"] = new JsonArray() };
+                user.Cities.Add(owned);
+            }
+            owned["is_under_attack"] = 1;
+            return new JsonObject { ["user_model"] = user.Model(), ["user_city_model"] = owned.DeepClone() };
+        }
+
+        /// <summary>A won capture marks the city captured and gives its occupation reward; a lost one leaves it free.</summary>
+        JsonObject CityCaptureFinish(User user, NameValueCollection form)
+        {
+            var owned = user.Cities.FirstOrDefault(c => (int)c["id"] == Int(form["user_city_id"]));
+            if (owned == null || (int)owned["is_under_attack"] == 0)
+                return Error(304, "no capture of this city in progress");
+            var answer = new JsonObject { ["units_hospital"] = new JsonArray() };
+            if (Int(form["is_win"]) == 1)
+            {
+                owned["is_under_attack"] = 0;
+                owned["capture_timestamp"] = Now;
+                var city = Static["islands"].AsArray().SelectMany(i => i["cities"].AsArray()).First(c => (int)c["id"] == (int)owned["city_id"]);
+                var reward = Static["rewards"].AsArray().FirstOrDefault(r => (int)r["id"] == (int)city["occupation_reward_id"]);
+                if (reward != null)
+                {
+                    user.Gold += (int?)reward["gold"] ?? 0;
+                    user.Gems += (int?)reward["gems"] ?? 0;
+                    user.DonateCurrency += (int?)reward["donate_currency"] ?? 0;
+                    user.MagicDust += (int?)reward["magic_point"] ?? 0;
+                    user.Exp += (int?)reward["exp"] ?? 0;
+                }
+                answer["user_city_model"] = owned.DeepClone();
+            }
+            else
+                user.Cities.Remove(owned);
+            answer["user_model"] = user.Model();
+            return answer;
+        }
+
+        /// <summary>The units sent into a battle (Base64 of "id,id,…") leave the army.</summary>
+        JsonObject RemoveUnits(User user, NameValueCollection form)
+        {
+            var ids = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(form["units"] ?? string.Empty)).Split(',').Select(Int).ToList();
+            user.Units.RemoveAll(unit => ids.Contains((int)unit["id"]));
+            return new JsonObject { ["user_model"] = user.Model(), ["units"] = User.List(user.Units) };
         }
 
         JsonObject Chat(string channel)

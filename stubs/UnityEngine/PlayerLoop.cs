@@ -30,6 +30,9 @@ namespace UnityEngine
 
         public static bool QuitRequested { get; set; }
 
+        const float FixedStep = 0.02f;
+        static float fixedTime;
+
         public static void RunFrame()
         {
             Time.Advance();
@@ -40,7 +43,9 @@ namespace UnityEngine
                     if (Messages.Call(mb, "Start") is IEnumerator routine)
                         mb.StartCoroutine(routine);
                 }
-            Each("FixedUpdate");
+            // FixedUpdate on Unity's fixed step of game time (0.02 s), as many times as the frame's time holds.
+            for (fixedTime += Time.deltaTime; fixedTime >= FixedStep; fixedTime -= FixedStep)
+                Each("FixedUpdate");
             Each("Update");
             ResumeCoroutines(false);
             RunInvokes();
@@ -82,6 +87,7 @@ namespace UnityEngine
             invokes.Clear();
             destroys.Clear();
             pendingScene = null;
+            fixedTime = 0f;
             Time.timeScale = 1f;
             QuitRequested = false;
             Resources.Clear();

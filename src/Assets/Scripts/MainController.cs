@@ -9,10 +9,11 @@ using UnityEngine.SceneManagement;
 /// </summary>
 public class MainController : MonoBehaviour
 {
+    // Battle first: PlayerZone.SetPosition places the player's zone on a battle map when MapMode == 0.
     public enum MapModes
     {
-        Editor,
         Battle,
+        Editor,
         Test,
         Live,
         Raid

@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // A city capture through the program as the start joins it: the window's button, the battle scene, the fight, the result.
+    public class BattleTests : IDisposable
+    {
+        readonly string data = Path.Combine(Path.GetTempPath(), "warspirit-battle-" + Guid.NewGuid().ToString("N"));
+        readonly string dataBefore = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
+        GameServer.Server server;
+
+        public BattleTests()
+        {
+            PlayerLoop.Reset();
+            Player._Name = string.Empty;
+            Player.Level = 0;
+        }
+
+        public void Dispose()
+        {
+            PlayerLoop.Reset();
+            Host.Program.DropDestroyedHandlers();
+            server?.Dispose();
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataBefore);
+            Directory.Delete(data, true);
+        }
+
+        [Fact]
+        public void CapturingTheOpenCityFightsTheBattleAndTakesTheCity()
+        {
+            server = Host.Program.Start(data);
+            // Logged in, the island's battle maps downloaded (spinner off).
+            Assert.True(PlayerLoop.RunUntil(() => !Interface.Instance.LoadingPanel.activeSelf && Player._Name.Length > 0 && !Interface.Instance.loadingCircle.Spinner.activeSelf, 30f));
+            // A fresh player starts in the tutorial: its skip button.
+            TutorialEngine.Instance.Skip();
+            int gold = Player.Gold;
+
+            // Island 1's open city (no condition city): tap it, then the capture window's button.
+            MapController.Instance.MapRootObject.GetComponentsInChildren<Building>().First(b => b.StaticCityID == 1).OnPress();
+            Interface.Instance.CityCaptureWindow.GetComponent<CityCaptureWindow>().PressCapture();
+            Assert.True(PlayerLoop.RunUntil(() => BattleMap.Instance != null && BattleMap.Instance.MapLoaded && BattleController.Instance.EnemySquads.Count > 0, 30f));
+
+            // Each card tapped, then the field inside the player's zone, while the command points last; then the start button.
+            BattleController battle = BattleController.Instance;
+            Vector3 zone = PlayerZone.Instance.ZoneRect.transform.position;
+            for (int placed = 0; UnitPanel.Instance.CardsArray.Any(c => UnitPanel.Instance.HasPointsForCurrentSquad(c.UnitID)); placed++)
+            {
+                UnitPanelCard card = UnitPanel.Instance.CardsArray[placed % UnitPanel.Instance.CardsArray.Length];
+                if (!UnitPanel.Instance.HasPointsForCurrentSquad(card.UnitID))
+                    continue;
+                card.CardButton.onClick.Invoke();
+                BattleInterface.Instance.CreateSquad(zone + new Vector3(-4f + 2f * (placed % 5), 0f, 0f), BattleInterface.Instance.SquadSelected, Vector3.zero, false);
+                battle.SubstractArmyPoints(card.Cost);
+            }
+            Dictionary<Squad, Vector3> start = battle.AllSquads.ToDictionary(s => s, s => s.transform.position);
+            int enemyTypes = battle.EnemySquads.Select(s => s.UnitID).Distinct().Count();
+            BattleInterface.Instance.StartBattle();
+            Time.timeScale = 5f;
+
+            // The squads march and fight until one side is gone; the finish goes to the server and the result shows.
+            float moved = 0f;
+            Assert.True(PlayerLoop.RunUntil(() =>
+            {
+                foreach (KeyValuePair<Squad, Vector3> s in start)
+                    if (s.Key != null)
+                        moved = Math.Max(moved, Vector3.Distance(s.Key.transform.position, s.Value));
+                return BattleController.FightFinished;
+            }, 120f));
+            Assert.True(PlayerLoop.RunUntil(() => Interface.Instance.VictoryWindow.activeSelf, 30f));
+            Assert.True(moved > 1f);
+            Assert.Equal(1, MainController.LastBattleResult);
+            ICollection<BattleDataController.SquadData> enemy = BattleDataController.Instance.EnemyTypedSquadData.Values;
+            Assert.Equal(enemyTypes, enemy.Count);
+            Assert.Equal(0, enemy.Sum(s => s.AliveCount));
+            Assert.True(enemy.Sum(s => s.DamageDealt) > 0);
+            Assert.True(BattleDataController.Instance.MyTypedSquadData.Values.Sum(s => s.DamageDealt) > 0);
+
+            // Back on the main scene, the city is captured and its occupation reward paid.
+            Assert.True(BattleController.Instance == null);
+            JsonNode city = server.Static["islands"].AsArray().SelectMany(i => i["cities"].AsArray()).First(c => (int)c["id"] == 1);
+            JsonNode reward = server.Static["rewards"].AsArray().First(r => (int)r["id"] == (int)city["occupation_reward_id"]);
+            Assert.Equal(1, BalanceController.Instance.GetCityBalance(1).Captured);
+            Assert.Equal(gold + (int)reward["gold"], Player.Gold);
+            Assert.Equal(reward["gold"].ToString(), Interface.Instance.VictoryWindow.GetComponent<VictoryWindow>().GoldLabel.text);
+        }
+    }
+}
