@@ -26,7 +26,24 @@ namespace GameServer
                 ["city_capture_start"] = CityCaptureStart,
                 ["city_capture_finish"] = CityCaptureFinish,
                 ["unit_removemass"] = RemoveUnits,
+                ["tutorial_step"] = TutorialStep,
+                ["city_tax_calculate"] = (u, f) => new JsonObject { ["tax_gold"] = Tax(u, 1), ["tax_gems"] = Tax(u, 2) },
             };
+        }
+
+        /// <summary>The tax gathered since the last collection: the capital's income per hour (stat 1 gold, 2 provision) for the hours past.</summary>
+        static int Tax(User user, int statId)
+        {
+            return (int)(user.CapitalStat(statId) * (Now - user.LastTaxTimestamp) / 3600f);
+        }
+
+        /// <summary>A step of the tutorial done: kept once, answered with the whole list.</summary>
+        JsonObject TutorialStep(User user, NameValueCollection form)
+        {
+            int step = Int(form["tutorial_step_id"]);
+            if (!user.Tutorial.Any(t => (int)t["tutorial_step_id"] == step))
+                user.Tutorial.Add(new JsonObject { ["id"] = user.NextId(), ["tutorial_step_id"] = step, ["is_rewarded"] = 0 });
+            return new JsonObject { ["user_model"] = user.Model(), ["tutorial"] = User.List(user.Tutorial) };
         }
 
         JsonObject Hi(User user, NameValueCollection form)

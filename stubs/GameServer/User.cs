@@ -69,17 +69,20 @@ namespace GameServer
             };
         }
 
-        /// <summary>The command points the capital gives: the "Command points" stat (9) of each building at its level.</summary>
-        public int CommandPoints()
+        /// <summary>The command points the capital gives: the "Command points" stat (9) of its buildings.</summary>
+        public int CommandPoints() => (int)CapitalStat(9);
+
+        /// <summary>A stat of the capital (1 gold per hour, 2 provision per hour, 9 command points): its buildings' values at their levels.</summary>
+        public float CapitalStat(int statId)
         {
-            int points = 0;
+            float sum = 0;
             foreach (var owned in CapitalBuildings)
             {
                 var building = data["capital_building"].AsArray().First(b => (int)b["id"] == (int)owned["capital_building_id"]);
                 foreach (var level in building["levels"].AsArray().Where(l => (int)l["capital_building_level"] == (int)owned["level"]))
-                    points += level["stats"].AsArray().Where(st => (int)st["capital_building_stat_id"] == 9).Sum(st => (int)st["value"]);
+                    sum += level["stats"].AsArray().Where(st => (int)st["capital_building_stat_id"] == statId).Sum(st => (float)st["value"]);
             }
-            return points;
+            return sum;
         }
 
         public static JsonArray List(IEnumerable<JsonObject> items)
