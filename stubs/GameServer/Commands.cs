@@ -96,10 +96,8 @@ namespace GameServer
                 ["quests"] = new JsonArray(),
                 ["rush"] = new JsonObject { ["attacks"] = new JsonArray(), ["defends"] = new JsonArray() },
                 ["storyline"] = new JsonArray(),
-                ["daily_bonus"] = new JsonArray(new JsonObject { ["id"] = 1, ["daily_bonus_id"] = 1, ["timestamp"] = Now }),
-                ["inapp_chests"] = new JsonArray(
-                    new JsonObject { ["id"] = 1, ["chest_id"] = 1, ["is_purchased"] = 0, ["timestamp"] = 0 },
-                    new JsonObject { ["id"] = 2, ["chest_id"] = 2, ["is_purchased"] = 0, ["timestamp"] = 0 }),
+                ["daily_bonus"] = User.List(user.DailyBonus),
+                ["inapp_chests"] = User.List(user.Chests),
                 ["inapp_builder"] = new JsonArray(),
                 ["units_hospital"] = new JsonArray()
             };

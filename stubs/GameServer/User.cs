@@ -20,6 +20,8 @@ namespace GameServer
         public List<JsonObject> Cities = new List<JsonObject>();
         public List<JsonObject> QuestGroups = new List<JsonObject>();
         public List<JsonObject> Tutorial = new List<JsonObject>();
+        public List<JsonObject> DailyBonus = new List<JsonObject>();
+        public List<JsonObject> Chests = new List<JsonObject>();
         int nextId = 1;
         readonly JsonObject data;
 
@@ -47,6 +49,10 @@ namespace GameServer
             foreach (var unit in data["units"].AsArray())
                 if (!conditions.TryGetValue((int)unit["unlock_condition_id"], out var condition) || (int)condition["user_level"] <= Level)
                     Units.Add(new JsonObject { ["id"] = NextId(), ["unit_id"] = (int)unit["id"], ["is_built"] = 1, ["building_timestamp"] = 0 });
+            // The first daily bonus runs from the player's creation; the promo and paid chests are not bought yet.
+            DailyBonus.Add(new JsonObject { ["id"] = NextId(), ["daily_bonus_id"] = (int)data["daily_bonus"][0]["id"], ["timestamp"] = Server.Now });
+            foreach (var chest in data["inapp_chest"].AsArray().Take(2))
+                Chests.Add(new JsonObject { ["id"] = NextId(), ["chest_id"] = (int)chest["id"], ["is_purchased"] = 0, ["timestamp"] = 0 });
             foreach (var group in data["quest_groups"].AsArray())
                 if ((int)group["condition_quest_group_id"] == 0)
                     QuestGroups.Add(new JsonObject { ["id"] = NextId(), ["quest_group_id"] = (int)group["id"], ["reputation"] = 0 });

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
@@ -9,34 +8,14 @@ using Xunit;
 namespace Game.Tests
 {
     // A city capture through the program as the start joins it: the window's button, the battle scene, the fight, the result.
-    public class BattleTests : IDisposable
+    public class BattleTests : ProgramRun
     {
-        readonly string data = Path.Combine(Path.GetTempPath(), "warspirit-battle-" + Guid.NewGuid().ToString("N"));
-        readonly string dataBefore = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
-        GameServer.Server server;
-
-        public BattleTests()
-        {
-            PlayerLoop.Reset();
-            Player._Name = string.Empty;
-            Player.Level = 0;
-        }
-
-        public void Dispose()
-        {
-            PlayerLoop.Reset();
-            Host.Program.DropDestroyedHandlers();
-            server?.Dispose();
-            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataBefore);
-            Directory.Delete(data, true);
-        }
-
         [Fact]
         public void CapturingTheOpenCityFightsTheBattleAndTakesTheCity()
         {
             server = Host.Program.Start(data);
             // Logged in, the island's battle maps downloaded (spinner off).
-            Assert.True(PlayerLoop.RunUntil(() => !Interface.Instance.LoadingPanel.activeSelf && Player._Name.Length > 0 && !Interface.Instance.loadingCircle.Spinner.activeSelf, 30f));
+            Assert.True(PlayerLoop.RunUntil(LoggedIn, 30f));
             // A fresh player starts in the tutorial: its skip button.
             TutorialEngine.Instance.Skip();
             int gold = Player.Gold;
