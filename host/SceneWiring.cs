@@ -18,7 +18,7 @@ namespace Host
         /// Wires every game component under root, as Unity deserializes a scene: a field typed as a game component
         /// points at that component on the object or its parents, else at the one placed in the scene, else at a new
         /// child holding one; plain [Serializable] classes and structs, strings, arrays and lists are never null; arrays
-        /// and lists named in sizes ("Class.field") get that many blank elements; holds names the components that a
+        /// and lists named in sizes ("Class.field", by the holding or the declaring class) get that many blank elements; holds names the components that a
         /// GameObject field's object ("Class.field") or a game class's own object ("Class") holds (none: a reference set at
         /// run time, left empty); a GameObject field named as a prefab is kept under an inactive holder.
         /// </summary>
@@ -90,7 +90,10 @@ namespace Host
                         if (!Serialized(f))
                             continue;
                         object value = f.GetValue(target);
-                        string key = t.Name + "." + f.Name;
+                        // A field is named by the class that holds it ("ClanTopList.CardPrefab"), else by the one that declares it.
+                        string key = target.GetType().Name + "." + f.Name;
+                        if (!holds.ContainsKey(key) && !sizes.ContainsKey(key))
+                            key = t.Name + "." + f.Name;
                         if (f.FieldType == typeof(GameObject))
                         {
                             f.SetValue(target, Holding(owner, (GameObject)value, f.Name, key));

@@ -5,7 +5,7 @@ using System.Text.Json.Nodes;
 
 namespace GameServer
 {
-    public class User
+    public partial class User
     {
         public int Id;
         public string AuthKey = System.Guid.NewGuid().ToString("N");
