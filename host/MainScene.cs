@@ -148,6 +148,14 @@ namespace Host
             { "TutorialEngine.Steps", TutorialSteps.Length },
             { "SoundStorageMain.sounds", Enum.GetValues(typeof(SoundStorageMain.StorageSound)).Length },
             { "SoundManager.MainMusicTrackList", 4 },
+            { "JoinLeagueWindow.DefUnitList", 6 },
+            { "AllLeaguesWindow.MarkList", BasicLeagues },
+            { "RushController.historyRushSwords", 2 },
+            { "RushController.historyRushShields", 2 },
+            { "RushWindow.ArmyCards", 8 },
+            { "RushWindow.RatingLines", 10 },
+            { "RushOpponent.UnitCards", 8 },
+            { "RushOpponent.ReputationLabels", 4 },
         };
 
         // The components of the objects of GameObject fields (prefabs among them) and of the game classes' own objects.
@@ -175,10 +183,14 @@ namespace Host
             { "ClanTopList.CardPrefab", new[] { typeof(ClanCard) } },
             { "LeagueTopList.CardPrefab", new[] { typeof(LeagueCard) } },
             { "RatingTopList.CardPrefab", new[] { typeof(RatingCard) } },
+            { "TopPlayersUpdateGroup.ElementPrefab", new[] { typeof(TopRatingElement) } },
             { "CityCaptureWindow.CaptureButton", new[] { typeof(Image) } },
         };
 
         const int HexTypes = 13;
+        // The leagues of the static data (three divisions each), the raids a history window shows.
+        const int BasicLeagues = 3;
+        const int HistoryCards = 5;
 
         public static void Build()
         {
@@ -216,6 +228,31 @@ namespace Host
                 go.SetActive(false);
             }
 
+            // Message 8 (no defence army) leads to the defence editor.
+            Button editDefence = Child(ui.GetMessageWindow(8).gameObject, "EditDefence", typeof(Button)).GetComponent<Button>();
+            editDefence.onClick.AddListener(() => { Interface.Instance.CloseMessageWindow(8); MainController.Instance.ToDefenceEditor(); });
+
+            // The league window's members list; the rating window's list: five groups of five rows under its scroll content.
+            Child(ui.LeagueListWindow, "Members", typeof(LeagueTopList));
+            TopRatingList top = Child(ui.RatingWindow, "Top", typeof(TopRatingList)).GetComponent<TopRatingList>();
+            top.scrollFitter = Child(top.gameObject, "Content", typeof(TopScrollContentFitter)).GetComponent<TopScrollContentFitter>();
+            for (int i = 0; i < 5; i++)
+            {
+                TopPlayersUpdateGroup group = Child(top.scrollFitter.gameObject, "Group" + i, typeof(TopPlayersUpdateGroup)).GetComponent<TopPlayersUpdateGroup>();
+                group.InitIndex = i;
+                group.AmountOfElements = 5;
+                top.ContentGroups.Add(group);
+            }
+
+            // The raid opponent window shows the search result; the history window holds its raid cards.
+            GameObject opponentWindow = (GameObject)typeof(Interface).GetField("RushOpponentWindow", Flags).GetValue(ui);
+            opponentWindow.GetComponent<RushOpponent>().SearchResult = true;
+            GameObject historyWindow = (GameObject)typeof(Interface).GetField("RushHistoryWindow", Flags).GetValue(ui);
+            List<RushOpponent> history = new List<RushOpponent>();
+            for (int i = 0; i < HistoryCards; i++)
+                history.Add(Child(historyWindow, "Raid" + i, typeof(RushOpponent)).GetComponent<RushOpponent>());
+            typeof(RushHistory).GetField("opponentCards", Flags).SetValue(historyWindow.GetComponent<RushHistory>(), history);
+
             // The world map's prefabs: a hex for each hex type (named by its number), a city building for each city type.
             GameObject holder = SceneWiring.PrefabHolder(root);
             MapController map = root.GetComponentInChildren<MapController>();
@@ -244,6 +281,16 @@ namespace Host
             SoundStorageMain.SoundStorageData[] sounds = (SoundStorageMain.SoundStorageData[])typeof(SoundStorageMain).GetField("sounds", Flags).GetValue(root.GetComponentInChildren<SoundStorageMain>());
             for (int i = 0; i < sounds.Length; i++)
                 sounds[i].soundName = (SoundStorageMain.StorageSound)i;
+
+            // All leagues: a mark for each league's first division.
+            List<LeagueMark> marks = ui.AllLeaguesWindow.GetComponent<AllLeaguesWindow>().MarkList;
+            for (int i = 0; i < marks.Count; i++)
+                marks[i].LeagueID = 1 + 3 * i;
+
+            // The raid leaderboard's lines are the raid rating window's content.
+            GameObject rushRating = (GameObject)typeof(Interface).GetField("RushRatingWindow", Flags).GetValue(ui);
+            foreach (Text line in root.GetComponentInChildren<RushController>().rushWindow.RatingLines)
+                line.transform.SetParent(rushRating.transform, false);
 
             // The builder cards are the builders window's content.
             GameObject buildersWindow = (GameObject)typeof(Interface).GetField("buildersWindow", Flags).GetValue(ui);

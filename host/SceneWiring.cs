@@ -106,7 +106,9 @@ namespace Host
                             continue;
                         }
                         Type[] none;
-                        if (value != null || holds.TryGetValue(key, out none) && none.Length == 0)
+                        // A collection named in sizes is filled even when its initializer left it empty: a saved scene replaces it.
+                        bool empty = value is ICollection collection && collection.Count == 0 && sizes.ContainsKey(key);
+                        if (value != null && !empty || holds.TryGetValue(key, out none) && none.Length == 0)
                             continue;
                         int size;
                         sizes.TryGetValue(key, out size);

@@ -35,6 +35,8 @@ namespace GameServer
             Static = JsonNode.Parse(System.IO.File.ReadAllText(Path.Combine(folder, "Static.json")))["data"]["data"].AsObject();
             StaticVersion = (int)Static["static_version"];
             commands = Commands();
+            AddLeagueCommands(commands);
+            AddRushCommands(commands);
         }
 
         public void Start()

@@ -12,7 +12,7 @@ namespace GameServer
         public string Name = string.Empty;
         public string CountryCode = "EN";
         public int Gold, Gems, DonateCurrency, MagicDust, QuestPoint, Exp, Level = 1, IslandId = 1;
-        public int LeagueId, TournamentPoints, Trophies, DefCommandPoints;
+        public int LeagueId, TournamentPoints, Trophies;
         public int ExpeditionExp, ExpeditionLevel = 1, ClanId;
         public long LastTaxTimestamp, LastQuestPointTimestamp;
         public List<JsonObject> CapitalBuildings = new List<JsonObject>();
@@ -67,11 +67,11 @@ namespace GameServer
                 ["quest_point"] = QuestPoint, ["exp"] = Exp, ["level"] = Level, ["island_id"] = IslandId,
                 ["last_tax_timestamp"] = LastTaxTimestamp, ["last_quest_point_timestamp"] = LastQuestPointTimestamp,
                 ["league_id"] = LeagueId, ["tournament_points"] = TournamentPoints, ["trophies"] = Trophies,
-                ["command_points"] = CommandPoints(), ["def_command_points"] = DefCommandPoints,
+                ["command_points"] = CommandPoints(), ["def_command_points"] = CommandPoints(),
                 ["expedition_exp"] = ExpeditionExp, ["expedition_level"] = ExpeditionLevel,
-                ["clan_leave_timestamp"] = 0, ["rush_attacker_rating"] = 0, ["rush_defender_rating"] = 0,
-                ["rush_battles_won"] = 0, ["rush_battles_loose"] = 0, ["rush_gold_grabbed_total"] = 0,
-                ["rush_gold_grabbed_week"] = 0, ["rush_cooldown"] = 0, ["rush_shield_timestamp"] = 0
+                ["clan_leave_timestamp"] = 0, ["rush_attacker_rating"] = RushAttackerRating, ["rush_defender_rating"] = RushDefenderRating,
+                ["rush_battles_won"] = RushBattlesWon, ["rush_battles_loose"] = RushBattlesLoose, ["rush_gold_grabbed_total"] = RushGoldTotal,
+                ["rush_gold_grabbed_week"] = GoldThisWeek(), ["rush_cooldown"] = RushCooldown, ["rush_shield_timestamp"] = 0
             };
         }
 

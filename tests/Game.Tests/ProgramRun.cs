@@ -62,6 +62,16 @@ namespace Game.Tests
             Directory.Delete(data, true);
         }
 
+        // The units of level 1 open where the player has their buildings: a fresh player here has them from the start
+        // (the served static data, newer than the game's own, makes them default buildings).
+        protected static void WithUnitBuildings(GameServer.Server s)
+        {
+            s.StaticVersion++;
+            foreach (System.Text.Json.Nodes.JsonNode building in s.Static["capital_building"].AsArray())
+                if ((int)building["id"] == 2 || (int)building["id"] == 7)
+                    building["is_default"] = 1;
+        }
+
         // Logged in (loading panel hidden), the name the server gave set, and no request pending (spinner off).
         protected bool LoggedIn()
         {

@@ -93,6 +93,18 @@ public class MainController : MonoBehaviour
         SwitchToBattle();
     }
 
+    /// <summary>
+    /// The league defence editor: the battle scene in Editor mode, with the saved defence army and no enemy (not a
+    /// battle type that loads an opponent's army); BattleInterface.CloseEditorBattle saves it and comes back.
+    /// </summary>
+    public void ToDefenceEditor()
+    {
+        isTestBattle = false;
+        MapMode = MapModes.Editor;
+        CurrentBattleType = BattleType.Quest;
+        SwitchToBattle();
+    }
+
     public void ToBattle()
     {
         isTestBattle = false;

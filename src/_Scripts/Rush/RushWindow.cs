@@ -66,15 +66,20 @@ public class RushWindow : MonoBehaviour
     public void PressSearch()
     {
         StaticClasses.Rush data = StaticData.Instance.Get.GetRush(Player.Level);
-        if (data == null) return;
+        if (data != null)
+            Search(data, data.condition_gold_search);
+    }
 
+    // A search: during the cooldown for the crystals of a cooldown reset, after it for the given gold.
+    public static void Search(StaticClasses.Rush data, int goldPrice)
+    {
         bool cooldown = Player.rushInfo.lastRushTime + data.condition_time_search > TimeController.ServerTime;
         if (cooldown)
         {
             if (Interface.Instance.HasEnoughRes(BalanceController.RUSH_RESEARCH_COST, ResourceType.Crystals))
                 ServerController.Instance.SearchRushOpponent(ServerController.RushSearchType.RESEARCH);
         }
-        else if (Interface.Instance.HasEnoughRes(data.condition_gold_search, ResourceType.Gold))
+        else if (Interface.Instance.HasEnoughRes(goldPrice, ResourceType.Gold))
         {
             ServerController.Instance.SearchRushOpponent(ServerController.RushSearchType.SEARCH);
         }

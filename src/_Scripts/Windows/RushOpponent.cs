@@ -45,6 +45,9 @@ public class RushOpponent : MonoBehaviour
         int[] reputation = RushController.Instance.rushReputation;
         for (int i = 0; i < ReputationLabels.Length && i < reputation.Length; i++)
             ReputationLabels[i].text = reputation[i].ToString();
+        RushRes army = new RushRes();
+        army.UnitsInfo = RushController.UserUnitToRushUnits(enemy.UserUnits);
+        RushController.UpdateUnitsCard(army, ref UnitCards);
     }
 
     public void SetCard(RushRes res)
@@ -96,12 +99,12 @@ public class RushOpponent : MonoBehaviour
         }
     }
 
-    // Another opponent costs condition_gold_change gold.
+    // Another opponent: during the search cooldown for crystals, after it for condition_gold_change gold.
     public void PressNext()
     {
         StaticClasses.Rush data = StaticData.Instance.Get.GetRush(Player.Level);
-        if (data != null && Interface.Instance.HasEnoughRes(data.condition_gold_change, ResourceType.Gold))
-            ServerController.Instance.SearchRushOpponent(ServerController.RushSearchType.SEARCH);
+        if (data != null)
+            RushWindow.Search(data, data.condition_gold_change);
     }
 
     public void Close()
