@@ -11,18 +11,6 @@ namespace Game.Tests
     {
         static bool Idle(string cmd) => ServerController.Instance.IsCommandReady(cmd);
 
-        // Squads placed in the player's zone from the unit cards, as the cards are tapped and the field touched.
-        static void Place(UnitPanelCard[] cards)
-        {
-            Vector3 zone = PlayerZone.Instance.ZoneRect.transform.position;
-            for (int i = 0; i < cards.Length; i++)
-            {
-                cards[i].CardButton.onClick.Invoke();
-                BattleInterface.Instance.CreateSquad(zone + new Vector3(-4f + 2f * (i % 5), 0f, 2f * (i / 5)), BattleInterface.Instance.SquadSelected, Vector3.zero, false);
-                BattleController.Instance.SubstractArmyPoints(cards[i].Cost);
-            }
-        }
-
         [Fact]
         public void DefenceTournamentFightAndReward()
         {
@@ -37,7 +25,7 @@ namespace Game.Tests
             message.transform.Find("EditDefence").GetComponent<Button>().onClick.Invoke();
             Assert.True(PlayerLoop.RunUntil(() => BattleMap.Instance != null && BattleMap.Instance.MapLoaded && !Interface.Instance.LoadingPanel.activeSelf, 30f));
             Assert.Equal(MainController.MapModes.Editor, MainController.Instance.MapMode);
-            Place(UnitPanel.Instance.CardsArray.Take(3).ToArray());
+            PlaceSquads(UnitPanel.Instance.CardsArray.Take(3).ToArray());
             BattleInterface.Instance.CloseEditorBattle();
             Assert.True(PlayerLoop.RunUntil(() => Player.UserTournamentDefenceUnits.Count == 3 && BattleController.Instance == null, 30f));
 
@@ -80,7 +68,7 @@ namespace Game.Tests
             Assert.True(PlayerLoop.RunUntil(() => LeagueController.TournamentState == 2 && window.SearchButton.activeSelf, 30f));
             window.PressBattle();
             Assert.True(PlayerLoop.RunUntil(() => BattleMap.Instance != null && BattleMap.Instance.MapLoaded && BattleController.Instance.EnemySquads.Count == 2, 30f));
-            Place(Enumerable.Range(0, 10).Select(i => UnitPanel.Instance.CardsArray[i % 2]).ToArray());
+            PlaceSquads(Enumerable.Range(0, 10).Select(i => UnitPanel.Instance.CardsArray[i % 2]).ToArray());
             BattleInterface.Instance.StartBattle();
             Time.timeScale = 5f;
             Assert.True(PlayerLoop.RunUntil(() => Interface.Instance.VictoryWindow.activeSelf && Idle("tournament_fight_finish"), 120f));

@@ -72,6 +72,18 @@ namespace Game.Tests
                     building["is_default"] = 1;
         }
 
+        // Squads placed in the player's zone from the unit cards, as the cards are tapped and the field touched.
+        protected static void PlaceSquads(UnitPanelCard[] cards)
+        {
+            Vector3 zone = PlayerZone.Instance.ZoneRect.transform.position;
+            for (int i = 0; i < cards.Length; i++)
+            {
+                cards[i].CardButton.onClick.Invoke();
+                BattleInterface.Instance.CreateSquad(zone + new Vector3(-4f + 2f * (i % 5), 0f, 2f * (i / 5)), BattleInterface.Instance.SquadSelected, Vector3.zero, false);
+                BattleController.Instance.SubstractArmyPoints(cards[i].Cost);
+            }
+        }
+
         // Logged in (loading panel hidden), the name the server gave set, and no request pending (spinner off).
         protected bool LoggedIn()
         {

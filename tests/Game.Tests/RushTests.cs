@@ -50,14 +50,7 @@ namespace Game.Tests
             gold = Player.Gold;
             opponent.PressAttack();
             Assert.True(PlayerLoop.RunUntil(() => BattleMap.Instance != null && BattleMap.Instance.MapLoaded && BattleController.Instance.EnemySquads.Count == 2, 30f));
-            Vector3 zone = PlayerZone.Instance.ZoneRect.transform.position;
-            for (int i = 0; i < 10; i++)
-            {
-                UnitPanelCard card = UnitPanel.Instance.CardsArray[i % 2];
-                card.CardButton.onClick.Invoke();
-                BattleInterface.Instance.CreateSquad(zone + new Vector3(-4f + 2f * (i % 5), 0f, 2f * (i / 5)), BattleInterface.Instance.SquadSelected, Vector3.zero, false);
-                BattleController.Instance.SubstractArmyPoints(card.Cost);
-            }
+            PlaceSquads(Enumerable.Range(0, 10).Select(i => UnitPanel.Instance.CardsArray[i % 2]).ToArray());
             BattleInterface.Instance.StartBattle();
             Time.timeScale = 5f;
             Assert.True(PlayerLoop.RunUntil(() => Interface.Instance.VictoryWindow.activeSelf && Player.Gold == gold + available, 120f));
