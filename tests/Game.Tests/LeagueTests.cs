@@ -37,7 +37,7 @@ namespace Game.Tests
             join.JoinTournament();
             Assert.True(PlayerLoop.RunUntil(() => Interface.Instance.LeagueListWindow.activeSelf && Idle("tournament_update"), 30f));
 
-            // Another player of the server saves his defence and joins; the league window, reopened, lists both.
+            // Another player of the server saves his defence and joins; the league window, reopened, lists both, its name and timer.
             OtherPlayer other = new OtherPlayer(server);
             other.Send("user_set_name", "name", "Rival");
             other.Send("tournament_defence_save", "units", "1:0:0:0;9:4:0:0");
@@ -46,9 +46,11 @@ namespace Game.Tests
             Assert.True(PlayerLoop.RunUntil(() => LeagueController.Instance.GetMemberCount() == 2, 30f));
             Assert.Equal(new[] { Player._Name, "Rival" }, LeagueTopList.Instance.CardList.Select(c => ((LeagueCard)c).PlayerName.text).OrderBy(n => n == "Rival"));
             Assert.Equal("Bronze league", MainPanel.Instance.WindowTitle.text);
+            LeagueTopWindow window = Interface.Instance.LeagueListWindow.GetComponent<LeagueTopWindow>();
+            Assert.True(PlayerLoop.RunUntil(() => window.TimerLabel.text.Length > 0, 5f));
+            Assert.Matches(@"\d\d:\d\d:\d\d$", window.TimerLabel.text);
 
             // Its pages: all leagues (the player's marked), the rewards by place.
-            LeagueTopWindow window = Interface.Instance.LeagueListWindow.GetComponent<LeagueTopWindow>();
             window.PressAllLeagues();
             AllLeaguesWindow all = Interface.Instance.AllLeaguesWindow.GetComponent<AllLeaguesWindow>();
             Assert.Equal("BRONZE LEAGUE", all.LeagueName.text);
