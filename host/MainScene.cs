@@ -1,6 +1,7 @@
 // The main scene as its scene file would hold it: the game's objects, components and references.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
@@ -122,6 +123,7 @@ namespace Host
 
         const int Units = 31;
         const int CapitalBuildings = 17;
+        const int CityBuildings = 3;
 
         // Arrays the scripts index, with the sizes they index.
         static readonly Dictionary<string, int> Sizes = new Dictionary<string, int>
@@ -148,6 +150,12 @@ namespace Host
             { "TutorialEngine.Steps", TutorialSteps.Length },
             { "SoundStorageMain.sounds", Enum.GetValues(typeof(SoundStorageMain.StorageSound)).Length },
             { "SoundManager.MainMusicTrackList", 4 },
+            { "CapitalMap.BuildEndFxPool", 2 },
+            { "TownHallWindow.townCardButtonSprites", 2 },
+            { "Storage.GlobalBuildingIcons", CityBuildings },
+            { "Storage.GlobalBuildingIconsBig", CityBuildings },
+            { "SlotContainer.slots", 4 },
+            { "SlotContainer.spacingPos", 3 },
         };
 
         // The components of the objects of GameObject fields (prefabs among them) and of the game classes' own objects.
@@ -176,6 +184,14 @@ namespace Host
             { "LeagueTopList.CardPrefab", new[] { typeof(LeagueCard) } },
             { "RatingTopList.CardPrefab", new[] { typeof(RatingCard) } },
             { "CityCaptureWindow.CaptureButton", new[] { typeof(Image) } },
+            { "BuildingPlace", new[] { typeof(SpriteRenderer), typeof(BoxCollider2D) } },
+            { "CapitalMap.BuildButtons", new[] { typeof(BuildButtons) } },
+            { "Interface.CapitalCamera", new[] { typeof(Camera) } },
+            { "Interface.UICamera", new[] { typeof(Camera) } },
+            { "Interface.CoinFinalTarget", new[] { typeof(Animator) } },
+            { "Interface.ProdFinalTarget", new[] { typeof(Animator) } },
+            { "CollectEffect.Coin", new[] { typeof(Image) } },
+            { "TreasuryWindow.ProdIco", new[] { typeof(Image) } },
         };
 
         const int HexTypes = 13;
@@ -229,6 +245,7 @@ namespace Host
                 map.BuildingList.Add(building);
             }
 
+            Capital(root, ui);
             SceneWiring.Wire(root, Sizes, Holds);
 
             TutorialEngine tutorial = root.GetComponentInChildren<TutorialEngine>();
@@ -245,10 +262,75 @@ namespace Host
             for (int i = 0; i < sounds.Length; i++)
                 sounds[i].soundName = (SoundStorageMain.StorageSound)i;
 
+            // The capital's finish effects wait hidden; the city buildings' icons are images.
+            foreach (BuildEndFX fx in root.GetComponentInChildren<CapitalMap>().BuildEndFxPool)
+                fx.gameObject.SetActive(false);
+            foreach (GameObject icon in storage.GlobalBuildingIcons.Concat(storage.GlobalBuildingIconsBig))
+                icon.AddComponent<Image>();
+
             // The builder cards are the builders window's content.
             GameObject buildersWindow = (GameObject)typeof(Interface).GetField("buildersWindow", Flags).GetValue(ui);
             foreach (BuilderCard card in (BuilderCard[])typeof(BuilderController).GetField("builderCards", Flags).GetValue(root.GetComponentInChildren<BuilderController>()))
                 card.transform.SetParent(buildersWindow.transform, false);
+            // Its store button pays for a builder with real money (a product whose id names a worker, as processBuy reads it).
+            Child(buildersWindow, "BuyWorker", typeof(PriceUpdater)).GetComponent<PriceUpdater>().BundleID = "worker";
+        }
+
+        // The capital map's buildings: the unique ones on place 0, the houses (3) and the windmills (17) on the places
+        // CapitalController.CanBuild opens one after the other. All but the town hall and the treasury (there from the
+        // start) stand on a free place; the barracks (2, 6, 7, 8) show their hire bar. A town hall card for each.
+        static readonly int[] UniqueBuildings = { 1, 2, 5, 6, 7, 8, 9, 10, 11, 12, 13 };
+        static readonly int[][] PlacedBuildings = { new[] { 3, 5 }, new[] { 3, 4 }, new[] { 3, 3 }, new[] { 3, 2 }, new[] { 17, 6 }, new[] { 17, 7 }, new[] { 17, 8 }, new[] { 17, 9 } };
+
+        static void Capital(GameObject root, Interface ui)
+        {
+            GameObject map = ui.CapitalMapObj = Child(ui.gameObject, "CapitalMapObj");
+            map.SetActive(false);
+            Child(map, "TreasuryBtn", typeof(TreasuryBtn));
+            CapitalMap capital = root.GetComponentInChildren<CapitalMap>();
+            GameObject hall = ui.TownhallWindow;
+            List<TownHallBuilding> cards = new List<TownHallBuilding>();
+            List<int[]> all = new List<int[]>();
+            foreach (int id in UniqueBuildings)
+                all.Add(new[] { id, 0 });
+            all.AddRange(PlacedBuildings);
+            foreach (int[] b in all)
+            {
+                GameObject go = Child(map, "Building" + b[0] + "." + b[1]);
+                CapitalBuildingObject building = go.AddComponent<CapitalBuildingObject>();
+                building.ID = b[0];
+                building.PlaceID = b[1];
+                building.UniqueBuilding = b[1] == 0;
+                Child(go, "Progress", typeof(ProgressScript));
+                Child(Child(go, "SpeedUpPanel", typeof(SpeedUpPanel)), "SpeedUpButton", typeof(SpeedUpButton));
+                if (b[0] != 1 && b[0] != 13)
+                    Child(go, "Place", typeof(BuildingPlace));
+                if (b[0] == 2 || b[0] == 6 || b[0] == 7 || b[0] == 8)
+                    Child(go, "HireBar", typeof(HireBar));
+                if (b[0] == 1)
+                    capital.CityHallObject = building;
+                if (b[0] == 2)
+                    capital.BarrackObject = building;
+                if (b[0] == 9)
+                    capital.AcademyObject = building;
+
+                TownHallBuilding card = Child(hall, "Card" + b[0] + "." + b[1], typeof(TownHallBuilding)).GetComponent<TownHallBuilding>();
+                card.buildID = b[0];
+                card.placeID = b[1];
+                Button open = (Button)typeof(TownHallBuilding).GetField("openButton", Flags).GetValue(card);
+                open.gameObject.AddComponent<Image>();
+                Child(open.gameObject, "Text", typeof(Text));
+                cards.Add(card);
+            }
+            typeof(TownHallWindow).GetField("buildings", Flags).SetValue(hall.GetComponent<TownHallWindow>(), cards.ToArray());
+
+            // The city build window's cards hold the city buildings in order (the window renumbers those a city allows).
+            for (int i = 1; i <= CityBuildings; i++)
+            {
+                BuildingCard card = Child(ui.BuildCity, "Card" + i, typeof(BuildingCard)).GetComponent<BuildingCard>();
+                card.ID = i;
+                ui.BuildCity.GetComponent<BuildWindow>().CardList.Add(card);
+            }
         }
 
         const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;

@@ -31,10 +31,10 @@ namespace GameServer
             };
         }
 
-        /// <summary>The tax gathered since the last collection: the capital's income per hour (stat 1 gold, 2 provision) for the hours past.</summary>
-        static int Tax(User user, int statId)
+        /// <summary>The tax gathered since the last collection: the income per hour (stat 1 gold, 2 provision) for the hours past.</summary>
+        int Tax(User user, int statId)
         {
-            return (int)(user.CapitalStat(statId) * (Now - user.LastTaxTimestamp) / 3600f);
+            return (int)(Income(user, statId) * (Now - user.LastTaxTimestamp) / 3600f);
         }
 
         /// <summary>A step of the tutorial done: kept once, answered with the whole list.</summary>
@@ -98,7 +98,7 @@ namespace GameServer
                 ["storyline"] = new JsonArray(),
                 ["daily_bonus"] = User.List(user.DailyBonus),
                 ["inapp_chests"] = User.List(user.Chests),
-                ["inapp_builder"] = new JsonArray(),
+                ["inapp_builder"] = User.List(user.ActiveBuilders()),
                 ["units_hospital"] = new JsonArray()
             };
             return new JsonObject { ["auth_key"] = user.AuthKey, ["gamestate"] = state };
@@ -138,15 +138,7 @@ namespace GameServer
                 owned["is_under_attack"] = 0;
                 owned["capture_timestamp"] = Now;
                 var city = Static["islands"].AsArray().SelectMany(i => i["cities"].AsArray()).First(c => (int)c["id"] == (int)owned["city_id"]);
-                var reward = Static["rewards"].AsArray().FirstOrDefault(r => (int)r["id"] == (int)city["occupation_reward_id"]);
-                if (reward != null)
-                {
-                    user.Gold += (int?)reward["gold"] ?? 0;
-                    user.Gems += (int?)reward["gems"] ?? 0;
-                    user.DonateCurrency += (int?)reward["donate_currency"] ?? 0;
-                    user.MagicDust += (int?)reward["magic_point"] ?? 0;
-                    user.Exp += (int?)reward["exp"] ?? 0;
-                }
+                user.Reward(Static["rewards"].AsArray().FirstOrDefault(r => (int)r["id"] == (int)city["occupation_reward_id"]));
                 answer["user_city_model"] = owned.DeepClone();
             }
             else

@@ -35,6 +35,7 @@ namespace GameServer
             Static = JsonNode.Parse(System.IO.File.ReadAllText(Path.Combine(folder, "Static.json")))["data"]["data"].AsObject();
             StaticVersion = (int)Static["static_version"];
             commands = Commands();
+            CapitalCommands(commands);
         }
 
         public void Start()
@@ -152,7 +153,9 @@ namespace GameServer
             return new JsonObject { ["status"] = "error", ["id"] = id.ToString(), ["description"] = description };
         }
 
-        public static long Now => DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        public static long Now => DateTimeOffset.UtcNow.ToUnixTimeSeconds() + Clock;
+        /// <summary>Seconds the server's clock runs ahead of the real one (a test may set it: time passes).</summary>
+        public static long Clock;
 
         public static int Int(string value)
         {
@@ -162,6 +165,7 @@ namespace GameServer
 
         public void Dispose()
         {
+            Clock = 0;
             listener.Close();
         }
     }

@@ -37,13 +37,12 @@ namespace GameServer
             Gold = (int)level["reward_gold"];
             Gems = (int)level["reward_gems"];
             DonateCurrency = (int)level["reward_donate_currency"];
-            int place = 0;
             foreach (var building in data["capital_building"].AsArray())
                 if ((int)building["is_default"] == 1)
                     CapitalBuildings.Add(new JsonObject
                     {
                         ["id"] = NextId(), ["user_id"] = id, ["capital_building_id"] = (int)building["id"],
-                        ["level"] = 1, ["upgrade_timestamp"] = 0, ["position_x"] = place++, ["position_y"] = 0
+                        ["level"] = 1, ["upgrade_timestamp"] = 0L, ["position_x"] = 0, ["position_y"] = 0
                     });
             var conditions = data["conditions"].AsArray().ToDictionary(c => (int)c["id"]);
             foreach (var unit in data["units"].AsArray())
@@ -78,11 +77,11 @@ namespace GameServer
         /// <summary>The command points the capital gives: the "Command points" stat (9) of its buildings.</summary>
         public int CommandPoints() => (int)CapitalStat(9);
 
-        /// <summary>A stat of the capital (1 gold per hour, 2 provision per hour, 9 command points): its buildings' values at their levels.</summary>
-        public float CapitalStat(int statId)
+        /// <summary>A stat of the capital (1 gold per hour, 2 provision per hour, 9 command points): its buildings' (of one kind, if given) values at their levels.</summary>
+        public float CapitalStat(int statId, int buildingId = 0)
         {
             float sum = 0;
-            foreach (var owned in CapitalBuildings)
+            foreach (var owned in CapitalBuildings.Where(b => buildingId == 0 || (int)b["capital_building_id"] == buildingId))
             {
                 var building = data["capital_building"].AsArray().First(b => (int)b["id"] == (int)owned["capital_building_id"]);
                 foreach (var level in building["levels"].AsArray().Where(l => (int)l["capital_building_level"] == (int)owned["level"]))
