@@ -44,9 +44,17 @@ namespace Game.Tests
         [Fact]
         public void TreasuryShowsAndCollectsTheTaxOfTheHoursPast()
         {
-            Login();
+            // A windmill's build (condition 14) lasts beyond the test.
+            Login(s => s.Static["conditions"][13]["time"] = 86400);
             Capture(1);
             Interface.Instance.CloseVictoryWindow(false);
+
+            // A windmill under construction (no provision yet) on the capital map.
+            Interface.Instance.ToCapitalMap();
+            CapitalController.Instance.capitalBuildingObjects["17.6"].ShowBuilding();
+            CapitalMap.Instance.BuildButtons.GetComponent<BuildButtons>().Build();
+            CapitalBuildingWindow.Instance.Build();
+            Assert.True(PlayerLoop.RunUntil(() => CapitalController.Instance.GetBuilding(17)?.UpgradeTime > 0, 5f));
             int gold = Player.Gold, provision = Player.Provision;
 
             // Two hours later, the treasury button on the capital map: city 1's capture reward pays 5 gold and 2 provision an hour.
@@ -58,10 +66,11 @@ namespace Game.Tests
             Assert.Equal("2", window.lastTaxHours.text);
             Assert.Equal("5", window.GoldPerHour.text);
             Assert.Equal("4", window.totalCrystal.text);
+            Assert.Equal("0", window.WindMillIncome.text);
 
             // Collected: gold and provision rise on the HUD, the coins fly; nothing is left to collect at once.
             window.taxCollect();
-            Assert.True(PlayerLoop.RunUntil(() => window.totalGold.text == "0", 5f));
+            Assert.True(PlayerLoop.RunUntil(() => Player.Gold == gold + 10 && window.totalGold.text == "0", 5f));
             Assert.Equal((gold + 10).ToString(), MainPanel.Instance.GoldLabel.text);
             Assert.Equal((provision + 4).ToString(), MainPanel.Instance.ProvisionLabel.text);
             Assert.NotEmpty(Interface.Instance.MainUICanvas.GetComponentsInChildren<CollectEffect>());

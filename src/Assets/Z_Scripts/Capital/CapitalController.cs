@@ -257,7 +257,7 @@ public class CapitalController : MonoBehaviour
                 CapitalBuildingInfo info = BalanceController.Instance.GetCapitalBuilding(building.BuildingID);
                 CapitalBuildingLevel level = info.GetLevelInfo(building.Level);
 
-                CapitalBuildingStat stat = level.GetStat(2);
+                CapitalBuildingStat stat = level?.GetStat(2);
                 if (stat != null)
                 {
                     result += stat.Value;
