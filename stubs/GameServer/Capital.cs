@@ -12,6 +12,8 @@ namespace GameServer
     {
         /// <summary>A build sped up for free when this little is left (CapitalBuildingObject's free time), or after an ad.</summary>
         const int FreeBuildTime = 180, AdFreeBuildTime = 600;
+        /// <summary>The capital buildings whose income the client shows: the houses' gold, the windmills' provision.</summary>
+        const int Houses = 3, Windmills = 17;
 
         void CapitalCommands(Dictionary<string, Func<User, NameValueCollection, JsonObject>> commands)
         {
@@ -150,7 +152,7 @@ namespace GameServer
         /// </summary>
         int Income(User user, int statId)
         {
-            float sum = user.CapitalStat(statId, statId == 1 ? 3 : 17);
+            float sum = user.CapitalStat(statId, statId == 1 ? Houses : Windmills);
             string bonus = statId == 1 ? "tax_gold_bonus" : "tax_gems_bonus";
             foreach (var owned in user.Cities.Where(c => (int)c["is_under_attack"] == 0))
             {
