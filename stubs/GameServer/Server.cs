@@ -37,6 +37,7 @@ namespace GameServer
             commands = Commands();
             AddLeagueCommands(commands);
             AddRushCommands(commands);
+            CapitalCommands(commands);
         }
 
         public void Start()
@@ -154,7 +155,9 @@ namespace GameServer
             return new JsonObject { ["status"] = "error", ["id"] = id.ToString(), ["description"] = description };
         }
 
-        public static long Now => DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        public static long Now => DateTimeOffset.UtcNow.ToUnixTimeSeconds() + Clock;
+        /// <summary>Seconds the server's clock runs ahead of the real one (a test may set it: time passes).</summary>
+        public static long Clock;
 
         public static int Int(string value)
         {
@@ -164,6 +167,7 @@ namespace GameServer
 
         public void Dispose()
         {
+            Clock = 0;
             listener.Close();
         }
     }
