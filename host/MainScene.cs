@@ -148,6 +148,9 @@ namespace Host
             { "TutorialEngine.Steps", TutorialSteps.Length },
             { "SoundStorageMain.sounds", Enum.GetValues(typeof(SoundStorageMain.StorageSound)).Length },
             { "SoundManager.MainMusicTrackList", 4 },
+            { "Storage.ClanMemberIcons", 4 },
+            { "ChatController.MessagesParent", 3 },
+            { "ChatWindow.ChatScroll", 3 },
         };
 
         // The components of the objects of GameObject fields (prefabs among them) and of the game classes' own objects.
@@ -176,6 +179,8 @@ namespace Host
             { "LeagueTopList.CardPrefab", new[] { typeof(LeagueCard) } },
             { "RatingTopList.CardPrefab", new[] { typeof(RatingCard) } },
             { "CityCaptureWindow.CaptureButton", new[] { typeof(Image) } },
+            { "ClanTopList.AdminButtons", new[] { typeof(ClanAdminButtons) } },
+            { "ClanWindow.ClanSearchHolder", new[] { typeof(ClanSearchWindow) } },
         };
 
         const int HexTypes = 13;
@@ -230,6 +235,7 @@ namespace Host
             }
 
             SceneWiring.Wire(root, Sizes, Holds);
+            ClanScene.Build(root);
 
             TutorialEngine tutorial = root.GetComponentInChildren<TutorialEngine>();
             for (int i = 0; i < TutorialSteps.Length; i++)

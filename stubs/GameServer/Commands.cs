@@ -10,8 +10,6 @@ namespace GameServer
 {
     public partial class Server
     {
-        readonly Dictionary<string, List<JsonObject>> chats = new Dictionary<string, List<JsonObject>>();
-
         Dictionary<string, Func<User, NameValueCollection, JsonObject>> Commands()
         {
             return new Dictionary<string, Func<User, NameValueCollection, JsonObject>>
@@ -20,9 +18,6 @@ namespace GameServer
                 ["register"] = (u, f) => new JsonObject { ["user_id"] = NewUser(nextUserId).Id },
                 ["login"] = Login,
                 ["user_set_name"] = (u, f) => { u.Name = f["name"]; return new JsonObject { ["user_model"] = u.Model() }; },
-                ["chat_global_get"] = (u, f) => Chat("global"),
-                ["chat_locale_get"] = (u, f) => Chat(f["locale"]),
-                ["clan_war_status"] = (u, f) => new JsonObject { ["user_model"] = u.Model(), ["clan_war_phase"] = 0 },
                 ["city_capture_start"] = CityCaptureStart,
                 ["city_capture_finish"] = CityCaptureFinish,
                 ["unit_removemass"] = RemoveUnits,
@@ -99,7 +94,9 @@ namespace GameServer
                 ["daily_bonus"] = User.List(user.DailyBonus),
                 ["inapp_chests"] = User.List(user.Chests),
                 ["inapp_builder"] = new JsonArray(),
-                ["units_hospital"] = new JsonArray()
+                ["units_hospital"] = new JsonArray(),
+                ["clan_model"] = user.ClanId > 0 ? ClanModel(clans[user.ClanId], true) : new JsonObject(),
+                ["clan_war_rewards"] = ClanWarRewards(user)
             };
             return new JsonObject { ["auth_key"] = user.AuthKey, ["gamestate"] = state };
         }
@@ -161,13 +158,6 @@ namespace GameServer
             var ids = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(form["units"] ?? string.Empty)).Split(',').Select(Int).ToList();
             user.Units.RemoveAll(unit => ids.Contains((int)unit["id"]));
             return new JsonObject { ["user_model"] = user.Model(), ["units"] = User.List(user.Units) };
-        }
-
-        JsonObject Chat(string channel)
-        {
-            if (!chats.TryGetValue(channel ?? string.Empty, out var messages))
-                messages = new List<JsonObject>();
-            return new JsonObject { ["messages"] = User.List(messages) };
         }
     }
 }

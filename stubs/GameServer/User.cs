@@ -69,7 +69,7 @@ namespace GameServer
                 ["league_id"] = LeagueId, ["tournament_points"] = TournamentPoints, ["trophies"] = Trophies,
                 ["command_points"] = CommandPoints(), ["def_command_points"] = DefCommandPoints,
                 ["expedition_exp"] = ExpeditionExp, ["expedition_level"] = ExpeditionLevel,
-                ["clan_leave_timestamp"] = 0, ["rush_attacker_rating"] = 0, ["rush_defender_rating"] = 0,
+                ["clan_leave_timestamp"] = ClanLeaveTimestamp, ["rush_attacker_rating"] = 0, ["rush_defender_rating"] = 0,
                 ["rush_battles_won"] = 0, ["rush_battles_loose"] = 0, ["rush_gold_grabbed_total"] = 0,
                 ["rush_gold_grabbed_week"] = 0, ["rush_cooldown"] = 0, ["rush_shield_timestamp"] = 0
             };
