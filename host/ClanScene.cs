@@ -48,7 +48,7 @@ namespace Host
                 chat.MessagesParent[i].SetParent(window.ChatScroll[i].transform, false);
             chat.RequestsParent.SetParent(window.ChatScroll[(int)ChatType.Clan - 1].transform, false);
             chat.CurrentChat = ChatType.General;
-            chat.RefreshRate = 5f;
+            chat.RefreshRate = 3f;
             chat.MessagesCountLimit = 50;
         }
 

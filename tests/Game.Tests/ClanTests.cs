@@ -172,5 +172,45 @@ namespace Game.Tests
             Assert.Equal(1, ClanController.Instance.GetMemberCount());
             Assert.Empty(askers[1].Send("user_get_profile", "profile_user_id", askers[0].Id.ToString())["clan_model"].AsObject());
         }
+    
+        [Fact]
+        public void TheInvitedPlayerAnswersInvitesAndAFullClanIsRefused()
+        {
+            // Two members fill a clan of level 1 (newer static data, which the game fetches).
+            server = Host.Program.Start(data, s =>
+            {
+                s.StaticVersion = 2;
+                s.Static["clan_level"][0]["members_count"] = 2;
+            });
+            Assert.True(PlayerLoop.RunUntil(LoggedIn, 30f));
+            TutorialEngine.Instance.Skip();
+            ClanLeader(server, "Full House", 1);
+            new OtherPlayer(server).Send("clan_join", "clan_id", "1");
+            OtherPlayer[] inviters = { ClanLeader(server, "Blue Jays", 2), ClanLeader(server, "Green Frogs", 2) };
+            foreach (OtherPlayer inviter in inviters)
+                inviter.Send("clan_invite_send", "target_user_id", ServerController.UserID.ToString(), "message", "Join my clan");
+
+            // The full clan's popup from the top list: its join is refused.
+            Interface.Instance.OpenClanWindow();
+            Wait();
+            ClanListWindow top = ClanWindow.Instance.clanListWindow;
+            top.ContentGroups[0].ElementsList.Cast<ClanListElement>().First(e => e.ClanName.text == "Full House").ButtonPress();
+            top.ClanViewButton.JoinClan();
+            Assert.Equal("The clan is full", Interface.Instance.GetMessageWindow(1).MessageText.text);
+            Assert.Equal(0, ClanController.Instance.ClanID);
+
+            // The invites in the clan chat: one declined, one accepted.
+            ChatWindow.Instance.OpenWindow();
+            ChatController.Instance.SwitchToClanChat();
+            Wait();
+            InviteContainer[] invites = ChatController.Instance.RequestsParent.GetComponentsInChildren<InviteContainer>();
+            Assert.Equal(new[] { "Blue Jays", "Green Frogs" }, invites.Select(i => i.PlayerNameTxt.text).OrderBy(n => n).ToArray());
+            invites.First(i => i.PlayerNameTxt.text == "Green Frogs").Decline();
+            Wait();
+            invites.First(i => i.PlayerNameTxt.text == "Blue Jays").Accept();
+            Wait();
+            Assert.Equal("Blue Jays", ClanController.Instance.ClanName);
+            Assert.Equal(2, ClanController.Instance.GetMemberCount());
+        }
     }
 }
