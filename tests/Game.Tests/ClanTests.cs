@@ -87,6 +87,14 @@ namespace Game.Tests
             dialog.GetComponent<ClanLeaveDialog>().Leave();
             Wait();
             Assert.Equal(0, ClanController.Instance.ClanID);
+
+            // Joining again so soon: the server keeps the leave cooldown.
+            Interface.Instance.OpenClanWindow();
+            Wait();
+            window.clanListWindow.ContentGroups[0].ElementsList.Cast<ClanListElement>().First(e => e.ClanName.text == "Iron Wolves").ButtonPress();
+            window.clanListWindow.ClanViewButton.JoinClan();
+            Wait();
+            Assert.Equal(0, ClanController.Instance.ClanID);
         }
     
         static ClanCard Card(string name)

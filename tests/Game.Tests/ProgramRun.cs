@@ -62,6 +62,17 @@ namespace Game.Tests
             Directory.Delete(data, true);
         }
 
+        // The game started again, as a new process would start it, against the same server and data folder.
+        protected void RestartGame()
+        {
+            PlayerLoop.Reset();
+            restore.ForEach(r => r());
+            Player._Name = string.Empty;
+            Player.Level = 0;
+            Host.Program.DropDestroyedHandlers();
+            Host.Program.LoadMain();
+        }
+
         // Logged in (loading panel hidden), the name the server gave set, and no request pending (spinner off).
         protected bool LoggedIn()
         {
