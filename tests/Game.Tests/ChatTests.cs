@@ -6,7 +6,7 @@ using Xunit;
 namespace Game.Tests
 {
     // The chat through the program as the start joins it: the HUD's chat button, the tabs, sending, another player's messages.
-    public class ChatTests : ProgramRun
+    public class ChatTests : ClanRun
     {
         static string[] Shown(ChatType tab)
         {
@@ -17,8 +17,7 @@ namespace Game.Tests
         {
             ChatController.Instance.inputField.text = text;
             ChatController.Instance.SendChatMessage(ChatController.Instance.inputField.text);
-            PlayerLoop.RunFrame();
-            Assert.True(PlayerLoop.RunUntil(() => !Interface.Instance.loadingCircle.Spinner.activeSelf, 10f));
+            Wait();
         }
 
         static string[] Messages(JsonNode answer)
@@ -29,12 +28,8 @@ namespace Game.Tests
         [Fact]
         public void MessagesGoToEachTabAndComeFromOtherPlayers()
         {
-            server = Host.Program.Start(data);
-            Assert.True(PlayerLoop.RunUntil(LoggedIn, 30f));
-            TutorialEngine.Instance.Skip();
-            OtherPlayer other = new OtherPlayer(server);
-            other.Send("user_set_name", "name", "Chatty");
-            other.Send("clan_create", "name", "Chat Clan", "description", "Talkers", "join_type", "1", "join_min_level", "0", "country_id", "2");
+            StartGame();
+            OtherPlayer other = ClanLeader("Chat Clan", 1);
 
             // The chat opens on the global tab; another player's message shows while it is open.
             ChatWindow.Instance.OpenWindow();

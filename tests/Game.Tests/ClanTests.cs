@@ -5,34 +5,8 @@ using Xunit;
 namespace Game.Tests
 {
     // The clan jobs through the program as the start joins it, the other players made through the server's commands.
-    public class ClanTests : ProgramRun
+    public class ClanTests : ClanRun
     {
-        void StartGame()
-        {
-            server = Host.Program.Start(data);
-            Assert.True(PlayerLoop.RunUntil(LoggedIn, 30f));
-            TutorialEngine.Instance.Skip();
-        }
-
-        static bool Idle()
-        {
-            return !Interface.Instance.loadingCircle.Spinner.activeSelf;
-        }
-
-        static void Wait()
-        {
-            PlayerLoop.RunFrame();
-            Assert.True(PlayerLoop.RunUntil(Idle, 10f));
-        }
-
-        static OtherPlayer ClanLeader(GameServer.Server server, string name, int joinType)
-        {
-            OtherPlayer leader = new OtherPlayer(server);
-            leader.Send("user_set_name", "name", name + " leader");
-            leader.Send("clan_create", "name", name, "description", "The " + name, "join_type", joinType.ToString(), "join_min_level", "0", "country_id", "2");
-            return leader;
-        }
-
         static string[] Rows(System.Collections.Generic.List<ClanListUpdateGroup> groups)
         {
             return groups.SelectMany(g => g.ElementsList).Where(e => e.gameObject.activeSelf).Cast<ClanListElement>().Select(e => e.ClanName.text).ToArray();
@@ -42,8 +16,8 @@ namespace Game.Tests
         public void ThePlayerFindsViewsJoinsAndLeavesAClan()
         {
             StartGame();
-            ClanLeader(server, "Iron Wolves", 1);
-            ClanLeader(server, "Silver Owls", 2);
+            ClanLeader("Iron Wolves", 1);
+            ClanLeader("Silver Owls", 2);
 
             // The clan window without a clan: the top list.
             Interface.Instance.OpenClanWindow();
@@ -112,13 +86,7 @@ namespace Game.Tests
             askers[1].Send("user_set_name", "name", "Asker Two");
 
             // The editor from the clan window; a short name is refused before anything is sent.
-            Interface.Instance.OpenClanWindow();
-            ClanWindow.Instance.OpenClanEditor();
-            ClanEditor editor = Interface.Instance.ClanEditWindow.GetComponent<ClanEditor>();
-            editor.FinishNameInput("Ab");
-            editor.FinishDescInput("Our clan");
-            editor.Create();
-            Wait();
+            ClanEditor editor = CreateClan("Ab", "Our clan");
             Assert.Equal("Too short", Interface.Instance.GetMessageWindow(1).MessageText.text);
             Assert.Equal(0, ClanController.Instance.ClanID);
 
@@ -133,7 +101,7 @@ namespace Game.Tests
             Assert.Equal("Red Foxes", ClanWindow.Instance.ClanName.text);
             Assert.True(ClanWindow.Instance.EditButton.activeSelf);
 
-            // Edited: by invitations, a new description.
+            // Edited: by request, a new description.
             ClanWindow.Instance.Edit();
             editor.FinishDescInput("Strong and friendly");
             editor.JoinTypeField.NextValue();
@@ -145,6 +113,7 @@ namespace Game.Tests
             // Two players ask to join: their requests in the clan chat, one accepted, one declined.
             foreach (OtherPlayer asker in askers)
                 asker.Send("clan_request_send", "target_clan_id", ClanController.Instance.ClanID.ToString(), "message", "Please take me to the clan");
+            ChatWindow.Instance.OpenWindow();
             ChatController.Instance.SwitchToClanChat();
             Wait();
             RequestContainer[] requests = ChatController.Instance.RequestsParent.GetComponentsInChildren<RequestContainer>();
@@ -185,16 +154,14 @@ namespace Game.Tests
         public void TheInvitedPlayerAnswersInvitesAndAFullClanIsRefused()
         {
             // Two members fill a clan of level 1 (newer static data, which the game fetches).
-            server = Host.Program.Start(data, s =>
+            StartGame(s =>
             {
                 s.StaticVersion = 2;
                 s.Static["clan_level"][0]["members_count"] = 2;
             });
-            Assert.True(PlayerLoop.RunUntil(LoggedIn, 30f));
-            TutorialEngine.Instance.Skip();
-            ClanLeader(server, "Full House", 1);
+            ClanLeader("Full House", 1);
             new OtherPlayer(server).Send("clan_join", "clan_id", "1");
-            OtherPlayer[] inviters = { ClanLeader(server, "Blue Jays", 2), ClanLeader(server, "Green Frogs", 2) };
+            OtherPlayer[] inviters = { ClanLeader("Blue Jays", 2), ClanLeader("Green Frogs", 2) };
             foreach (OtherPlayer inviter in inviters)
                 inviter.Send("clan_invite_send", "target_user_id", ServerController.UserID.ToString(), "message", "Join my clan");
 

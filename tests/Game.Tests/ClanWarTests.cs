@@ -6,14 +6,8 @@ using Xunit;
 namespace Game.Tests
 {
     // A clan war through the program as the start joins it: registration, the match, a fight, the reward at the war's end.
-    public class ClanWarTests : ProgramRun
+    public class ClanWarTests : ClanRun
     {
-        static void Wait()
-        {
-            PlayerLoop.RunFrame();
-            Assert.True(PlayerLoop.RunUntil(() => !Interface.Instance.loadingCircle.Spinner.activeSelf, 10f));
-        }
-
         int Constant(string name)
         {
             return (int)server.Static["constants"].AsArray().First(c => (string)c["name"] == name)["value"];
@@ -23,27 +17,16 @@ namespace Game.Tests
         public void TwoClansRegisterAreMatchedFightAndAreRewarded()
         {
             // The players start with the quarters, which open their units for a battle against a player.
-            server = Host.Program.Start(data, s => s.Static["capital_building"].AsArray().First(b => (int)b["id"] == 2)["is_default"] = 1);
-            Assert.True(PlayerLoop.RunUntil(LoggedIn, 30f));
-            TutorialEngine.Instance.Skip();
+            StartGame(s => s.Static["capital_building"].AsArray().First(b => (int)b["id"] == 2)["is_default"] = 1);
 
             // No clan: the clan war button shows the game's message.
             Interface.Instance.PressClanWar();
             Assert.Equal("You are not in a clan", Interface.Instance.GetMessageWindow(1).MessageText.text);
 
             // The player's clan and another clan of two members, registered by its leader.
-            Interface.Instance.OpenClanWindow();
-            ClanWindow.Instance.OpenClanEditor();
-            ClanEditor editor = Interface.Instance.ClanEditWindow.GetComponent<ClanEditor>();
-            editor.FinishNameInput("Red Foxes");
-            editor.FinishDescInput("Quick and sly");
-            editor.Create();
-            Wait();
-            OtherPlayer enemy = new OtherPlayer(server);
-            enemy.Send("user_set_name", "name", "Bear Chief");
-            enemy.Send("clan_create", "name", "Blue Bears", "description", "Strong", "join_type", "1", "join_min_level", "0", "country_id", "3");
-            OtherPlayer cub = new OtherPlayer(server);
-            cub.Send("clan_join", "clan_id", enemy.Send("clan_search", "name", "Blue Bears")["clans_list"][0]["id"].ToString());
+            CreateClan("Red Foxes", "Quick and sly");
+            OtherPlayer enemy = ClanLeader("Blue Bears", 1);
+            new OtherPlayer(server).Send("clan_join", "clan_id", enemy.Send("clan_search", "name", "Blue Bears")["clans_list"][0]["id"].ToString());
             enemy.Send("clan_war_join");
 
             // The war list in the registration phase: the player's clan joins.

@@ -5,33 +5,19 @@ using Xunit;
 namespace Game.Tests
 {
     // Another player's profile through the program as the start joins it: from the chat and from the clan's member list.
-    public class ProfileTests : ProgramRun
+    public class ProfileTests : ClanRun
     {
-        static void Wait()
-        {
-            PlayerLoop.RunFrame();
-            Assert.True(PlayerLoop.RunUntil(() => !Interface.Instance.loadingCircle.Spinner.activeSelf, 10f));
-        }
-
         [Fact]
         public void AnotherPlayersProfileShowsThePlayerAndInvitesToTheClan()
         {
-            server = Host.Program.Start(data);
-            Assert.True(PlayerLoop.RunUntil(LoggedIn, 30f));
-            TutorialEngine.Instance.Skip();
+            StartGame();
             OtherPlayer other = new OtherPlayer(server);
             other.Send("user_set_name", "name", "Wanderer");
             other.Send("chat_global_send", "message", "Anyone?");
             int points = (int)other.Send("user_get_profile", "profile_user_id", other.Id.ToString())["user_model"]["command_points"];
 
             // The player leads a clan.
-            Interface.Instance.OpenClanWindow();
-            ClanWindow.Instance.OpenClanEditor();
-            ClanEditor editor = Interface.Instance.ClanEditWindow.GetComponent<ClanEditor>();
-            editor.FinishNameInput("Night Owls");
-            editor.FinishDescInput("We never sleep");
-            editor.Create();
-            Wait();
+            CreateClan("Night Owls", "We never sleep");
 
             // The sender of a chat message: the popup, then the profile.
             ChatWindow.Instance.OpenWindow();
