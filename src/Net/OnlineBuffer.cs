@@ -1426,7 +1426,7 @@ public class OnlineBuffer : MonoBehaviour
 
         //1
         ClanWarInfo.ClanWarRegisterTime = RegistrateTime;
-        ClanWarInfo.Glory = Glory2;
+        ClanWarInfo.ClanWarRating = Glory2;
         ClanWarInfo.ClanWarPlace = Place;
         ClanWarInfo.ClanWarID = ID;
 

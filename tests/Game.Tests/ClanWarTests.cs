@@ -38,7 +38,8 @@ namespace Game.Tests
             list.JoinClanWar();
             Wait();
             Assert.False(list.JoinWarPanel.activeSelf);
-            Assert.Equal(new[] { "Blue Bears", "Red Foxes" }, list.WarList.ContentGroups[0].ElementsList.Where(e => e.gameObject.activeSelf).Cast<ClanWarElement>().Select(e => e.Clan1Name.text).OrderBy(n => n).ToArray());
+            string rating = Constant("DEFAULT_CLAN_WAR_CLAN_RATING").ToString();
+            Assert.Equal(new[] { "Blue Bears " + rating, "Red Foxes " + rating }, list.WarList.ContentGroups[0].ElementsList.Where(e => e.gameObject.activeSelf).Cast<ClanWarElement>().Select(e => e.Clan1Name.text + " " + e.LeaguePoints.text).OrderBy(n => n).ToArray());
 
             // The fight phase: matched with the other clan; the war window shows both clans and their members.
             server.MoveClanWarStart(Constant("CLAN_WAR_PHASE_SEARCH"));
