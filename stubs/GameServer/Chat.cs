@@ -10,7 +10,7 @@ namespace GameServer
     public partial class Server
     {
         /// <summary>The messages kept (and answered) per channel.</summary>
-        public int ChatKept = 50;
+        const int ChatKept = 50;
         readonly Dictionary<string, List<JsonObject>> chats = new Dictionary<string, List<JsonObject>>();
 
         void ChatCommands()

@@ -84,7 +84,7 @@ namespace GameServer
             return user.ClanId > 0 ? (int)MemberOf(user)["role"] : 0;
         }
 
-        public JsonObject ClanModel(Clan clan, bool withMembers)
+        JsonObject ClanModel(Clan clan, bool withMembers)
         {
             var model = new JsonObject
             {
