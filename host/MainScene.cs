@@ -164,6 +164,9 @@ namespace Host
             { "Storage.GlobalBuildingIconsBig", CityBuildings },
             { "SlotContainer.slots", 4 },
             { "SlotContainer.spacingPos", 3 },
+            { "Storage.ClanMemberIcons", 4 },
+            { "ChatController.MessagesParent", 3 },
+            { "ChatWindow.ChatScroll", 3 },
         };
 
         // The components of the objects of GameObject fields (prefabs among them) and of the game classes' own objects.
@@ -201,6 +204,8 @@ namespace Host
             { "Interface.ProdFinalTarget", new[] { typeof(Animator) } },
             { "CollectEffect.Coin", new[] { typeof(Image) } },
             { "TreasuryWindow.ProdIco", new[] { typeof(Image) } },
+            { "ClanTopList.AdminButtons", new[] { typeof(ClanAdminButtons) } },
+            { "ClanWindow.ClanSearchHolder", new[] { typeof(ClanSearchWindow) } },
         };
 
         const int HexTypes = 13;
@@ -284,6 +289,7 @@ namespace Host
 
             Capital(root, ui);
             SceneWiring.Wire(root, Sizes, Holds);
+            ClanScene.Build(root);
 
             TutorialEngine tutorial = root.GetComponentInChildren<TutorialEngine>();
             for (int i = 0; i < TutorialSteps.Length; i++)

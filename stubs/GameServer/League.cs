@@ -70,10 +70,10 @@ namespace GameServer
 
         Tournament Current(User user)
         {
-            return tournaments.LastOrDefault(t => Member(t, user.Id) != null);
+            return tournaments.LastOrDefault(t => TournamentMember(t, user.Id) != null);
         }
 
-        static JsonObject Member(Tournament t, int userId)
+        static JsonObject TournamentMember(Tournament t, int userId)
         {
             return t.Members.FirstOrDefault(m => (int)m["user_id"] == userId);
         }
@@ -131,7 +131,7 @@ namespace GameServer
             if (user.DefenceUnits.Count == 0)
                 return Error(401, "no defence army");
             Tournament t = Current(user);
-            if (t != null && (Phase(t) < 3 || (int)Member(t, user.Id)["is_rewarded"] == 0))
+            if (t != null && (Phase(t) < 3 || (int)TournamentMember(t, user.Id)["is_rewarded"] == 0))
                 return Error(402, "already in a tournament");
             if (user.LeagueId == 0)
                 user.LeagueId = (int)Static["league"].AsArray().First(l => (int)l["id"] > 0 && (int)l["min_rating"] <= user.Trophies && user.Trophies <= (int)l["max_rating"])["id"];
@@ -178,8 +178,8 @@ namespace GameServer
             {
                 ["id"] = user.NextId(), ["attacker_user_id"] = user.Id, ["defender_user_id"] = opponentId, ["is_win"] = win ? 1 : 0, ["timestamp"] = Now
             });
-            Count(Member(t, user.Id), win ? "attacks_won" : "attacks_lose");
-            Count(Member(t, opponentId), win ? "defends_lose" : "defends_won");
+            Count(TournamentMember(t, user.Id), win ? "attacks_won" : "attacks_lose");
+            Count(TournamentMember(t, opponentId), win ? "defends_lose" : "defends_won");
             User winner = win ? user : users[opponentId], loser = win ? users[opponentId] : user;
             winner.Trophies += (int)Constant("TOURNAMENT_FIGHT_WIN_TROPHIES");
             loser.Trophies = Math.Max(0, loser.Trophies - (int)Constant("TOURNAMENT_FIGHT_LOSE_TROPHIES"));
@@ -199,7 +199,7 @@ namespace GameServer
         JsonObject TournamentReward(User user, NameValueCollection form)
         {
             Tournament t = Current(user);
-            if (t == null || Phase(t) != 3 || (int)Member(t, user.Id)["is_rewarded"] == 1)
+            if (t == null || Phase(t) != 3 || (int)TournamentMember(t, user.Id)["is_rewarded"] == 1)
                 return Error(406, "no reward to collect");
             var ranked = t.Members.OrderByDescending(Wins).ThenBy(Losses).ThenBy(m => (int)m["user_id"]).ToList();
             int place = ranked.FindIndex(m => (int)m["user_id"] == user.Id) + 1;
@@ -208,7 +208,7 @@ namespace GameServer
             user.DonateCurrency += (int)league["tourn_win_" + prize + "_donate_currency"];
             user.Gems += (int)league["tourn_win_" + prize + "_gems"];
             user.Exp += place == 1 ? (int)Constant("TOURNAMENT_PLACE_1_EXP_REWARD") : place <= 3 ? (int)Constant("TOURNAMENT_PLACE_2_3_EXP_REWARD") : 0;
-            Member(t, user.Id)["is_rewarded"] = 1;
+            TournamentMember(t, user.Id)["is_rewarded"] = 1;
             if (League(t.LeagueId + 1) != null)
                 user.LeagueId = t.LeagueId + 1;
             return new JsonObject { ["user_model"] = user.Model() };

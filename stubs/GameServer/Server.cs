@@ -38,6 +38,7 @@ namespace GameServer
             AddLeagueCommands(commands);
             AddRushCommands(commands);
             CapitalCommands(commands);
+            ClanCommands(); ClanWarCommands(); ChatCommands();
         }
 
         public void Start()

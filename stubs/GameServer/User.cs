@@ -68,7 +68,7 @@ namespace GameServer
                 ["league_id"] = LeagueId, ["tournament_points"] = TournamentPoints, ["trophies"] = Trophies,
                 ["command_points"] = CommandPoints(), ["def_command_points"] = CommandPoints(),
                 ["expedition_exp"] = ExpeditionExp, ["expedition_level"] = ExpeditionLevel,
-                ["clan_leave_timestamp"] = 0, ["rush_attacker_rating"] = RushAttackerRating, ["rush_defender_rating"] = RushDefenderRating,
+                ["clan_leave_timestamp"] = ClanLeaveTimestamp, ["rush_attacker_rating"] = RushAttackerRating, ["rush_defender_rating"] = RushDefenderRating,
                 ["rush_battles_won"] = RushBattlesWon, ["rush_battles_loose"] = RushBattlesLoose, ["rush_gold_grabbed_total"] = RushGoldTotal,
                 ["rush_gold_grabbed_week"] = GoldThisWeek(), ["rush_cooldown"] = RushCooldown, ["rush_shield_timestamp"] = 0
             };
