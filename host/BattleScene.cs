@@ -25,6 +25,7 @@ namespace Host
             new[] { typeof(ReinforcementModeButton) },
             new[] { typeof(OffScreenController) },
             new[] { typeof(BuildingTutorial) },
+            new[] { typeof(UnityEngine.EventSystems.EventSystem) },
         };
 
         // Arrays the scripts index: banner sprites by squad type (1..4), three reward stars, three spell buttons.

@@ -167,6 +167,8 @@ namespace Host
             { "Storage.ClanMemberIcons", 4 },
             { "ChatController.MessagesParent", 3 },
             { "ChatWindow.ChatScroll", 3 },
+            { "Storage.ResourcesIco", Enum.GetValues(typeof(ResourceType)).Length },
+            { "StorylineController.winLoose", 2 },
         };
 
         // The components of the objects of GameObject fields (prefabs among them) and of the game classes' own objects.
@@ -290,6 +292,7 @@ namespace Host
             Capital(root, ui);
             SceneWiring.Wire(root, Sizes, Holds);
             ClanScene.Build(root);
+            CampaignScene.Build(root);
 
             TutorialEngine tutorial = root.GetComponentInChildren<TutorialEngine>();
             for (int i = 0; i < TutorialSteps.Length; i++)

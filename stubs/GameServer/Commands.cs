@@ -74,6 +74,7 @@ namespace GameServer
             if (!users.TryGetValue(id, out var user))
                 user = NewUser(id > 0 ? id : nextUserId);
             user.AuthKey = Guid.NewGuid().ToString("N");
+            OfferQuests(user);
             var state = new JsonObject
             {
                 ["user_model"] = user.Model(),
@@ -89,9 +90,9 @@ namespace GameServer
                 ["science_unit"] = new JsonArray(),
                 ["magic"] = new JsonArray(),
                 ["quest_groups"] = User.List(user.QuestGroups),
-                ["quests"] = new JsonArray(),
+                ["quests"] = User.List(user.Quests),
                 ["rush"] = RushList(user),
-                ["storyline"] = new JsonArray(),
+                ["storyline"] = User.List(user.Storyline),
                 ["daily_bonus"] = User.List(user.DailyBonus),
                 ["inapp_chests"] = User.List(user.Chests),
                 ["inapp_builder"] = User.List(user.ActiveBuilders()),

@@ -39,6 +39,7 @@ namespace GameServer
             AddRushCommands(commands);
             CapitalCommands(commands);
             ClanCommands(); ClanWarCommands(); ChatCommands();
+            MapCommands(); QuestCommands(); StorylineCommands();
         }
 
         public void Start()

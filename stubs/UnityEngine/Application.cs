@@ -94,10 +94,11 @@ namespace UnityEngine
         public TouchPhase phase { get; }
     }
 
-    // No keyboard, mouse or touch screen: nothing is ever pressed.
+    // No keyboard, mouse or touch screen: nothing is pressed but a tap the start or a test makes.
     public class Input
     {
-        public static Vector3 mousePosition => Vector3.zero;
+        // Stand-in only: the start or a test points where a tap lands (screen pixels).
+        public static Vector3 mousePosition { get; set; }
         public static int touchCount => 0;
 
         public static Touch GetTouch(int index)
@@ -109,7 +110,16 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) { return false; }
         public static bool GetKeyUp(KeyCode key) { return false; }
         public static bool GetMouseButton(int button) { return false; }
-        public static bool GetMouseButtonDown(int button) { return false; }
+        static int tapFrame = -1;
+
+        // Stand-in only: a tap at a screen point (the main button goes down there during the next frame).
+        public static void Tap(Vector3 position)
+        {
+            mousePosition = position;
+            tapFrame = Time.frameCount + 1;
+        }
+
+        public static bool GetMouseButtonDown(int button) { return button == 0 && tapFrame == Time.frameCount; }
         public static bool GetMouseButtonUp(int button) { return false; }
     }
 

@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine: UnityEngine.EventSystems (no pointer, so raycasts find nothing).
+// Stand-in for the Unity engine: UnityEngine.EventSystems (the UI objects under the pointer; no input of its own).
 using System.Collections.Generic;
+using UnityEngine.UI;
 
 namespace UnityEngine.EventSystems
 {
@@ -74,6 +75,28 @@ namespace UnityEngine.EventSystems
 
         public GameObject currentSelectedGameObject { get; set; }
 
-        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) => raycastResults.Clear();
+        // The UI objects under the pointer, top-most first: each active, enabled graphic (image, text) whose rectangle holds
+        // the position. A UI object's world x and y are screen pixels (an overlay canvas); what comes later in the
+        // hierarchy is drawn over what comes before.
+        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
+        {
+            raycastResults.Clear();
+            foreach (GameObject go in GameObject.all.ToArray())
+                if (go.transform.parent == null)
+                    Hits(go.transform, eventData.position, raycastResults);
+            raycastResults.Reverse();
+        }
+
+        static void Hits(Transform t, Vector2 point, List<RaycastResult> hits)
+        {
+            if (!t.gameObject.activeSelf || t.gameObject.destroyed)
+                return;
+            Graphic graphic = t.GetComponent<Graphic>();
+            Vector3 size = Vector3.Scale(((RectTransform)t).sizeDelta, t.lossyScale);
+            if (graphic != null && graphic.enabled && System.Math.Abs(point.x - t.position.x) <= size.x / 2f && System.Math.Abs(point.y - t.position.y) <= size.y / 2f)
+                hits.Add(new RaycastResult { gameObject = t.gameObject });
+            foreach (Transform child in t.children.ToArray())
+                Hits(child, point, hits);
+        }
     }
 }
