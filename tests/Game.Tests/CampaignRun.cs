@@ -44,7 +44,7 @@ namespace Game.Tests
                 BattleController.Instance.SubstractArmyPoints(card.Cost);
             }
             BattleInterface.Instance.StartBattle();
-            Time.timeScale = 5f;
+            Time.timeScale = 10f;
             Assert.True(PlayerLoop.RunUntil(() => Interface.Instance.VictoryWindow.activeSelf && BalanceController.Instance.GetCityBalance(id).Captured == 1, 120f));
             Time.timeScale = 1f;
         }
