@@ -1,6 +1,7 @@
 // The campaign's parts as the main scene holds them: the event system, the capture dialog, the location lists, the
-// storyline's panels, answer buttons and reward cards.
+// storyline's panels, answer buttons and reward cards, the tutorial's panels and steps.
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -57,6 +58,91 @@ namespace Host
             }
             reward.gameObject.SetActive(false);
             story.gameObject.SetActive(false);
+
+            Tutorial(root, ui);
+        }
+
+        // The tutorial's steps (those TutorialEngine.SwitchMethods handles): each shows its text; a step with a target puts
+        // the mask over it (a build button: its place on the building's build buttons), the others show the one button; an
+        // only-button step goes on only through the tagged button under the mask.
+        const int BuildButton = 1, Upgrade = 2, OnlyButton = 3, NoButton = 4;
+        static readonly int[][] Targets =
+        {
+            new[] { 20, 0 }, new[] { 30, 0 }, new[] { 40, 0 }, new[] { 60, 0 }, new[] { 90, NoButton }, new[] { 110, OnlyButton },
+            new[] { 120, NoButton }, new[] { 130, NoButton }, new[] { 140, NoButton }, new[] { 150, NoButton }, new[] { 160, NoButton },
+            new[] { 200, Upgrade }, new[] { 210, OnlyButton }, new[] { 220, 0 }, new[] { 250, BuildButton }, new[] { 260, OnlyButton }, new[] { 270, 0 },
+        };
+        const int TutorialHints = 7, TutorialPointers = 2;
+
+        // The tutorial: a canvas; a tap on its back panel goes to ClickOnButton; the mask (the hole over a step's target) is
+        // a tutorial object; the buttons it points at are tutorial buttons, those of its button panels wait a second
+        // before the next tap; the hints of the first battle's steps; each step's data.
+        static void Tutorial(GameObject root, Interface ui)
+        {
+            TutorialEngine tutorial = root.GetComponentInChildren<TutorialEngine>();
+            tutorial.gameObject.AddComponent<Canvas>();
+            tutorial.BackPanel.AddComponent<Image>();
+            tutorial.BackPanel.AddComponent<Button>().onClick.AddListener(() => tutorial.ClickOnButton());
+            tutorial.RectMask.gameObject.AddComponent<Canvas>();
+            tutorial.RectMask.gameObject.AddComponent<Image>();
+            tutorial.RectMask.gameObject.tag = "TutorialObject";
+            foreach (RectTransform panel in new[] { tutorial.OneButtonContainer, tutorial.TwoButtonContainer })
+                for (int i = panel == tutorial.OneButtonContainer ? 1 : 0; i < 2; i++)
+                    TutorialButton(Child(panel.gameObject, "Button" + i), () => tutorial.StartCoroutine("Pause", null));
+            tutorial.maskArrows = new GameObject[TutorialPointers];
+            for (int i = 0; i < TutorialPointers; i++)
+                tutorial.maskArrows[i] = Child(tutorial.gameObject, "Pointer" + i);
+            for (int i = 0; i < TutorialHints; i++)
+                tutorial.AdditionalStuff.MaskList.Add(Child(tutorial.gameObject, "Hint" + i));
+            foreach (GameObject part in new[] { tutorial.BackPanel, tutorial.RectMask.gameObject, tutorial.OneButtonContainer.gameObject, tutorial.TwoButtonContainer.gameObject, tutorial.TutorialText.gameObject, tutorial.blockGO })
+                part.SetActive(false);
+
+            // The buttons the steps point at.
+            CapitalMap capital = root.GetComponentInChildren<CapitalMap>();
+            BuildButtons buttons = capital.BuildButtons.GetComponent<BuildButtons>();
+            TutorialButton(capital.BuildButton = buttons.BuildButton, buttons.Build);
+            TutorialButton(capital.FastButton = buttons.SpeedUpButton, buttons.SpeedUp);
+            TutorialButton(capital.UpgradeButton = buttons.UpgradeButton, buttons.Upgrade);
+            CapitalBuildingWindow window = ui.CapitalBuildWindow.GetComponent<CapitalBuildingWindow>();
+            TutorialButton(window.BuildButton, window.Build);
+            TutorialButton(window.UpgradeButton, window.Upgrade);
+            CityCaptureWindow capture = ui.CityCaptureWindow.GetComponent<CityCaptureWindow>();
+            TutorialButton(capture.CaptureButton, capture.PressCapture);
+
+            Dictionary<int, RectTransform> places = new Dictionary<int, RectTransform>
+            {
+                { 20, (RectTransform)capital.BarrackObject.transform.Find("Place") }, { 30, (RectTransform)window.BuildButton.transform },
+                { 40, (RectTransform)capital.BarrackObject.transform.Find("SpeedUpPanel/SpeedUpButton") }, { 60, (RectTransform)capital.BarrackObject.transform },
+                { 110, (RectTransform)capture.CaptureButton.transform }, { 210, (RectTransform)window.UpgradeButton.transform },
+                { 220, (RectTransform)capital.CityHallObject.transform.Find("SpeedUpPanel/SpeedUpButton") }, { 260, (RectTransform)window.BuildButton.transform },
+                { 270, (RectTransform)capital.AcademyObject.transform },
+            };
+            for (int i = 0; i < tutorial.Steps.Length; i++)
+            {
+                TutorialEngine.StepsArray step = tutorial.Steps[i];
+                step.UseText = true;
+                step.TutorialText = "Tutorial.Name." + step.StepId;
+                int[] target = Array.Find(Targets, t => t[0] == step.StepId);
+                int kind = target == null ? 0 : target[1];
+                step.UseButtons = target == null;
+                if (kind == BuildButton || kind == Upgrade)
+                {
+                    step.UIReference = true;
+                    step.CapitalButton = kind == BuildButton ? TutorialEngine.FocusButton.Build : TutorialEngine.FocusButton.Upgrade;
+                    places[step.StepId] = (RectTransform)(kind == BuildButton ? capital.BuildButton : capital.UpgradeButton).transform;
+                }
+                step.OnlyButton = kind == OnlyButton;
+                step.UseMask = places.TryGetValue(step.StepId, out step.TargetPosition);
+                tutorial.Steps[i] = step;
+            }
+        }
+
+        static void TutorialButton(GameObject go, UnityEngine.Events.UnityAction press)
+        {
+            if (go.GetComponent<Image>() == null)
+                go.AddComponent<Image>();
+            go.AddComponent<Button>().onClick.AddListener(press);
+            go.tag = "TutorialButton";
         }
 
         static T Field<T>(object owner, string name) => (T)owner.GetType().GetField(name, Flags).GetValue(owner);

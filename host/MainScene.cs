@@ -292,11 +292,11 @@ namespace Host
             Capital(root, ui);
             SceneWiring.Wire(root, Sizes, Holds);
             ClanScene.Build(root);
-            CampaignScene.Build(root);
 
             TutorialEngine tutorial = root.GetComponentInChildren<TutorialEngine>();
             for (int i = 0; i < TutorialSteps.Length; i++)
                 tutorial.Steps[i].StepId = TutorialSteps[i];
+            CampaignScene.Build(root);
 
             // The small unit icons are found by their names (unit<id>).
             Storage storage = root.GetComponentInChildren<Storage>();

@@ -90,6 +90,8 @@ public class MainController : MonoBehaviour
         isTestBattle = true;
         MapMode = MapModes.Test;
         CurrentBattleType = BattleType.CityCapture;
+        // It is fought at the island's first city (BattleMapID is that city's map).
+        CurrentCity = BalanceController.Instance.GetCityBalance(MapController.Instance.GetCity(0).StaticCityID);
         SwitchToBattle();
     }
 
@@ -145,6 +147,8 @@ public class MainController : MonoBehaviour
         LastBattleResult = result;
         if (isTestBattle)
         {
+            // The tutorial goes on with its next step once back from its test battle.
+            TutorialEngine.Instance.SetStep(TutorialEngine.Instance.GetNextStep(TutorialEngine.Instance.CurrentStepID), true);
             return;
         }
 
