@@ -68,8 +68,8 @@ namespace Host
         const int BuildButton = 1, Upgrade = 2, OnlyButton = 3, NoButton = 4;
         static readonly int[][] Targets =
         {
-            new[] { 20, 0 }, new[] { 30, 0 }, new[] { 40, 0 }, new[] { 60, 0 }, new[] { 90, NoButton }, new[] { 110, OnlyButton },
-            new[] { 120, NoButton }, new[] { 130, NoButton }, new[] { 140, NoButton }, new[] { 150, NoButton }, new[] { 160, NoButton },
+            new[] { 20, 0 }, new[] { 30, 0 }, new[] { 40, 0 }, new[] { 60, 0 }, new[] { 90, NoButton }, new[] { 110, 0 },
+            new[] { 120, NoButton }, new[] { 130, NoButton }, new[] { 140, NoButton }, new[] { 150, NoButton }, new[] { 160, NoButton }, new[] { 180, 0 },
             new[] { 200, Upgrade }, new[] { 210, OnlyButton }, new[] { 220, 0 }, new[] { 250, BuildButton }, new[] { 260, OnlyButton }, new[] { 270, 0 },
         };
         const int TutorialHints = 7, TutorialPointers = 2;
@@ -88,32 +88,34 @@ namespace Host
             tutorial.RectMask.gameObject.tag = "TutorialObject";
             foreach (RectTransform panel in new[] { tutorial.OneButtonContainer, tutorial.TwoButtonContainer })
                 for (int i = panel == tutorial.OneButtonContainer ? 1 : 0; i < 2; i++)
-                    TutorialButton(Child(panel.gameObject, "Button" + i), () => tutorial.StartCoroutine("Pause", null));
+                    TutorialButton(Child(panel.gameObject, "Button" + i), () => tutorial.StartCoroutine("Pause", null), 0f, 0f);
             tutorial.maskArrows = new GameObject[TutorialPointers];
             for (int i = 0; i < TutorialPointers; i++)
                 tutorial.maskArrows[i] = Child(tutorial.gameObject, "Pointer" + i);
             for (int i = 0; i < TutorialHints; i++)
                 tutorial.AdditionalStuff.MaskList.Add(Child(tutorial.gameObject, "Hint" + i));
-            foreach (GameObject part in new[] { tutorial.BackPanel, tutorial.RectMask.gameObject, tutorial.OneButtonContainer.gameObject, tutorial.TwoButtonContainer.gameObject, tutorial.TutorialText.gameObject, tutorial.blockGO })
+            foreach (GameObject part in new[] { tutorial.RectMask.gameObject, tutorial.OneButtonContainer.gameObject, tutorial.TwoButtonContainer.gameObject, tutorial.TutorialText.gameObject, tutorial.blockGO })
                 part.SetActive(false);
 
-            // The buttons the steps point at.
+            // The buttons the steps point at, each where its window shows it.
             CapitalMap capital = root.GetComponentInChildren<CapitalMap>();
             BuildButtons buttons = capital.BuildButtons.GetComponent<BuildButtons>();
-            TutorialButton(capital.BuildButton = buttons.BuildButton, buttons.Build);
-            TutorialButton(capital.FastButton = buttons.SpeedUpButton, buttons.SpeedUp);
-            TutorialButton(capital.UpgradeButton = buttons.UpgradeButton, buttons.Upgrade);
+            TutorialButton(capital.BuildButton = buttons.BuildButton, buttons.Build, -150f, 0f);
+            TutorialButton(capital.FastButton = buttons.SpeedUpButton, buttons.SpeedUp, 0f, -150f);
+            TutorialButton(capital.UpgradeButton = buttons.UpgradeButton, buttons.Upgrade, 150f, 0f);
             CapitalBuildingWindow window = ui.CapitalBuildWindow.GetComponent<CapitalBuildingWindow>();
-            TutorialButton(window.BuildButton, window.Build);
-            TutorialButton(window.UpgradeButton, window.Upgrade);
+            TutorialButton(window.BuildButton, window.Build, -150f, -350f);
+            TutorialButton(window.UpgradeButton, window.Upgrade, 150f, -350f);
             CityCaptureWindow capture = ui.CityCaptureWindow.GetComponent<CityCaptureWindow>();
-            TutorialButton(capture.CaptureButton, capture.PressCapture);
+            TutorialButton(capture.CaptureButton, capture.PressCapture, 0f, -300f);
+            GameObject toCapital = root.GetComponentInChildren<MainPanel>().CapitalButton;
+            TutorialButton(toCapital, ui.ToCapitalMap, -860f, 480f);
 
             Dictionary<int, RectTransform> places = new Dictionary<int, RectTransform>
             {
                 { 20, (RectTransform)capital.BarrackObject.transform.Find("Place") }, { 30, (RectTransform)window.BuildButton.transform },
                 { 40, (RectTransform)capital.BarrackObject.transform.Find("SpeedUpPanel/SpeedUpButton") }, { 60, (RectTransform)capital.BarrackObject.transform },
-                { 110, (RectTransform)capture.CaptureButton.transform }, { 210, (RectTransform)window.UpgradeButton.transform },
+                { 110, (RectTransform)capture.CaptureButton.transform }, { 180, (RectTransform)toCapital.transform }, { 210, (RectTransform)window.UpgradeButton.transform },
                 { 220, (RectTransform)capital.CityHallObject.transform.Find("SpeedUpPanel/SpeedUpButton") }, { 260, (RectTransform)window.BuildButton.transform },
                 { 270, (RectTransform)capital.AcademyObject.transform },
             };
@@ -137,8 +139,10 @@ namespace Host
             }
         }
 
-        static void TutorialButton(GameObject go, UnityEngine.Events.UnityAction press)
+        // A button that a step may point at, in its own place on the screen.
+        static void TutorialButton(GameObject go, UnityEngine.Events.UnityAction press, float x, float y)
         {
+            ((RectTransform)go.transform).anchoredPosition = new Vector2(x, y);
             if (go.GetComponent<Image>() == null)
                 go.AddComponent<Image>();
             go.AddComponent<Button>().onClick.AddListener(press);
