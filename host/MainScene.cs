@@ -148,6 +148,21 @@ namespace Host
             { "TutorialEngine.Steps", TutorialSteps.Length },
             { "SoundStorageMain.sounds", Enum.GetValues(typeof(SoundStorageMain.StorageSound)).Length },
             { "SoundManager.MainMusicTrackList", 4 },
+            { "PremiumShop.allProducts", 5 },
+            { "ChainChestsWindow.chainCards", 3 },
+            { "ChainChestCard.bgSprites", 2 },
+            { "DailyChestPanel.rewards", 5 },
+            { "ExpeditionController.bgSprites", Enum.GetValues(typeof(ExpeditionSlotState)).Length },
+            { "ExpeditionController.commandersIco", 3 },
+            { "ExpeditionController.icoColors", 2 },
+            { "NewExpeditionWindow.unitSlots", ExpeditionSlots },
+            { "NewExpeditionWindow.commanderSlots", 3 },
+            { "NewExpeditionWindow.commanderBonuses", 3 },
+            { "ExpeditionAddPanel.expeditionUnits", 24 },
+            { "CurExpeditionWindow.historyCards", 20 },
+            { "CurExpeditionWindow.curExpeditionUnits", ExpeditionSlots },
+            { "CurExpeditionWindow.returnPrice", 2 },
+            { "ExpeditionHistoryCard.states", Enum.GetValues(typeof(ExpeditionHistoryCardState)).Length },
         };
 
         // The components of the objects of GameObject fields (prefabs among them) and of the game classes' own objects.
@@ -176,9 +191,26 @@ namespace Host
             { "LeagueTopList.CardPrefab", new[] { typeof(LeagueCard) } },
             { "RatingTopList.CardPrefab", new[] { typeof(RatingCard) } },
             { "CityCaptureWindow.CaptureButton", new[] { typeof(Image) } },
+            { "ProductCard", new[] { typeof(PriceUpdater) } },
+            { "Interface.StockButton", new[] { typeof(StockButton) } },
+            { "ExpeditionAddCommander.prefab", new[] { typeof(ExpeditionCommanderAddSlot) } },
+            { "CurExpeditionWindow.returningContainer", new[] { typeof(Text) } },
         };
 
         const int HexTypes = 13;
+        const int ExpeditionSlots = 4;
+
+        // The packs the premium shop's cards sell, on each tab (PremiumShop.ShopTabs: sales, gold, crystals, provision).
+        static readonly string[][] ShopTabs =
+        {
+            new[] { "com.telrara.warspirit.pack2", "com.telrara.warspirit.pack3" },
+            new[] { "com.telrara.warspirit.gold1" },
+            new[] { "com.telrara.warspirit.pack1" },
+            new[] { "com.telrara.warspirit.prod1" },
+        };
+
+        // Arrays whose elements are the children of one object, in order (the code reads their sibling index).
+        static readonly string[] InOrder = { "ChainChestsWindow.chainCards", "NewExpeditionWindow.unitSlots", "NewExpeditionWindow.commanderSlots" };
 
         public static void Build()
         {
@@ -229,6 +261,17 @@ namespace Host
                 map.BuildingList.Add(building);
             }
 
+            // On the world map: the expedition ship and the daily chest (its reward panel on the interface).
+            Child(ui.WorldMap, "ExpeditionShip", typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(ExpeditionShip));
+            DailyChest chest = Child(ui.WorldMap, "DailyChest", typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(DailyChest)).GetComponent<DailyChest>();
+            Child(ui.gameObject, "DailyChestPanel", typeof(DailyChestPanel)).SetActive(false);
+            ui.GetMessageWindow(11).gameObject.AddComponent<GameExitDialogue>();
+            ui.StockButton.SetActive(false);
+            // The new expedition window's add panels (opened when a slot is tapped); the commander cards' prefab points at its panel.
+            GameObject newExpedition = (GameObject)typeof(Interface).GetField("newExpeditionWindow", Flags).GetValue(ui);
+            Child(newExpedition, "addUnitsPanel", typeof(ExpeditionAddPanel)).SetActive(false);
+            Child(newExpedition, "addCommandersPanel", typeof(ExpeditionAddCommander)).SetActive(false);
+
             SceneWiring.Wire(root, Sizes, Holds);
 
             TutorialEngine tutorial = root.GetComponentInChildren<TutorialEngine>();
@@ -249,6 +292,36 @@ namespace Host
             GameObject buildersWindow = (GameObject)typeof(Interface).GetField("buildersWindow", Flags).GetValue(ui);
             foreach (BuilderCard card in (BuilderCard[])typeof(BuilderController).GetField("builderCards", Flags).GetValue(root.GetComponentInChildren<BuilderController>()))
                 card.transform.SetParent(buildersWindow.transform, false);
+
+            // The shop's cards on their tabs, each selling its pack.
+            PremiumShop shop = ui.PremiumShopWindow.GetComponent<PremiumShop>();
+            GameObject[] tabs = { shop.SaleStuff, shop.GoldStuff, shop.CrystalStuff, shop.ProdStuff };
+            ProductCard[] products = (ProductCard[])typeof(PremiumShop).GetField("allProducts", Flags).GetValue(shop);
+            for (int tab = 0, n = 0; tab < tabs.Length; tab++)
+                foreach (string pack in ShopTabs[tab])
+                {
+                    products[n].transform.SetParent(tabs[tab].transform, false);
+                    products[n++].GetComponent<PriceUpdater>().BundleID = pack;
+                }
+
+            foreach (string key in InOrder)
+            {
+                string[] names = key.Split('.');
+                Component owner = Array.Find(root.GetComponentsInChildren<MonoBehaviour>(true), c => c.GetType().Name == names[0]);
+                GameObject parent = Child(owner.gameObject, names[1]);
+                foreach (Component element in (Array)owner.GetType().GetField(names[1], Flags).GetValue(owner))
+                    element.transform.SetParent(parent.transform, false);
+            }
+
+            // The chain offer's button is the HUD's; the bonus chests' cards are their window's content.
+            typeof(ChainChestsController).GetField("button", Flags).SetValue(root.GetComponentInChildren<ChainChestsController>(), root.GetComponentInChildren<MainPanel>().dailyOfferBtn);
+            GameObject bonusChestsWindow = (GameObject)typeof(Interface).GetField("bonusChestsWindow", Flags).GetValue(ui);
+            foreach (ChestsBonusCard card in (ChestsBonusCard[])typeof(ChestsBonusController).GetField("cards", Flags).GetValue(root.GetComponentInChildren<ChestsBonusController>()))
+                card.transform.SetParent(bonusChestsWindow.transform, false);
+
+            // The chest is tapped as a sprite button and shows while its feature is unlocked.
+            ((UnityEngine.Events.UnityEvent)typeof(SpriteButton).GetField("action", Flags).GetValue(chest)).AddListener(chest.Click);
+            root.GetComponentInChildren<LockController>().GetLockObject(LockController.LockObject.LockObjectType.DailyBonus).Targets.Add(chest.gameObject);
         }
 
         const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;

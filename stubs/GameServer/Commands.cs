@@ -101,6 +101,7 @@ namespace GameServer
                 ["inapp_builder"] = new JsonArray(),
                 ["units_hospital"] = new JsonArray()
             };
+            ShopState(user, state);
             return new JsonObject { ["auth_key"] = user.AuthKey, ["gamestate"] = state };
         }
 

@@ -35,6 +35,7 @@ namespace GameServer
             Static = JsonNode.Parse(System.IO.File.ReadAllText(Path.Combine(folder, "Static.json")))["data"]["data"].AsObject();
             StaticVersion = (int)Static["static_version"];
             commands = Commands();
+            ShopCommands(commands);
         }
 
         public void Start()

@@ -53,6 +53,7 @@ namespace GameServer
             DailyBonus.Add(new JsonObject { ["id"] = NextId(), ["daily_bonus_id"] = (int)data["daily_bonus"][0]["id"], ["timestamp"] = Server.Now });
             foreach (var chest in data["inapp_chest"].AsArray().Take(2))
                 Chests.Add(new JsonObject { ["id"] = NextId(), ["chest_id"] = (int)chest["id"], ["is_purchased"] = 0, ["timestamp"] = 0 });
+            NewShopState(data);
             foreach (var group in data["quest_groups"].AsArray())
                 if ((int)group["condition_quest_group_id"] == 0)
                     QuestGroups.Add(new JsonObject { ["id"] = NextId(), ["quest_group_id"] = (int)group["id"], ["reputation"] = 0 });

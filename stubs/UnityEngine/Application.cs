@@ -106,7 +106,12 @@ namespace UnityEngine
         }
 
         public static bool GetKey(KeyCode key) { return false; }
-        public static bool GetKeyDown(KeyCode key) { return false; }
+        static readonly Dictionary<KeyCode, int> pressed = new Dictionary<KeyCode, int>();
+
+        // Stand-in only: the start or a test presses a key, which GetKeyDown sees during the next frame.
+        public static void PressKey(KeyCode key) => pressed[key] = Time.frameCount + 1;
+
+        public static bool GetKeyDown(KeyCode key) { return pressed.TryGetValue(key, out int frame) && frame == Time.frameCount; }
         public static bool GetKeyUp(KeyCode key) { return false; }
         public static bool GetMouseButton(int button) { return false; }
         public static bool GetMouseButtonDown(int button) { return false; }

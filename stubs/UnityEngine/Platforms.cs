@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: scenes, sign-in, analytics, navigation and billing (no store, no services here).
 using System;
 using System.Collections.Generic;
+using System.Text.Json;
 using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine.SceneManagement
@@ -148,10 +149,19 @@ namespace UnityEngine.Purchasing
             if (approved.TryGetValue(productId, out n) && n > 0)
             {
                 approved[productId] = n - 1;
-                onPaid(productId);
+                onPaid(Receipt(productId));
             }
             else
                 onFailed(productId, "unpaid");
+        }
+
+        // A paid purchase's receipt in Unity IAP's Google Play form: the signed purchase data in its payload.
+        static string Receipt(string productId)
+        {
+            string token = Guid.NewGuid().ToString("N");
+            string purchase = JsonSerializer.Serialize(new Dictionary<string, object> { ["orderId"] = "GPA." + token, ["productId"] = productId, ["purchaseTime"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), ["purchaseState"] = 0, ["purchaseToken"] = token });
+            string payload = JsonSerializer.Serialize(new Dictionary<string, string> { ["json"] = purchase, ["signature"] = string.Empty });
+            return JsonSerializer.Serialize(new Dictionary<string, string> { ["Store"] = "GooglePlay", ["TransactionID"] = token, ["Payload"] = payload });
         }
 
         public static void PayNext(string productId)

@@ -1,0 +1,77 @@
+using System.Linq;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The premium shop, the stock offer, the chain and bonus chests and the daily chest, through the program as the start joins it.
+    public class ShopTests : ProgramRun
+    {
+        void Login(System.Action<GameServer.Server> setup = null)
+        {
+            server = Host.Program.Start(data, setup);
+            Assert.True(PlayerLoop.RunUntil(LoggedIn, 30f));
+            TutorialEngine.Instance.Skip();
+            Assert.True(PlayerLoop.RunUntil(() => !Interface.Instance.loadingCircle.Spinner.activeSelf, 10f));
+        }
+
+        bool Idle() => !Interface.Instance.loadingCircle.Spinner.activeSelf;
+
+        JsonNode Pack(string table, string key, string id) => server.Static[table].AsArray().First(p => (string)p[key] == id);
+
+        [Fact]
+        public void ShopCardsEndUnpaidAndAnApprovedPackOrStockOfferIsGiven()
+        {
+            Login();
+            MainController.Instance.UpdateTaxPerHour();
+            int crystals = Player.DonateCurrency, gold = Player.Gold;
+
+            // The shop opens on the sales tab; its cards show their packs.
+            Interface.Instance.OpenPremiumShop();
+            PremiumShop shop = Interface.Instance.PremiumShopWindow.GetComponent<PremiumShop>();
+            Assert.True(shop.SaleStuff.activeSelf && !shop.GoldStuff.activeSelf);
+            ProductCard card = shop.SaleStuff.GetComponentsInChildren<ProductCard>()[0];
+            string product = card.GetComponent<PriceUpdater>().BundleID;
+            JsonNode pack = Pack("inapp_package", "package_id", product);
+            Assert.Equal(Interface.IntToDecimalString((int)pack["donate_currency"]), card.crystals.text);
+
+            // The store leaves it unpaid: nothing given, the game back to normal.
+            card.GetComponent<Button>().onClick.Invoke();
+            PlayerLoop.RunUntil(() => false, 0.5f);
+            Assert.True(Idle());
+            Assert.Equal(crystals, Player.DonateCurrency);
+
+            // A purchase the store pays: the server gives the pack.
+            Store.PayNext(product);
+            card.GetComponent<Button>().onClick.Invoke();
+            Assert.True(PlayerLoop.RunUntil(() => Player.DonateCurrency != crystals && Idle(), 10f));
+            Assert.Equal(crystals + (int)pack["donate_currency"], Player.DonateCurrency);
+            Assert.Equal(gold + (int)pack["gold"] + MainController.goldTaxPerHour * (int)pack["gold_tax_hour"], Player.Gold);
+            Assert.Equal(Player.DonateCurrency.ToString(), MainPanel.Instance.CrystalLabel.text);
+
+            // The stock offer: its bundle and units; unpaid, then paid: the units join the army, the offer is gone.
+            Interface.Instance.StockWindowState(true);
+            StockController stock = Interface.Instance.StockWindow.GetComponent<StockController>();
+            JsonNode offer = Pack("inapp_stock", "name", stock.priceUpdater.BundleID);
+            Assert.Equal(offer["unit_count"].ToString(), stock.stockInfo.units.text);
+            int squads = Player.UserUnits.Count;
+            stock.priceUpdater.Buy();
+            PlayerLoop.RunUntil(() => false, 0.5f);
+            Assert.True(Interface.Instance.StockWindow.activeSelf);
+            Store.PayNext(stock.priceUpdater.BundleID);
+            stock.priceUpdater.Buy();
+            Assert.True(PlayerLoop.RunUntil(() => !Interface.Instance.StockWindow.activeSelf, 10f));
+            Assert.Equal(squads + (int)offer["unit_count"], Player.UserUnits.Count);
+            Assert.Equal(0, StockController.userStock.id);
+            Assert.False(Interface.Instance.StockButton.activeSelf);
+
+            // Short of a resource: the need-resources window's buy opens the shop at that resource's tab.
+            Interface.Instance.HasEnoughRes(Player.Gold + 1, ResourceType.Gold);
+            Interface.Instance.GetResourceMessage().Buy();
+            Assert.True(shop.GoldStuff.activeSelf && !shop.SaleStuff.activeSelf && Interface.Instance.PremiumShopWindow.activeSelf);
+        }
+    }
+}
