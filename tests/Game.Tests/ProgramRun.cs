@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using Xunit;
 
 namespace Game.Tests
 {
@@ -60,6 +61,18 @@ namespace Game.Tests
             server?.Dispose();
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataBefore);
             Directory.Delete(data, true);
+        }
+
+        // The next start of the program: a fresh process's state, the same server and saved data; logged in again.
+        protected void Restart()
+        {
+            PlayerLoop.Reset();
+            restore.ForEach(r => r());
+            Player._Name = string.Empty;
+            Player.Level = 0;
+            Host.Program.DropDestroyedHandlers();
+            Host.Program.LoadMain();
+            Assert.True(PlayerLoop.RunUntil(LoggedIn, 30f));
         }
 
         // Logged in (loading panel hidden), the name the server gave set, and no request pending (spinner off).

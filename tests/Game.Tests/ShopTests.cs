@@ -73,5 +73,31 @@ namespace Game.Tests
             Interface.Instance.GetResourceMessage().Buy();
             Assert.True(shop.GoldStuff.activeSelf && !shop.SaleStuff.activeSelf && Interface.Instance.PremiumShopWindow.activeSelf);
         }
+        [Fact]
+        public void TheDailyChestGivesTheBonusDueAndRefusesTheNextBeforeItsTime()
+        {
+            // The first bonus is due at once (no cooldown), the next one a day later.
+            Login(s => { s.StaticVersion = 2; s.Static["daily_bonus"][0]["cooldown"] = 0; });
+            // Shown from the next start on, the tutorial done.
+            Assert.True(PlayerLoop.RunUntil(() => OnlineBuffer.Instance.MyTutorials.ContainsKey(320), 10f));
+            Restart();
+            DailyChest chest = Interface.Instance.WorldMap.GetComponentInChildren<DailyChest>(true);
+            Assert.True(PlayerLoop.RunUntil(() => chest.gameObject.activeInHierarchy, 10f));
+            JsonNode reward = server.Static["rewards"].AsArray().First(r => (int)r["id"] == (int)server.Static["daily_bonus"][0]["reward_id"]);
+            int gold = Player.Gold;
+
+            chest.Click();
+            DailyChestPanel panel = Interface.Instance.GetComponentInChildren<DailyChestPanel>(true);
+            Assert.True(PlayerLoop.RunUntil(() => panel.gameObject.activeSelf, 10f));
+            Assert.Equal(gold + (int)reward["gold"], Player.Gold);
+            Assert.Equal(Player.Gold.ToString(), MainPanel.Instance.GoldLabel.text);
+            Assert.Equal(reward["gold"].ToString(), panel.GetComponentInChildren<DailyChestReward>().GetComponentInChildren<Text>().text);
+
+            // The same day again: refused, nothing given.
+            chest.Click();
+            PlayerLoop.RunUntil(() => false, 0.5f);
+            Assert.True(Idle());
+            Assert.Equal(gold + (int)reward["gold"], Player.Gold);
+        }
     }
 }

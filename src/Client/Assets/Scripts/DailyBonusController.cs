@@ -47,5 +47,6 @@ public class DailyBonusController
                 startTime = node["timestamp"].AsInt
             };
         }
+        DailyChest.OnChestUpdate.InvokeSafe();
     }
 }
