@@ -99,5 +99,50 @@ namespace Game.Tests
             Assert.True(Idle());
             Assert.Equal(gold + (int)reward["gold"], Player.Gold);
         }
+        static string Label(Component card, string field) => card.transform.Find(field).GetComponent<Text>().text;
+
+        [Fact]
+        public void TheChainOffersItsChestsInTurnForCrystalsUntilItsEnd()
+        {
+            // The last chest costs more crystals than the first two leave.
+            Login(s => { s.StaticVersion = 2; s.Static["inapp_chain"][2]["price_donate_currency"] = 300; });
+            Assert.True(MainPanel.Instance.dailyOfferBtn.activeSelf);
+            Interface.Instance.ChainWindowState(true);
+            ChainChestsWindow window = Interface.Instance.GetComponentInChildren<ChainChestsWindow>();
+            ChainChestCard[] cards = window.GetComponentsInChildren<ChainChestCard>();
+            Assert.Equal(new[] { "Available", "Not available", "Not available" }, cards.Select(c => Label(c, "state")));
+
+            // The first two for crystals: each paid and given, the next one offered.
+            for (int chest = 0; chest < 2; chest++)
+            {
+                JsonNode offer = server.Static["inapp_chain"][chest];
+                int crystals = Player.DonateCurrency, gold = Player.Gold;
+                window.BuyChain(true);
+                Assert.True(PlayerLoop.RunUntil(() => Player.Gold != gold && Idle(), 10f));
+                Assert.Equal(crystals - (int)offer["price_donate_currency"] + (int)offer["donate_currency"], Player.DonateCurrency);
+                Assert.Equal(gold + (int)offer["gold"], Player.Gold);
+                Assert.Equal("Bought", Label(cards[chest], "state"));
+                Assert.Equal("Available", Label(cards[chest + 1], "state"));
+            }
+
+            // Short of crystals: the need-resources window, nothing sent; real money ends unpaid.
+            int before = Player.DonateCurrency;
+            window.BuyChain(true);
+            Assert.True(Interface.Instance.ResourceMessage.activeSelf);
+            window.BuyChain(false);
+            PlayerLoop.RunUntil(() => false, 0.5f);
+            Assert.Equal(before, Player.DonateCurrency);
+
+            // Crystals bought in the shop, the last chest taken: the chain is over, its button hidden.
+            Interface.Instance.GetResourceMessage().Buy();
+            ProductCard pack = ((PremiumShop)Interface.Instance.PremiumShopWindow.GetComponent<PremiumShop>()).CrystalStuff.GetComponentInChildren<ProductCard>();
+            Store.PayNext(pack.GetComponent<PriceUpdater>().BundleID);
+            pack.GetComponent<Button>().onClick.Invoke();
+            Assert.True(PlayerLoop.RunUntil(() => Player.DonateCurrency > before && Idle(), 10f));
+            Interface.Instance.ChainWindowState(true);
+            window.BuyChain(true);
+            Assert.True(PlayerLoop.RunUntil(() => !MainPanel.Instance.dailyOfferBtn.activeSelf, 10f));
+            Assert.False(window.gameObject.activeSelf);
+        }
     }
 }

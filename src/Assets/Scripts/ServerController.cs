@@ -4857,6 +4857,7 @@ public class ServerController : MonoBehaviour
 			OnlineBuffer.Instance.ParseUserModel(sn["user_model"]);
 			if(sn["inapp_chain"].IsNull())
 			{
+				OnlineBuffer.Instance.chainChestsController.Parse(sn["inapp_chain"]);
 				MainPanel.Instance.dailyOfferBtn.SetActive(false);
 				MainPanel.Instance.buttonsActiveAlign.UpdatePos();
 			}
