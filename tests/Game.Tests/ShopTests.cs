@@ -144,5 +144,36 @@ namespace Game.Tests
             Assert.True(PlayerLoop.RunUntil(() => !MainPanel.Instance.dailyOfferBtn.activeSelf, 10f));
             Assert.False(window.gameObject.activeSelf);
         }
+        [Fact]
+        public void TheBonusChestsShowTheirContentTheAdGivesNothingAndAnApprovedChestIsGiven()
+        {
+            Login();
+            // The window holds both cards.
+            Assert.Empty(Interface.Instance.GetComponentsInChildren<ChestsBonusCard>());
+            Interface.Instance.ChestBonusWindowState(true);
+            ChestsBonusCard[] cards = Interface.Instance.GetComponentsInChildren<ChestsBonusCard>();
+            Assert.Equal(2, cards.Length);
+            JsonNode paid = server.Static["inapp_chest"][1];
+            Assert.Equal(server.Static["inapp_chest"][0]["donate_currency"].ToString(), Label(cards[0], "donate"));
+            Assert.Equal(paid["unit_count"].ToString(), Label(cards[1], "units"));
+            Assert.Equal("Available", Label(cards[1], "timer"));
+            int crystals = Player.DonateCurrency, squads = Player.UserUnits.Count;
+
+            // The free chest waits on an ad that never completes; the paid one ends unpaid.
+            OnlineBuffer.Instance.chestsBonusController.ChestAD();
+            cards[1].GetComponentInChildren<PriceUpdater>().Buy();
+            PlayerLoop.RunUntil(() => false, 0.5f);
+            Assert.True(Idle());
+            Assert.Equal(crystals, Player.DonateCurrency);
+
+            // Paid by the store: given, and bought until its cooldown is over.
+            Store.PayNext((string)paid["package_id"]);
+            cards[1].GetComponentInChildren<PriceUpdater>().Buy();
+            Assert.True(PlayerLoop.RunUntil(() => Player.DonateCurrency != crystals && Idle(), 10f));
+            Assert.Equal(crystals + (int)paid["donate_currency"], Player.DonateCurrency);
+            Assert.Equal(squads + (int)paid["unit_count"], Player.UserUnits.Count);
+            Assert.True(OnlineBuffer.Instance.chestsBonusController.GetChest(false).isPurchesed);
+            Assert.NotEqual("Available", Label(cards[1], "timer"));
+        }
     }
 }
