@@ -171,6 +171,9 @@ public class OnlineBuffer : MonoBehaviour
 
             hospitalController.Parse(userNode["units_hospital"]);
 
+            ParseExpeditions(userNode["expeditions"]);
+            ParseExpeditionsCommanders(userNode["expedition_commanders"]);
+
             if(MyTutorials.ContainsKey(320) && StockController.userStock.id > 0)
             {
                 Interface.Instance.StockWindowState(true);

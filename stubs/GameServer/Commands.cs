@@ -102,6 +102,7 @@ namespace GameServer
                 ["units_hospital"] = new JsonArray()
             };
             ShopState(user, state);
+            ExpeditionState(user, state);
             return new JsonObject { ["auth_key"] = user.AuthKey, ["gamestate"] = state };
         }
 

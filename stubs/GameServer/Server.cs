@@ -36,6 +36,7 @@ namespace GameServer
             StaticVersion = (int)Static["static_version"];
             commands = Commands();
             ShopCommands(commands);
+            ExpeditionCommands(commands);
         }
 
         public void Start()
