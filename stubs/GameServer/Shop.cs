@@ -30,6 +30,13 @@ namespace GameServer
 
     public partial class Server
     {
+        /// <summary>A player's state (for tests), null for an unknown id.</summary>
+        public User Player(int id)
+        {
+            lock (gate)
+                return users.TryGetValue(id, out var user) ? user : null;
+        }
+
         void ShopCommands(Dictionary<string, Func<User, NameValueCollection, JsonObject>> commands)
         {
             commands["inapp_android"] = (u, f) => BuyPack(u, f, false);
