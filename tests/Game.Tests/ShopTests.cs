@@ -25,8 +25,10 @@ namespace Game.Tests
         [Fact]
         public void ShopCardsEndUnpaidAndAnApprovedPackOrStockOfferIsGiven()
         {
-            Login();
+            // The residential area from the start: an hourly gold income, which the packs add hours of.
+            Login(s => { s.StaticVersion = 2; s.Static["capital_building"][2]["is_default"] = 1; });
             MainController.Instance.UpdateTaxPerHour();
+            Assert.True(MainController.goldTaxPerHour > 0);
             int crystals = Player.DonateCurrency, gold = Player.Gold;
 
             // The shop opens on the sales tab; its cards show their packs.
@@ -58,6 +60,7 @@ namespace Game.Tests
             JsonNode offer = Pack("inapp_stock", "name", stock.priceUpdater.BundleID);
             Assert.Equal(offer["unit_count"].ToString(), stock.stockInfo.units.text);
             int squads = Player.UserUnits.Count;
+            gold = Player.Gold;
             stock.priceUpdater.Buy();
             PlayerLoop.RunUntil(() => false, 0.5f);
             Assert.True(Interface.Instance.StockWindow.activeSelf);
@@ -65,6 +68,7 @@ namespace Game.Tests
             stock.priceUpdater.Buy();
             Assert.True(PlayerLoop.RunUntil(() => !Interface.Instance.StockWindow.activeSelf, 10f));
             Assert.Equal(squads + (int)offer["unit_count"], Player.UserUnits.Count);
+            Assert.Equal(gold + (int)offer["gold"] + MainController.goldTaxPerHour * (int)offer["gold_tax_hour"], Player.Gold);
             Assert.Equal(0, StockController.userStock.id);
             Assert.False(Interface.Instance.StockButton.activeSelf);
 
