@@ -70,6 +70,8 @@ namespace Game.Tests
             restore.ForEach(r => r());
             Player._Name = string.Empty;
             Player.Level = 0;
+            // No language loaded yet, whatever a rule test left.
+            typeof(ServerController).GetField("LanguageLoaded", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
             Host.Program.DropDestroyedHandlers();
             Host.Program.LoadMain();
             Assert.True(PlayerLoop.RunUntil(LoggedIn, 30f));
