@@ -15,7 +15,7 @@ namespace Game.Tests
             server = Host.Program.Start(data, setup);
             Assert.True(PlayerLoop.RunUntil(LoggedIn, 30f));
             TutorialEngine.Instance.Skip();
-            Assert.True(PlayerLoop.RunUntil(() => !Interface.Instance.loadingCircle.Spinner.activeSelf, 10f));
+            Assert.True(PlayerLoop.RunUntil(() => OnlineBuffer.Instance.MyTutorials.ContainsKey(320) && Idle(), 10f));
         }
 
         bool Idle() => !Interface.Instance.loadingCircle.Spinner.activeSelf;
@@ -42,8 +42,7 @@ namespace Game.Tests
 
             // The store leaves it unpaid: nothing given, the game back to normal.
             card.GetComponent<Button>().onClick.Invoke();
-            PlayerLoop.RunUntil(() => false, 0.5f);
-            Assert.True(Idle());
+            Assert.True(PlayerLoop.RunUntil(Idle, 10f));
             Assert.Equal(crystals, Player.DonateCurrency);
 
             // A purchase the store pays: the server gives the pack.
@@ -62,7 +61,7 @@ namespace Game.Tests
             int squads = Player.UserUnits.Count;
             gold = Player.Gold;
             stock.priceUpdater.Buy();
-            PlayerLoop.RunUntil(() => false, 0.5f);
+            Assert.True(PlayerLoop.RunUntil(Idle, 10f));
             Assert.True(Interface.Instance.StockWindow.activeSelf);
             Store.PayNext(stock.priceUpdater.BundleID);
             stock.priceUpdater.Buy();
@@ -83,7 +82,6 @@ namespace Game.Tests
             // The first bonus is due at once (no cooldown), the next one a day later.
             Login(s => { s.StaticVersion = 2; s.Static["daily_bonus"][0]["cooldown"] = 0; });
             // Shown from the next start on, the tutorial done.
-            Assert.True(PlayerLoop.RunUntil(() => OnlineBuffer.Instance.MyTutorials.ContainsKey(320), 10f));
             Restart();
             DailyChest chest = Interface.Instance.WorldMap.GetComponentInChildren<DailyChest>(true);
             Assert.True(PlayerLoop.RunUntil(() => chest.gameObject.activeInHierarchy, 10f));
@@ -99,8 +97,7 @@ namespace Game.Tests
 
             // The same day again: refused, nothing given.
             chest.Click();
-            PlayerLoop.RunUntil(() => false, 0.5f);
-            Assert.True(Idle());
+            Assert.True(PlayerLoop.RunUntil(Idle, 10f));
             Assert.Equal(gold + (int)reward["gold"], Player.Gold);
         }
         static string Label(Component card, string field) => card.transform.Find(field).GetComponent<Text>().text;
@@ -134,7 +131,7 @@ namespace Game.Tests
             window.BuyChain(true);
             Assert.True(Interface.Instance.ResourceMessage.activeSelf);
             window.BuyChain(false);
-            PlayerLoop.RunUntil(() => false, 0.5f);
+            Assert.True(PlayerLoop.RunUntil(Idle, 10f));
             Assert.Equal(before, Player.DonateCurrency);
 
             // Crystals bought in the shop, the last chest taken: the chain is over, its button hidden.
@@ -166,8 +163,7 @@ namespace Game.Tests
             // The free chest waits on an ad that never completes; the paid one ends unpaid.
             OnlineBuffer.Instance.chestsBonusController.ChestAD();
             cards[1].GetComponentInChildren<PriceUpdater>().Buy();
-            PlayerLoop.RunUntil(() => false, 0.5f);
-            Assert.True(Idle());
+            Assert.True(PlayerLoop.RunUntil(Idle, 10f));
             Assert.Equal(crystals, Player.DonateCurrency);
 
             // Paid by the store: given, and bought until its cooldown is over.
