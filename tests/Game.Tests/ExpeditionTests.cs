@@ -102,6 +102,10 @@ namespace Game.Tests
             window.SendExpedition();
             CurExpeditionWindow under = Interface.Instance.GetComponentInChildren<CurExpeditionWindow>(true);
             Assert.True(PlayerLoop.RunUntil(() => under.gameObject.activeSelf && Idle(), 10f));
+            // Past its event on the game's clock too, it shows as lost when the window opens again.
+            Assert.True(PlayerLoop.RunUntil(() => TimeController.ServerTime >= ExpeditionController.Instance.CurExpedition.finish_timestamp, 5f));
+            Interface.Instance.ExpeditionWindowState(false);
+            OpenFromTheShip();
             Assert.True(Field<GameObject>(under, "expeditionLostButton").activeSelf);
 
             // Brought back for its return price; back home at once with its revenue.
