@@ -99,6 +99,8 @@ namespace GameServer
                 ["clan_model"] = user.ClanId > 0 ? ClanModel(clans[user.ClanId], true) : new JsonObject(),
                 ["clan_war_rewards"] = ClanWarRewards(user)
             };
+            ShopState(user, state);
+            ExpeditionState(user, state);
             return new JsonObject { ["auth_key"] = user.AuthKey, ["gamestate"] = state };
         }
 

@@ -39,6 +39,8 @@ namespace GameServer
             AddRushCommands(commands);
             CapitalCommands(commands);
             ClanCommands(); ClanWarCommands(); ChatCommands();
+            ShopCommands(commands);
+            ExpeditionCommands(commands);
         }
 
         public void Start()

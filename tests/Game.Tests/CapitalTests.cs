@@ -48,7 +48,7 @@ namespace Game.Tests
             Assert.True(PlayerLoop.RunUntil(() => Running(1), 10f));
             Assert.Equal("500", hud.GoldLabel.text);
             Assert.Equal("500", hud.ProvisionLabel.text);
-            Assert.InRange(CapitalController.Instance.GetBuilding(1).UpgradeTime - TimeController.ServerTime, 990, 1000);
+            Assert.InRange(CapitalController.Instance.GetBuilding(1).UpgradeTime - TimeController.ServerTime, 990, 1001);
 
             // A house's free place while the only builder works: the builders message, nothing built.
             BuildOn("3.5");

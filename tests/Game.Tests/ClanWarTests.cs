@@ -79,8 +79,7 @@ namespace Game.Tests
 
             // The war's end: at the game's next start the clan window offers the reward of the clan's place and result.
             server.MoveClanWarStart(Constant("CLAN_WAR_PHASE_FIGHT"));
-            RestartGame();
-            Assert.True(PlayerLoop.RunUntil(LoggedIn, 30f));
+            Restart();
             JsonNode place = server.Static["clan_war"].AsArray().First(r => (int)r["place_from"] == 2);
             JsonNode reward = server.Static["rewards"].AsArray().First(r => (int)r["id"] == (int)place[won ? "win_reward_id" : "lose_reward_id"]);
             int gold = Player.Gold;

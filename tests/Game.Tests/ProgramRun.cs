@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using Xunit;
 
 namespace Game.Tests
 {
@@ -84,15 +85,18 @@ namespace Game.Tests
             }
         }
 
-        // The game started again, as a new process would start it, against the same server and data folder.
-        protected void RestartGame()
+        // The next start of the program: a fresh process's state, the same server and saved data; logged in again.
+        protected void Restart()
         {
             PlayerLoop.Reset();
             restore.ForEach(r => r());
             Player._Name = string.Empty;
             Player.Level = 0;
+            // No language loaded yet, whatever a rule test left.
+            typeof(ServerController).GetField("LanguageLoaded", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
             Host.Program.DropDestroyedHandlers();
             Host.Program.LoadMain();
+            Assert.True(PlayerLoop.RunUntil(LoggedIn, 30f));
         }
 
         // Logged in (loading panel hidden), the name the server gave set, and no request pending (spinner off).
