@@ -167,6 +167,8 @@ namespace Host
             { "Storage.ClanMemberIcons", 4 },
             { "ChatController.MessagesParent", 3 },
             { "ChatWindow.ChatScroll", 3 },
+            { "AcademiaWindow.UpgradeCardList", 8 },
+            { "CardParameters.Parameters", 7 },
         };
 
         // The components of the objects of GameObject fields (prefabs among them) and of the game classes' own objects.
@@ -206,6 +208,8 @@ namespace Host
             { "TreasuryWindow.ProdIco", new[] { typeof(Image) } },
             { "ClanTopList.AdminButtons", new[] { typeof(ClanAdminButtons) } },
             { "ClanWindow.ClanSearchHolder", new[] { typeof(ClanSearchWindow) } },
+            { "AcademiaCard", new[] { typeof(CardParameters), typeof(Image), typeof(Animator) } },
+            { "WarScienceCard", new[] { typeof(UIRotation) } },
         };
 
         const int HexTypes = 13;
@@ -229,6 +233,8 @@ namespace Host
             root.GetComponentInChildren<ServerController>().FakeID = false;
 
             Interface ui = root.GetComponentInChildren<Interface>();
+            // The alchemist's window plays its animation: its Animator is there before the window's Awake looks for it.
+            ui.AlchemistWindow.AddComponent<Animator>();
             foreach (KeyValuePair<string, Type> w in Windows)
             {
                 GameObject window = (GameObject)typeof(Interface).GetField(w.Key, Flags).GetValue(ui);
@@ -288,6 +294,7 @@ namespace Host
             }
 
             Capital(root, ui);
+            Sciences(ui);
             SceneWiring.Wire(root, Sizes, Holds);
             ClanScene.Build(root);
 
@@ -382,6 +389,25 @@ namespace Host
                 BuildingCard card = Child(ui.BuildCity, "Card" + i, typeof(BuildingCard)).GetComponent<BuildingCard>();
                 card.ID = i;
                 ui.BuildCity.GetComponent<BuildWindow>().CardList.Add(card);
+            }
+        }
+
+        // The war office's cards, one for each unit type's branch; message 4's cards, one for each capital building it may ask for.
+        static void Sciences(Interface ui)
+        {
+            for (int type = 1; type <= 4; type++)
+            {
+                WarScienceCard card = Child(ui.WarOffice, "Branch" + type, typeof(WarScienceCard)).GetComponent<WarScienceCard>();
+                card.ID = type;
+                ui.WarOffice.GetComponent<WarOfficeWindow>().CardList.Add(card);
+            }
+            NeedBuildingWindow need = (NeedBuildingWindow)ui.GetMessageWindow(4);
+            need.CardList = new List<BuildingRequestCard>();
+            foreach (int id in UniqueBuildings.Concat(PlacedBuildings.Select(b => b[0]).Distinct()))
+            {
+                BuildingRequestCard card = Child(need.gameObject, "Building" + id, typeof(BuildingRequestCard)).GetComponent<BuildingRequestCard>();
+                card.BuildingID = id;
+                need.CardList.Add(card);
             }
         }
 

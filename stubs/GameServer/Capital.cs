@@ -63,13 +63,8 @@ namespace GameServer
             if (level == null)
                 return Error(404, "the building is at its highest level");
             var conditions = Enumerable.Range(1, 5).Select(i => StaticRow("conditions", (int)level["build_condition_" + i + "_id"])).Where(c => c != null).ToList();
-            foreach (var c in conditions)
-            {
-                int needId = (int?)c["capital_building_id"] ?? 0, needLevel = (int?)c["capital_building_level"] ?? 0;
-                if (needId > 0 && !user.CapitalBuildings.Any(b => (int)b["capital_building_id"] == needId && (int)b["level"] >= needLevel)
-                    || user.Level < ((int?)c["user_level"] ?? 0))
-                    return Error(405, "conditions not met");
-            }
+            if (!conditions.All(user.Meets))
+                return Error(405, "conditions not met");
             if (user.CapitalBuildings.Count(b => (long)b["upgrade_timestamp"] > 0) >= user.BuilderCount())
                 return Error(406, "no free builder");
             if (!user.Pay(conditions))

@@ -82,12 +82,12 @@ namespace GameServer
                 ["user_tournament_defence_units"] = User.List(user.DefenceUnits),
                 ["tournament"] = TournamentModel(user),
                 ["units"] = User.List(user.Units),
-                ["units_donate"] = new JsonArray(),
-                ["unit_upgrades"] = new JsonArray(),
+                ["units_donate"] = User.List(user.DonateUnits),
+                ["unit_upgrades"] = User.List(user.UnitUpgrades),
                 ["tutorial"] = User.List(user.Tutorial),
-                ["science_common"] = new JsonArray(),
-                ["science_unit"] = new JsonArray(),
-                ["magic"] = new JsonArray(),
+                ["science_common"] = User.List(user.ScienceCommon),
+                ["science_unit"] = User.List(user.ScienceUnit),
+                ["magic"] = User.List(user.Magic),
                 ["quest_groups"] = User.List(user.QuestGroups),
                 ["quests"] = new JsonArray(),
                 ["rush"] = RushList(user),
@@ -95,7 +95,7 @@ namespace GameServer
                 ["daily_bonus"] = User.List(user.DailyBonus),
                 ["inapp_chests"] = User.List(user.Chests),
                 ["inapp_builder"] = User.List(user.ActiveBuilders()),
-                ["units_hospital"] = new JsonArray(),
+                ["units_hospital"] = User.List(user.Hospital),
                 ["clan_model"] = user.ClanId > 0 ? ClanModel(clans[user.ClanId], true) : new JsonObject(),
                 ["clan_war_rewards"] = ClanWarRewards(user)
             };
@@ -130,7 +130,7 @@ namespace GameServer
             var owned = user.Cities.FirstOrDefault(c => (int)c["id"] == Int(form["user_city_id"]));
             if (owned == null || (int)owned["is_under_attack"] == 0)
                 return Error(304, "no capture of this city in progress");
-            var answer = new JsonObject { ["units_hospital"] = new JsonArray() };
+            var answer = new JsonObject { ["units_hospital"] = User.List(user.Hospital) };
             if (Int(form["is_win"]) == 1)
             {
                 owned["is_under_attack"] = 0;
@@ -145,11 +145,11 @@ namespace GameServer
             return answer;
         }
 
-        /// <summary>The units sent into a battle (Base64 of "id,id,…") leave the army.</summary>
+        /// <summary>The units sent into a battle (Base64 of "id,id,…") leave the army, for the hospital if it may take them.</summary>
         JsonObject RemoveUnits(User user, NameValueCollection form)
         {
             var ids = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(form["units"] ?? string.Empty)).Split(',').Select(Int).ToList();
-            user.Units.RemoveAll(unit => ids.Contains((int)unit["id"]));
+            user.LoseUnits(ids, Int(form["is_possible_hospital"]) == 1);
             return new JsonObject { ["user_model"] = user.Model(), ["units"] = User.List(user.Units) };
         }
     }

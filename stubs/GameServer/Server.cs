@@ -39,6 +39,7 @@ namespace GameServer
             AddRushCommands(commands);
             CapitalCommands(commands);
             ClanCommands(); ClanWarCommands(); ChatCommands();
+            ArmyCommands(); ScienceCommands();
         }
 
         public void Start()

@@ -12,15 +12,6 @@ namespace Game.Tests
     {
         static JsonNode Condition(GameServer.Server s, int id) => s.Static["conditions"].AsArray().First(c => (int)c["id"] == id);
 
-        // Logged in, tutorial skipped (its steps stored: speed-ups are paid), the capital map shown.
-        void ToCapital()
-        {
-            Assert.True(PlayerLoop.RunUntil(LoggedIn, 30f));
-            TutorialEngine.Instance.Skip();
-            Interface.Instance.ToCapitalMap();
-            Assert.True(PlayerLoop.RunUntil(() => OnlineBuffer.Instance.MyTutorials.ContainsKey(320), 10f));
-        }
-
         static CapitalBuildingObject OnMap(string key) => CapitalController.Instance.capitalBuildingObjects[key];
 
         // The building window's build of a free place (the building on it tapped, then its build button).

@@ -16,8 +16,10 @@ namespace Game.Tests
         [Fact]
         public void TwoClansRegisterAreMatchedFightAndAreRewarded()
         {
-            // The players start with the quarters, which open their units for a battle against a player.
-            StartGame(s => s.Static["capital_building"].AsArray().First(b => (int)b["id"] == 2)["is_default"] = 1);
+            // The quarters, which open their units for a battle against a player.
+            server = Host.Program.Start(data);
+            ToCapital();
+            Build(2);
 
             // No clan: the clan war button shows the game's message.
             Interface.Instance.PressClanWar();

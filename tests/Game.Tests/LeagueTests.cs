@@ -14,9 +14,10 @@ namespace Game.Tests
         [Fact]
         public void DefenceTournamentFightAndReward()
         {
-            server = Host.Program.Start(data, WithUnitBuildings);
-            Assert.True(PlayerLoop.RunUntil(LoggedIn, 30f));
-            TutorialEngine.Instance.Skip();
+            server = Host.Program.Start(data);
+            // The quarters and the shooting range, which open their units.
+            ToCapital();
+            Build(2, 7);
 
             // No defence army: message 8, whose button opens the defence editor; closing the editor saves three squads.
             Interface.Instance.PressLeagueButton();

@@ -62,14 +62,29 @@ namespace Game.Tests
             Directory.Delete(data, true);
         }
 
-        // The units of level 1 open where the player has their buildings: a fresh player here has them from the start
-        // (the served static data, newer than the game's own, makes them default buildings).
-        protected static void WithUnitBuildings(GameServer.Server s)
+        // Logged in, the tutorial skipped (its steps stored: speed-ups are paid), the capital map shown.
+        protected void ToCapital()
         {
-            s.StaticVersion++;
-            foreach (System.Text.Json.Nodes.JsonNode building in s.Static["capital_building"].AsArray())
-                if ((int)building["id"] == 2 || (int)building["id"] == 7)
-                    building["is_default"] = 1;
+            Xunit.Assert.True(PlayerLoop.RunUntil(LoggedIn, 30f));
+            TutorialEngine.Instance.Skip();
+            Interface.Instance.ToCapitalMap();
+            Xunit.Assert.True(PlayerLoop.RunUntil(() => OnlineBuffer.Instance.MyTutorials.ContainsKey(320), 10f));
+        }
+
+        // Capital buildings built by the game's path: each one's place on the capital map tapped, its build button, the
+        // building window's build; tapped again in its last minutes (sped up for free) until it stands.
+        protected static void Build(params int[] ids)
+        {
+            foreach (int id in ids)
+            {
+                CapitalBuildingObject place = CapitalController.Instance.capitalBuildingObjects[id + ".0"];
+                place.ShowBuilding();
+                CapitalMap.Instance.BuildButtons.GetComponent<BuildButtons>().Build();
+                CapitalBuildingWindow.Instance.Build();
+                Xunit.Assert.True(PlayerLoop.RunUntil(() => CapitalController.Instance.GetBuilding(id)?.UpgradeTime > 0, 10f));
+                place.ShowBuilding();
+                Xunit.Assert.True(PlayerLoop.RunUntil(() => CapitalController.Instance.GetBuilding(id).Level == 1 && CapitalController.Instance.GetBuilding(id).UpgradeTime == 0, 10f));
+            }
         }
 
         // Squads placed in the player's zone from the unit cards, as the cards are tapped and the field touched.

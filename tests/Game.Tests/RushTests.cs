@@ -14,9 +14,10 @@ namespace Game.Tests
         [Fact]
         public void RaidSearchBattleGoldHistoryAndRating()
         {
-            server = Host.Program.Start(data, WithUnitBuildings);
-            Assert.True(PlayerLoop.RunUntil(LoggedIn, 30f));
-            TutorialEngine.Instance.Skip();
+            server = Host.Program.Start(data);
+            // The quarters and the shooting range, which open their units.
+            ToCapital();
+            Build(2, 7);
             OtherPlayer victim = new OtherPlayer(server);
             victim.Send("user_set_name", "name", "Victim");
             JsonNode balance = server.Static["rush"][0];
@@ -73,13 +74,13 @@ namespace Game.Tests
             Assert.True(PlayerLoop.RunUntil(() => opponent.gameObject.activeSelf && Idle(), 30f));
             Assert.Equal("Victim", opponent.NameLabel.text);
 
-            // The raid leaderboard of the week: the victim, who took more, then the player.
+            // The raid leaderboard of the week: the player, who took more (the victim a tenth of the gold left after the builds), then the victim.
             opponent.Close();
             Interface.Instance.RushWindowState(true);
             window.OpenRating();
             Assert.True(PlayerLoop.RunUntil(() => window.RatingLines[0].text.Length > 0, 30f));
             Assert.True(window.RatingLines[0].gameObject.activeInHierarchy);
-            Assert.Equal(new[] { "1. Victim  " + taken, "2. " + Player._Name + "  " + available }, window.RatingLines.Where(l => l.gameObject.activeSelf).Select(l => l.text));
+            Assert.Equal(new[] { "1. " + Player._Name + "  " + available, "2. Victim  " + taken }, window.RatingLines.Where(l => l.gameObject.activeSelf).Select(l => l.text));
         }
     }
 }

@@ -1,0 +1,84 @@
+using System.Linq;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The army through the program as the start joins it: the barracks' hires and queues, the embassy's premium units,
+    // the academy's unit levels, the hospital's wounded; the capital's buildings they need built by the game's path.
+    public class ArmyTests : ProgramRun
+    {
+        static JsonNode Row(GameServer.Server s, string table, int id) => s.Static[table].AsArray().First(c => (int)c["id"] == id);
+
+        static int Units(int unitId) => Player.UserUnits.Values.Count(u => u.unitID == unitId && u.unitIsHired);
+
+        [Fact]
+        public void HiresQueuedCancelledSpedUpAndEndedByTheirTimer()
+        {
+            // The town hall gives 30 command points; a shooter's hire (condition 36) lasts two seconds.
+            server = Host.Program.Start(data, s =>
+            {
+                Row(s, "capital_building", 1)["levels"][0]["stats"][0]["value"] = 30f;
+                Row(s, "conditions", 36)["time"] = 2;
+            });
+            ToCapital();
+            Build(2, 7);
+            Assert.Equal(450, Player.Gold);
+
+            // The quarters: unit 1's card chosen, hired twice; the queue shows both, its timer the whole queue's time.
+            Interface.Instance.OpenSwordersWindow();
+            BarrackWindow window = BarrackWindow.Instance;
+            Assert.Equal("11/30", window.cmdPointsText.text);
+            window.barrackCards.First(c => c.ID == 1).PressCard();
+            window.RightCard.PressHire();
+            Assert.True(PlayerLoop.RunUntil(() => Player.Gold == 350, 10f));
+            window.RightCard.PressHire();
+            Transform queue = ArmyTimerController.Instance.CardWaitContainer[1];
+            Assert.True(PlayerLoop.RunUntil(() => queue.GetComponentsInChildren<BarrackCardTimer>().Length == 2, 10f));
+            Assert.Equal(250, Player.Gold);
+            Assert.Equal(760, Player.Provision);
+            Assert.Equal("21/30", window.cmdPointsText.text);
+            Assert.True(window.TimeLeftHolder.activeSelf);
+            Assert.Matches("00:0(0:5[89]|1:00)", window.TimerLabel.text);
+
+            // The second hire cancelled: its price back; the first finished at once for a crystal.
+            queue.GetComponentsInChildren<BarrackCardTimer>().OrderBy(c => c.time).Last().removeItem();
+            Assert.True(PlayerLoop.RunUntil(() => queue.GetComponentsInChildren<BarrackCardTimer>().Length == 1 && Player.Gold == 350, 10f));
+            Assert.Equal("16/30", window.cmdPointsText.text);
+            window.PressSpeedUp();
+            Assert.True(PlayerLoop.RunUntil(() => Units(1) == 2, 10f));
+            Assert.Equal(49, Player.DonateCurrency);
+            Assert.Empty(queue.GetComponentsInChildren<BarrackCardTimer>());
+            Assert.False(window.TimeLeftHolder.activeSelf);
+
+            // The shooting range: a shooter hired joins the army when its timer ends.
+            Interface.Instance.OpenArcheryWindow();
+            window.barrackCards.First(c => c.ID == 9).PressCard();
+            window.RightCard.PressHire();
+            Assert.True(PlayerLoop.RunUntil(() => Player.Gold == 150, 10f));
+            Assert.Single(ArmyTimerController.Instance.CardWaitContainer[2].GetComponentsInChildren<BarrackCardTimer>());
+            Assert.True(PlayerLoop.RunUntil(() => Units(9) == 2, 10f));
+            Assert.Equal("22/30", window.cmdPointsText.text);
+            Assert.Equal("22/30", MainPanel.Instance.CommandPointsLabel.text);
+
+            // Another shooter costs 200 gold of the 150: the need-resources window names the 50 missing, nothing is sent.
+            window.RightCard.PressHire();
+            Assert.True(Interface.Instance.ResourceMessage.activeSelf);
+            Assert.Equal("50", Interface.Instance.GetResourceMessage().PointsLabel.text);
+            Interface.Instance.CloseResourceWindow();
+
+            // Back in the quarters: a swordsman fits (27/30), the next one not: the army points message, nothing is sent.
+            Interface.Instance.OpenSwordersWindow();
+            window.barrackCards.First(c => c.ID == 1).PressCard();
+            window.RightCard.PressHire();
+            Assert.True(PlayerLoop.RunUntil(() => Player.Gold == 50, 10f));
+            window.RightCard.PressHire();
+            Assert.True(Interface.Instance.ArmyPointsMessage.activeSelf);
+            ArmyLimitWindow limit = Interface.Instance.ArmyPointsMessage.GetComponent<ArmyLimitWindow>();
+            Assert.Equal(("3", "5"), (limit.AvaliableLabel.text, limit.RequiredLabel.text));
+            PlayerLoop.RunUntil(() => false, 0.5f);
+            Assert.Equal(50, Player.Gold);
+        }
+    }
+}
