@@ -80,5 +80,81 @@ namespace Game.Tests
             PlayerLoop.RunUntil(() => false, 0.5f);
             Assert.Equal(50, Player.Gold);
         }
+    
+        [Fact]
+        public void PremiumUnitHiredInTheEmbassyForItsPrice()
+        {
+            server = Host.Program.Start(data);
+            ToCapital();
+            Build(5);
+
+            // The embassy's first card chosen and hired: the premium unit joins the army for 500 gold and 30 crystals.
+            Interface.Instance.OpenEmbassyWindow();
+            PlayerLoop.RunFrame();
+            EmbassyWindow window = EmbassyWindow.Instance;
+            EmbassyCard[] cards = window.HireListRoot.GetComponentsInChildren<EmbassyCard>();
+            cards[0].PressCard();
+            Assert.Equal("500", window.RightPanelCard.PriceLabel.text);
+            window.PressHire();
+            Assert.True(PlayerLoop.RunUntil(() => Player.PremiumUnits.Count == 1, 10f));
+            Assert.Equal(1, Player.PremiumUnits.Values.Single().unitID);
+            Assert.Equal((700, 20), (Player.Gold, Player.DonateCurrency));
+
+            // The second costs 900 gold of the 700: nothing is sent. The first again: the server refuses its 30 crystals.
+            cards[1].PressCard();
+            Assert.Equal("900", window.RightPanelCard.PriceLabel.text);
+            window.PressHire();
+            Assert.True(ServerController.Instance.IsCommandReady("unit_donate_create"));
+            cards[0].PressCard();
+            window.PressHire();
+            Assert.False(ServerController.Instance.IsCommandReady("unit_donate_create"));
+            Assert.True(PlayerLoop.RunUntil(() => ServerController.Instance.IsCommandReady("unit_donate_create"), 10f));
+            Assert.Single(Player.PremiumUnits);
+            Assert.Equal((700, 20), (Player.Gold, Player.DonateCurrency));
+        }
+
+        [Fact]
+        public void UnitsUpgradedInTheAcademy()
+        {
+            // More gold to start with; the served static data, newer than the game's, has unit 4's level 2 need the academy's level 2.
+            server = Host.Program.Start(data, s =>
+            {
+                s.StaticVersion++;
+                s.Static["exp_level"][0]["reward_gold"] = 3000;
+                Row(s, "units", 4)["levels"][1]["upgrade_condition_id"] = 29;
+            });
+            ToCapital();
+            Build(2, 7, 9);
+            Assert.Equal(1650, Player.Gold);
+
+            // The quarters' swordsman and the shooting range's archer upgraded: their levels rise, 500 gold each.
+            Interface.Instance.OpenAcademiaWindow();
+            AcademiaWindow window = AcademiaWindow.Instance;
+            AcademiaCard Card(int id) => window.UpgradeCardList.First(c => c.ID == id && c.gameObject.activeSelf);
+            Assert.Equal("1", Card(1).LevelLabel.text);
+            Card(1).Upgrade();
+            Assert.True(PlayerLoop.RunUntil(() => BalanceController.Instance.GetUnitInfo(1).level == 2, 10f));
+            window.PressNavigation(2);
+            Card(9).Upgrade();
+            Assert.True(PlayerLoop.RunUntil(() => BalanceController.Instance.GetUnitInfo(9).level == 2, 10f));
+            Assert.Equal(650, Player.Gold);
+
+            // The window again: the swordsman's card shows level 2.
+            Interface.Instance.CloseAcademiaWindow();
+            Interface.Instance.OpenAcademiaWindow();
+            Assert.Equal("2", Card(1).LevelLabel.text);
+
+            // Unit 3's upgrade costs 1000 gold: the need-resources window names the 350 missing. Unit 4's needs the
+            // academy's level 2: its card says so, its upgrade is not sent.
+            Card(3).Upgrade();
+            Assert.True(Interface.Instance.ResourceMessage.activeSelf);
+            Assert.Equal("350", Interface.Instance.GetResourceMessage().PointsLabel.text);
+            Interface.Instance.CloseResourceWindow();
+            Assert.Equal("Academy\nlvl 2", Card(4).UnlockText.text);
+            Assert.True(Card(4).ClosedButton.activeSelf);
+            Card(4).Upgrade();
+            Assert.True(ServerController.Instance.IsCommandReady("unit_upgrade"));
+            Assert.Equal(1, BalanceController.Instance.GetUnitInfo(4).level);
+        }
     }
 }
