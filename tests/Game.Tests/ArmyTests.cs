@@ -80,7 +80,7 @@ namespace Game.Tests
             PlayerLoop.RunUntil(() => false, 0.5f);
             Assert.Equal(50, Player.Gold);
         }
-    
+
         [Fact]
         public void PremiumUnitHiredInTheEmbassyForItsPrice()
         {
