@@ -156,5 +156,32 @@ namespace Game.Tests
             Assert.True(ServerController.Instance.IsCommandReady("unit_upgrade"));
             Assert.Equal(1, BalanceController.Instance.GetUnitInfo(4).level);
         }
+    
+        [Fact]
+        public void UnitsOfABattleHealedFromTheHospital()
+        {
+            server = Host.Program.Start(data);
+            Assert.True(PlayerLoop.RunUntil(LoggedIn, 30f));
+            TutorialEngine.Instance.Skip();
+            int[] army = Player.UserUnits.Keys.OrderBy(id => id).ToArray();
+
+            // City 1 captured with the army: the squads sent into the battle lie in the hospital, also after a new start.
+            EnterCapture(1);
+            WinBattle();
+            HospitalController hospital = OnlineBuffer.Instance.hospitalController;
+            Assert.Equal(army, hospital.WoundedUnits.Keys.OrderBy(id => id));
+            Assert.Empty(Player.UserUnits);
+            RestartGame();
+            Assert.True(PlayerLoop.RunUntil(LoggedIn, 30f));
+            hospital = OnlineBuffer.Instance.hospitalController;
+            Assert.Equal(army, hospital.WoundedUnits.Keys.OrderBy(id => id));
+
+            // Healed: back in the army for half their hire price (a swordsman 100 gold and 20 provision, an archer 200 and 20).
+            int gold = Player.Gold, provision = Player.Provision;
+            ServerController.Instance.HospitalHeal(string.Join(",", hospital.WoundedUnits.Keys));
+            Assert.True(PlayerLoop.RunUntil(() => hospital.WoundedUnits.Count == 0, 10f));
+            Assert.Equal(army, Player.UserUnits.Where(u => u.Value.unitIsHired).Select(u => u.Key).OrderBy(id => id));
+            Assert.Equal((gold - 150, provision - 20), (Player.Gold, Player.Provision));
+        }
     }
 }

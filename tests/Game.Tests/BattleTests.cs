@@ -25,18 +25,9 @@ namespace Game.Tests
             Interface.Instance.CityCaptureWindow.GetComponent<CityCaptureWindow>().PressCapture();
             Assert.True(PlayerLoop.RunUntil(() => BattleMap.Instance != null && BattleMap.Instance.MapLoaded && BattleController.Instance.EnemySquads.Count > 0, 30f));
 
-            // Each card tapped, then the field inside the player's zone, while the command points last; then the start button.
+            // The army placed while the command points last; then the start button.
             BattleController battle = BattleController.Instance;
-            Vector3 zone = PlayerZone.Instance.ZoneRect.transform.position;
-            for (int placed = 0; UnitPanel.Instance.CardsArray.Any(c => UnitPanel.Instance.HasPointsForCurrentSquad(c.UnitID)); placed++)
-            {
-                UnitPanelCard card = UnitPanel.Instance.CardsArray[placed % UnitPanel.Instance.CardsArray.Length];
-                if (!UnitPanel.Instance.HasPointsForCurrentSquad(card.UnitID))
-                    continue;
-                card.CardButton.onClick.Invoke();
-                BattleInterface.Instance.CreateSquad(zone + new Vector3(-4f + 2f * (placed % 5), 0f, 0f), BattleInterface.Instance.SquadSelected, Vector3.zero, false);
-                battle.SubstractArmyPoints(card.Cost);
-            }
+            PlaceArmy();
             Dictionary<Squad, Vector3> start = battle.AllSquads.ToDictionary(s => s, s => s.transform.position);
             int enemyTypes = battle.EnemySquads.Select(s => s.UnitID).Distinct().Count();
             BattleInterface.Instance.StartBattle();

@@ -87,6 +87,39 @@ namespace Game.Tests
             }
         }
 
+        // A city's capture begun from the world map: the city tapped, the capture window's button; the battle scene loaded.
+        protected static void EnterCapture(int cityId)
+        {
+            MapController.Instance.MapRootObject.GetComponentsInChildren<Building>().First(b => b.StaticCityID == cityId).OnPress();
+            Interface.Instance.CityCaptureWindow.GetComponent<CityCaptureWindow>().PressCapture();
+            Xunit.Assert.True(PlayerLoop.RunUntil(() => BattleMap.Instance != null && BattleMap.Instance.MapLoaded && BattleController.Instance.EnemySquads.Count > 0, 30f));
+        }
+
+        // Each card tapped, then the field inside the player's zone, while the command points last.
+        protected static void PlaceArmy()
+        {
+            Vector3 zone = PlayerZone.Instance.ZoneRect.transform.position;
+            for (int placed = 0; UnitPanel.Instance.CardsArray.Any(c => UnitPanel.Instance.HasPointsForCurrentSquad(c.UnitID)); placed++)
+            {
+                UnitPanelCard card = UnitPanel.Instance.CardsArray[placed % UnitPanel.Instance.CardsArray.Length];
+                if (!UnitPanel.Instance.HasPointsForCurrentSquad(card.UnitID))
+                    continue;
+                card.CardButton.onClick.Invoke();
+                BattleInterface.Instance.CreateSquad(zone + new Vector3(-4f + 2f * (placed % 5), 0f, 0f), BattleInterface.Instance.SquadSelected, Vector3.zero, false);
+                BattleController.Instance.SubstractArmyPoints(card.Cost);
+            }
+        }
+
+        // The battle fought with the army placed, until its result shows on the main scene: a victory.
+        protected static void WinBattle()
+        {
+            PlaceArmy();
+            BattleInterface.Instance.StartBattle();
+            Time.timeScale = 5f;
+            Xunit.Assert.True(PlayerLoop.RunUntil(() => Interface.Instance.VictoryWindow.activeSelf || Interface.Instance.LoseWindow.activeSelf, 120f));
+            Xunit.Assert.True(Interface.Instance.VictoryWindow.activeSelf);
+        }
+
         // Squads placed in the player's zone from the unit cards, as the cards are tapped and the field touched.
         protected static void PlaceSquads(UnitPanelCard[] cards)
         {
