@@ -20,8 +20,6 @@ namespace GameServer
     {
         /// <summary>The common science's bonus that shortens the hires (HireCard reads it from branch 3).</summary>
         const int HireTimeBonus = 19;
-        /// <summary>The spells selected at once: the battle's spell buttons.</summary>
-        const int SelectedSpells = 3;
 
         void ScienceCommands()
         {
@@ -87,14 +85,12 @@ namespace GameServer
             return new JsonObject { ["user_model"] = user.Model(), ["magic"] = User.List(user.Magic) };
         }
 
-        /// <summary>A learned spell selected for battle (while fewer than the spell buttons are), or deselected.</summary>
+        /// <summary>A learned spell selected for battle, or deselected.</summary>
         JsonObject MagicSelect(User user, NameValueCollection form, int selected)
         {
             var owned = user.Magic.FirstOrDefault(m => (int)m["id"] == Int(form["user_magic_id"]));
             if (owned == null)
                 return Error(602, "no such spell");
-            if (selected == 1 && (int)owned["is_selected"] == 0 && user.Magic.Count(m => (int)m["is_selected"] == 1) >= SelectedSpells)
-                return Error(603, "all spell places taken");
             owned["is_selected"] = selected;
             return new JsonObject { ["user_model"] = user.Model(), ["magic"] = User.List(user.Magic) };
         }
