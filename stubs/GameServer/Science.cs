@@ -1,7 +1,6 @@
 // Stand-in for the War Spirit game server: the sciences (the alchemist's common science, the war office's unit science)
 // and the magic (spells learned for magic dust, selected for battle); each answer computed from the player's state and
 // the static data.
-using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;

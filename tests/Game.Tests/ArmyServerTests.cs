@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Xunit;
@@ -6,19 +5,8 @@ using Xunit;
 namespace Game.Tests
 {
     // The rules of the server stand-in that the army, the sciences and the magic rest on, played by a player over its commands.
-    public class ArmyServerTests : IDisposable
+    public class ArmyServerTests : ServerRun
     {
-        readonly GameServer.Server server = Host.Program.StartServer();
-
-        public void Dispose()
-        {
-            server.Dispose();
-        }
-
-        static string Status(JsonNode answer) => (string)answer["status"];
-
-        static int Value(JsonNode answer, string key) => (int)answer["user_model"][key];
-
         // A capital building built at once (free while the player has not finished the tutorial); its id on the server.
         static string Build(OtherPlayer p, int id)
         {

@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Xunit;
@@ -6,19 +5,8 @@ using Xunit;
 namespace Game.Tests
 {
     // The rules of the server stand-in that the league and the raids rest on, played by players over its commands.
-    public class LeagueRushServerTests : IDisposable
+    public class LeagueRushServerTests : ServerRun
     {
-        readonly GameServer.Server server = Host.Program.StartServer();
-
-        public void Dispose()
-        {
-            server.Dispose();
-        }
-
-        static string Status(JsonNode answer) => (string)answer["status"];
-
-        static int Value(JsonNode answer, string key) => (int)answer["user_model"][key];
-
         int Constant(string name) => (int)server.Static["constants"].AsArray().First(c => (string)c["name"] == name)["value"];
 
         // Fights only in the second phase, each other member once and only the one found; the reward only in the third

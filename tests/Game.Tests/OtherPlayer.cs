@@ -35,4 +35,19 @@ namespace Game.Tests
             return JsonNode.Parse(answer.Content.ReadAsStringAsync().Result);
         }
     }
+
+    // The server stand-in alone, in-process, for the tests of its rules played by players over its commands.
+    public abstract class ServerRun : System.IDisposable
+    {
+        protected readonly GameServer.Server server = Host.Program.StartServer();
+
+        public void Dispose()
+        {
+            server.Dispose();
+        }
+
+        protected static string Status(JsonNode answer) => (string)answer["status"];
+
+        protected static int Value(JsonNode answer, string key) => (int)answer["user_model"][key];
+    }
 }
