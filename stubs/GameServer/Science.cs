@@ -22,8 +22,8 @@ namespace GameServer
 
         void ScienceCommands()
         {
-            commands["science_common_upgrade"] = ScienceCommonUpgrade;
-            commands["science_unit_upgrade"] = ScienceUnitUpgrade;
+            commands["science_common_upgrade"] = (u, f) => Learn(u, u.ScienceCommon, "science_common", f);
+            commands["science_unit_upgrade"] = (u, f) => Learn(u, u.ScienceUnit, "science_unit", f);
             commands["magic_upgrade"] = MagicUpgrade;
             commands["magic_select"] = (u, f) => MagicSelect(u, f, 1);
             commands["magic_deselect"] = (u, f) => MagicSelect(u, f, 0);
@@ -37,10 +37,14 @@ namespace GameServer
                 .SelectMany(up => up["bonus"].AsArray()).Where(b => (int)b["bonus_id"] == bonusId).Sum(b => (float)b["value"]);
         }
 
-        /// <summary>An upgrade learned once: its unlock condition met (the building's level, the science before it), its price paid.</summary>
-        JsonObject Learn(User user, JsonNode upgrade, List<JsonObject> learned, string list)
+        /// <summary>
+        /// A science's upgrade (science_common or science_unit, as the request names it) learned once: its unlock condition
+        /// met (the building's level, the science before it), its price paid.
+        /// </summary>
+        JsonObject Learn(User user, List<JsonObject> learned, string science, NameValueCollection form)
         {
-            string key = list + "_upgrade_id";
+            string key = science + "_upgrade_id";
+            var upgrade = Static[science].AsArray().SelectMany(s => s["upgrades"].AsArray()).FirstOrDefault(up => (int)up["id"] == Int(form[key]));
             if (upgrade == null || learned.Any(s => (int)s[key] == (int)upgrade["id"]))
                 return Error(601, "no such upgrade to learn");
             if (!user.Meets(StaticRow("conditions", (int)upgrade["unlock_condition_id"])))
@@ -48,22 +52,7 @@ namespace GameServer
             if (!user.Pay(new[] { StaticRow("conditions", (int)upgrade["upgrade_condition_id"]) }))
                 return Error(407, "not enough resources");
             learned.Add(new JsonObject { ["id"] = user.NextId(), ["user_id"] = user.Id, [key] = (int)upgrade["id"] });
-            return new JsonObject { ["user_model"] = user.Model(), [list] = User.List(learned) };
-        }
-
-        JsonObject ScienceCommonUpgrade(User user, NameValueCollection form)
-        {
-            var upgrade = Static["science_common"].AsArray().SelectMany(s => s["upgrades"].AsArray()).FirstOrDefault(up => (int)up["id"] == Int(form["science_common_upgrade_id"]));
-            return Learn(user, upgrade, user.ScienceCommon, "science_common");
-        }
-
-        /// <summary>A branch of the unit science is learned in its order: only its first upgrade not learned yet.</summary>
-        JsonObject ScienceUnitUpgrade(User user, NameValueCollection form)
-        {
-            int id = Int(form["science_unit_upgrade_id"]);
-            var branch = Static["science_unit"].AsArray().FirstOrDefault(s => s["upgrades"].AsArray().Any(up => (int)up["id"] == id));
-            var next = branch?["upgrades"].AsArray().FirstOrDefault(up => !user.ScienceUnit.Any(s => (int)s["science_unit_upgrade_id"] == (int)up["id"]));
-            return Learn(user, next != null && (int)next["id"] == id ? next : null, user.ScienceUnit, "science_unit");
+            return new JsonObject { ["user_model"] = user.Model(), [science] = User.List(learned) };
         }
 
         /// <summary>A spell learned, or raised a level, for the magic dust of its next level's condition.</summary>

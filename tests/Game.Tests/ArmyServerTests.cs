@@ -54,9 +54,9 @@ namespace Game.Tests
             Assert.Equal(new[] { (int)built["id"] }, wounded.AsArray().Select(u => (int)u["id"]));
         }
 
-        // Unit levels, the sciences and the spells: each learned once, in order, where its building's level allows, for its price.
+        // Unit levels, the sciences and the spells: each learned once, where its building's level allows, for its price.
         [Fact]
-        public void Upgrades_in_order_once_where_the_buildings_allow()
+        public void Upgrades_once_where_the_buildings_allow_for_their_price()
         {
             server.Static["exp_level"][0]["reward_gold"] = 5000;
             OtherPlayer p = new OtherPlayer(server);
@@ -73,7 +73,6 @@ namespace Game.Tests
             Assert.Equal("error", Status(p.Send("science_common_upgrade", "science_common_upgrade_id", "1")));
 
             Build(p, 10);
-            Assert.Equal("error", Status(p.Send("science_unit_upgrade", "science_unit_upgrade_id", "2")));
             JsonNode learned = p.Send("science_unit_upgrade", "science_unit_upgrade_id", "1");
             Assert.Equal(Value(upgraded, "donate_currency") - 10, Value(learned, "donate_currency"));
             Assert.Equal("error", Status(p.Send("science_unit_upgrade", "science_unit_upgrade_id", "2")));
