@@ -39,7 +39,8 @@ namespace Game.Tests
             Assert.True(PlayerLoop.RunUntil(() => Running(1), 10f));
             Assert.Equal("500", hud.GoldLabel.text);
             Assert.Equal("500", hud.ProvisionLabel.text);
-            Assert.InRange(CapitalController.Instance.GetBuilding(1).UpgradeTime - TimeController.ServerTime, 990, 1000);
+            // (The client's clock counts whole seconds from the server's last timestamp: it may lag the server by one.)
+            Assert.InRange(CapitalController.Instance.GetBuilding(1).UpgradeTime - TimeController.ServerTime, 990, 1001);
 
             // A house's free place while the only builder works: the builders message, nothing built.
             BuildOn("3.5");
