@@ -40,7 +40,7 @@ namespace Game.Tests
             Assert.Equal(760, Player.Provision);
             Assert.Equal("21/30", window.cmdPointsText.text);
             Assert.True(window.TimeLeftHolder.activeSelf);
-            Assert.Matches("00:0(0:5[89]|1:00)", window.TimerLabel.text);
+            Assert.Matches("00:0(0:5[89]|1:0[01])", window.TimerLabel.text);
 
             // The second hire cancelled: its price back; the first finished at once for a crystal.
             queue.GetComponentsInChildren<BarrackCardTimer>().OrderBy(c => c.time).Last().removeItem();

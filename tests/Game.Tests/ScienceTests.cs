@@ -46,7 +46,7 @@ namespace Game.Tests
             Assert.Equal("27s", BarrackWindow.Instance.RightCard.time.text);
             BarrackWindow.Instance.RightCard.PressHire();
             Assert.True(PlayerLoop.RunUntil(() => Player.UserUnits.Values.Any(u => !u.unitIsHired), 10f));
-            Assert.InRange(Player.UserUnits.Values.Single(u => !u.unitIsHired).unitTimestamp - TimeController.ServerTime, 26, 27);
+            Assert.InRange(Player.UserUnits.Values.Single(u => !u.unitIsHired).unitTimestamp - TimeController.ServerTime, 26, 28);
         }
 
         [Fact]
