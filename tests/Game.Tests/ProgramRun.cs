@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using Xunit;
 
 namespace Game.Tests
 {
@@ -65,10 +66,10 @@ namespace Game.Tests
         // Logged in, the tutorial skipped (its steps stored: speed-ups are paid), the capital map shown.
         protected void ToCapital()
         {
-            Xunit.Assert.True(PlayerLoop.RunUntil(LoggedIn, 30f));
+            Assert.True(PlayerLoop.RunUntil(LoggedIn, 30f));
             TutorialEngine.Instance.Skip();
             Interface.Instance.ToCapitalMap();
-            Xunit.Assert.True(PlayerLoop.RunUntil(() => OnlineBuffer.Instance.MyTutorials.ContainsKey(320), 10f));
+            Assert.True(PlayerLoop.RunUntil(() => OnlineBuffer.Instance.MyTutorials.ContainsKey(320), 10f));
         }
 
         // Capital buildings built by the game's path: each one's place on the capital map tapped, its build button, the
@@ -81,9 +82,9 @@ namespace Game.Tests
                 place.ShowBuilding();
                 CapitalMap.Instance.BuildButtons.GetComponent<BuildButtons>().Build();
                 CapitalBuildingWindow.Instance.Build();
-                Xunit.Assert.True(PlayerLoop.RunUntil(() => CapitalController.Instance.GetBuilding(id)?.UpgradeTime > 0, 10f));
+                Assert.True(PlayerLoop.RunUntil(() => CapitalController.Instance.GetBuilding(id)?.UpgradeTime > 0, 10f));
                 place.ShowBuilding();
-                Xunit.Assert.True(PlayerLoop.RunUntil(() => CapitalController.Instance.GetBuilding(id).Level == 1 && CapitalController.Instance.GetBuilding(id).UpgradeTime == 0, 10f));
+                Assert.True(PlayerLoop.RunUntil(() => CapitalController.Instance.GetBuilding(id).Level == 1 && CapitalController.Instance.GetBuilding(id).UpgradeTime == 0, 10f));
             }
         }
 
@@ -92,7 +93,7 @@ namespace Game.Tests
         {
             MapController.Instance.MapRootObject.GetComponentsInChildren<Building>().First(b => b.StaticCityID == cityId).OnPress();
             Interface.Instance.CityCaptureWindow.GetComponent<CityCaptureWindow>().PressCapture();
-            Xunit.Assert.True(PlayerLoop.RunUntil(() => BattleMap.Instance != null && BattleMap.Instance.MapLoaded && BattleController.Instance.EnemySquads.Count > 0, 30f));
+            Assert.True(PlayerLoop.RunUntil(() => BattleMap.Instance != null && BattleMap.Instance.MapLoaded && BattleController.Instance.EnemySquads.Count > 0, 30f));
         }
 
         // Each card tapped, then the field inside the player's zone, while the command points last.
@@ -116,8 +117,8 @@ namespace Game.Tests
             PlaceArmy();
             BattleInterface.Instance.StartBattle();
             Time.timeScale = 5f;
-            Xunit.Assert.True(PlayerLoop.RunUntil(() => Interface.Instance.VictoryWindow.activeSelf || Interface.Instance.LoseWindow.activeSelf, 120f));
-            Xunit.Assert.True(Interface.Instance.VictoryWindow.activeSelf);
+            Assert.True(PlayerLoop.RunUntil(() => Interface.Instance.VictoryWindow.activeSelf || Interface.Instance.LoseWindow.activeSelf, 120f));
+            Assert.True(Interface.Instance.VictoryWindow.activeSelf);
         }
 
         // Squads placed in the player's zone from the unit cards, as the cards are tapped and the field touched.
