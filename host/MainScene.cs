@@ -182,6 +182,8 @@ namespace Host
             { "CurExpeditionWindow.curExpeditionUnits", ExpeditionSlots },
             { "CurExpeditionWindow.returnPrice", 2 },
             { "ExpeditionHistoryCard.states", Enum.GetValues(typeof(ExpeditionHistoryCardState)).Length },
+            { "AcademiaWindow.UpgradeCardList", 8 },
+            { "CardParameters.Parameters", 7 },
         };
 
         // The components of the objects of GameObject fields (prefabs among them) and of the game classes' own objects.
@@ -225,6 +227,8 @@ namespace Host
             { "Interface.StockButton", new[] { typeof(StockButton) } },
             { "ExpeditionAddCommander.prefab", new[] { typeof(ExpeditionCommanderAddSlot) } },
             { "CurExpeditionWindow.returningContainer", new[] { typeof(Text) } },
+            { "AcademiaCard", new[] { typeof(CardParameters), typeof(Image), typeof(Animator) } },
+            { "WarScienceCard", new[] { typeof(UIRotation) } },
         };
 
         const int HexTypes = 13;
@@ -262,6 +266,8 @@ namespace Host
             root.GetComponentInChildren<ServerController>().FakeID = false;
 
             Interface ui = root.GetComponentInChildren<Interface>();
+            // The alchemist's window plays its animation: its Animator is there before the window's Awake looks for it.
+            ui.AlchemistWindow.AddComponent<Animator>();
             foreach (KeyValuePair<string, Type> w in Windows)
             {
                 GameObject window = (GameObject)typeof(Interface).GetField(w.Key, Flags).GetValue(ui);
@@ -332,6 +338,7 @@ namespace Host
             Child(newExpedition, "addUnitsPanel", typeof(ExpeditionAddPanel)).SetActive(false);
             Child(newExpedition, "addCommandersPanel", typeof(ExpeditionAddCommander)).SetActive(false);
 
+            Sciences(ui);
             SceneWiring.Wire(root, Sizes, Holds);
             ClanScene.Build(root);
 
@@ -456,6 +463,25 @@ namespace Host
                 BuildingCard card = Child(ui.BuildCity, "Card" + i, typeof(BuildingCard)).GetComponent<BuildingCard>();
                 card.ID = i;
                 ui.BuildCity.GetComponent<BuildWindow>().CardList.Add(card);
+            }
+        }
+
+        // The war office's cards, one for each unit type's branch; message 4's cards, one for each capital building it may ask for.
+        static void Sciences(Interface ui)
+        {
+            for (int type = 1; type <= 4; type++)
+            {
+                WarScienceCard card = Child(ui.WarOffice, "Branch" + type, typeof(WarScienceCard)).GetComponent<WarScienceCard>();
+                card.ID = type;
+                ui.WarOffice.GetComponent<WarOfficeWindow>().CardList.Add(card);
+            }
+            NeedBuildingWindow need = (NeedBuildingWindow)ui.GetMessageWindow(4);
+            need.CardList = new List<BuildingRequestCard>();
+            foreach (int id in UniqueBuildings.Concat(PlacedBuildings.Select(b => b[0]).Distinct()))
+            {
+                BuildingRequestCard card = Child(need.gameObject, "Building" + id, typeof(BuildingRequestCard)).GetComponent<BuildingRequestCard>();
+                card.BuildingID = id;
+                need.CardList.Add(card);
             }
         }
 

@@ -41,6 +41,7 @@ namespace GameServer
             ClanCommands(); ClanWarCommands(); ChatCommands();
             ShopCommands(commands);
             ExpeditionCommands(commands);
+            ArmyCommands(); ScienceCommands();
         }
 
         public void Start()
