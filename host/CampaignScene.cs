@@ -60,6 +60,33 @@ namespace Host
             story.gameObject.SetActive(false);
 
             Tutorial(root, ui);
+            AdditionalTutorials(root);
+        }
+
+        // The additional tutorials, one after the other once the first is done (their static order): capture city 1, build
+        // a house, hire unit 1, the town hall at level 2, a building in city 1, unit 1 at level 2; a hint for each step of
+        // a chain; the reward button collects.
+        static readonly (string name, int target, int building, int value, int steps)[] Chains =
+        {
+            (AdditionalTutor.CAPTURE, 1, 0, 0, 2), (AdditionalTutor.BUILD_CAPITAL, 0, 3, 1, 3), (AdditionalTutor.HIRE, 1, 2, 0, 4),
+            (AdditionalTutor.UPGRADE_CAPITAL, 0, 1, 2, 3), (AdditionalTutor.BUILD_IN, 1, 0, 1, 3), (AdditionalTutor.UPGRADE_UNIT, 1, 9, 2, 3),
+        };
+
+        static void AdditionalTutorials(GameObject root)
+        {
+            AdditionalTutor tutor = root.GetComponentInChildren<AdditionalTutor>();
+            tutor.Chains = new AdditionalTutor.Chain[Chains.Length];
+            for (int i = 0; i < Chains.Length; i++)
+            {
+                var c = Chains[i];
+                AdditionalTutor.Chain chain = tutor.Chains[i] = new AdditionalTutor.Chain { TutorialID = 1009 + i, Name = c.name, TargetID = c.target, BuildingID = c.building, TargetValue = c.value };
+                chain.StepHints = new GameObject[c.steps];
+                for (int step = 0; step < c.steps; step++)
+                    (chain.StepHints[step] = Child(tutor.TutorPanel, c.name + "Hint" + (step + 1))).SetActive(false);
+            }
+            tutor.RewardButton.AddComponent<Image>();
+            tutor.RewardButton.AddComponent<Button>().onClick.AddListener(tutor.CollectReward);
+            tutor.TutorPanel.SetActive(false);
         }
 
         // The tutorial's steps (those TutorialEngine.SwitchMethods handles): each shows its text; a step with a target puts

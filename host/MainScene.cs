@@ -169,6 +169,23 @@ namespace Host
             { "ChatWindow.ChatScroll", 3 },
             { "Storage.ResourcesIco", Enum.GetValues(typeof(ResourceType)).Length },
             { "StorylineController.winLoose", 2 },
+            { "PremiumShop.allProducts", 5 },
+            { "ChainChestsWindow.chainCards", 3 },
+            { "ChainChestCard.bgSprites", 2 },
+            { "DailyChestPanel.rewards", 5 },
+            { "ExpeditionController.bgSprites", Enum.GetValues(typeof(ExpeditionSlotState)).Length },
+            { "ExpeditionController.commandersIco", 3 },
+            { "ExpeditionController.icoColors", 2 },
+            { "NewExpeditionWindow.unitSlots", ExpeditionSlots },
+            { "NewExpeditionWindow.commanderSlots", 3 },
+            { "NewExpeditionWindow.commanderBonuses", 3 },
+            { "ExpeditionAddPanel.expeditionUnits", 24 },
+            { "CurExpeditionWindow.historyCards", 20 },
+            { "CurExpeditionWindow.curExpeditionUnits", ExpeditionSlots },
+            { "CurExpeditionWindow.returnPrice", 2 },
+            { "ExpeditionHistoryCard.states", Enum.GetValues(typeof(ExpeditionHistoryCardState)).Length },
+            { "AcademiaWindow.UpgradeCardList", 8 },
+            { "CardParameters.Parameters", 7 },
         };
 
         // The components of the objects of GameObject fields (prefabs among them) and of the game classes' own objects.
@@ -208,12 +225,32 @@ namespace Host
             { "TreasuryWindow.ProdIco", new[] { typeof(Image) } },
             { "ClanTopList.AdminButtons", new[] { typeof(ClanAdminButtons) } },
             { "ClanWindow.ClanSearchHolder", new[] { typeof(ClanSearchWindow) } },
+            { "ProductCard", new[] { typeof(PriceUpdater) } },
+            { "Interface.StockButton", new[] { typeof(StockButton) } },
+            { "ExpeditionAddCommander.prefab", new[] { typeof(ExpeditionCommanderAddSlot) } },
+            { "CurExpeditionWindow.returningContainer", new[] { typeof(Text) } },
+            { "AcademiaCard", new[] { typeof(CardParameters), typeof(Image), typeof(Animator) } },
+            { "WarScienceCard", new[] { typeof(UIRotation) } },
         };
 
         const int HexTypes = 13;
         // The leagues of the static data (three divisions each), the raids a history window shows.
         const int BasicLeagues = 3;
         const int HistoryCards = 5;
+
+        const int ExpeditionSlots = 4;
+
+        // The packs the premium shop's cards sell, on each tab (PremiumShop.ShopTabs: sales, gold, crystals, provision).
+        static readonly string[][] ShopTabs =
+        {
+            new[] { "com.telrara.warspirit.pack2", "com.telrara.warspirit.pack3" },
+            new[] { "com.telrara.warspirit.gold1" },
+            new[] { "com.telrara.warspirit.pack1" },
+            new[] { "com.telrara.warspirit.prod1" },
+        };
+
+        // Arrays whose elements are the children of one object, in order (the code reads their sibling index).
+        static readonly string[] InOrder = { "ChainChestsWindow.chainCards", "NewExpeditionWindow.unitSlots", "NewExpeditionWindow.commanderSlots" };
 
         public static void Build()
         {
@@ -231,6 +268,8 @@ namespace Host
             root.GetComponentInChildren<ServerController>().FakeID = false;
 
             Interface ui = root.GetComponentInChildren<Interface>();
+            // The alchemist's window plays its animation: its Animator is there before the window's Awake looks for it.
+            ui.AlchemistWindow.AddComponent<Animator>();
             foreach (KeyValuePair<string, Type> w in Windows)
             {
                 GameObject window = (GameObject)typeof(Interface).GetField(w.Key, Flags).GetValue(ui);
@@ -290,6 +329,18 @@ namespace Host
             }
 
             Capital(root, ui);
+            // On the world map: the expedition ship and the daily chest (its reward panel on the interface).
+            Child(ui.WorldMap, "ExpeditionShip", typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(ExpeditionShip));
+            DailyChest chest = Child(ui.WorldMap, "DailyChest", typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(DailyChest)).GetComponent<DailyChest>();
+            Child(ui.gameObject, "DailyChestPanel", typeof(DailyChestPanel)).SetActive(false);
+            ui.GetMessageWindow(11).gameObject.AddComponent<GameExitDialogue>();
+            ui.StockButton.SetActive(false);
+            // The new expedition window's add panels (opened when a slot is tapped); the commander cards' prefab points at its panel.
+            GameObject newExpedition = (GameObject)typeof(Interface).GetField("newExpeditionWindow", Flags).GetValue(ui);
+            Child(newExpedition, "addUnitsPanel", typeof(ExpeditionAddPanel)).SetActive(false);
+            Child(newExpedition, "addCommandersPanel", typeof(ExpeditionAddCommander)).SetActive(false);
+
+            Sciences(ui);
             SceneWiring.Wire(root, Sizes, Holds);
             ClanScene.Build(root);
 
@@ -329,6 +380,36 @@ namespace Host
                 card.transform.SetParent(buildersWindow.transform, false);
             // Its store button pays for a builder with real money (a product whose id names a worker, as processBuy reads it).
             Child(buildersWindow, "BuyWorker", typeof(PriceUpdater)).GetComponent<PriceUpdater>().BundleID = "worker";
+
+            // The shop's cards on their tabs, each selling its pack.
+            PremiumShop shop = ui.PremiumShopWindow.GetComponent<PremiumShop>();
+            GameObject[] tabs = { shop.SaleStuff, shop.GoldStuff, shop.CrystalStuff, shop.ProdStuff };
+            ProductCard[] products = (ProductCard[])typeof(PremiumShop).GetField("allProducts", Flags).GetValue(shop);
+            for (int tab = 0, n = 0; tab < tabs.Length; tab++)
+                foreach (string pack in ShopTabs[tab])
+                {
+                    products[n].transform.SetParent(tabs[tab].transform, false);
+                    products[n++].GetComponent<PriceUpdater>().BundleID = pack;
+                }
+
+            foreach (string key in InOrder)
+            {
+                string[] names = key.Split('.');
+                Component owner = Array.Find(root.GetComponentsInChildren<MonoBehaviour>(true), c => c.GetType().Name == names[0]);
+                GameObject parent = Child(owner.gameObject, names[1]);
+                foreach (Component element in (Array)owner.GetType().GetField(names[1], Flags).GetValue(owner))
+                    element.transform.SetParent(parent.transform, false);
+            }
+
+            // The chain offer's button is the HUD's; the bonus chests' cards are their window's content.
+            typeof(ChainChestsController).GetField("button", Flags).SetValue(root.GetComponentInChildren<ChainChestsController>(), root.GetComponentInChildren<MainPanel>().dailyOfferBtn);
+            GameObject bonusChestsWindow = (GameObject)typeof(Interface).GetField("bonusChestsWindow", Flags).GetValue(ui);
+            foreach (ChestsBonusCard card in (ChestsBonusCard[])typeof(ChestsBonusController).GetField("cards", Flags).GetValue(root.GetComponentInChildren<ChestsBonusController>()))
+                card.transform.SetParent(bonusChestsWindow.transform, false);
+
+            // The chest is tapped as a sprite button and shows while its feature is unlocked.
+            ((UnityEngine.Events.UnityEvent)typeof(SpriteButton).GetField("action", Flags).GetValue(chest)).AddListener(chest.Click);
+            root.GetComponentInChildren<LockController>().GetLockObject(LockController.LockObject.LockObjectType.DailyBonus).Targets.Add(chest.gameObject);
         }
 
         // The capital map's buildings: the unique ones on place 0, the houses (3) and the windmills (17) on the places
@@ -385,6 +466,25 @@ namespace Host
                 BuildingCard card = Child(ui.BuildCity, "Card" + i, typeof(BuildingCard)).GetComponent<BuildingCard>();
                 card.ID = i;
                 ui.BuildCity.GetComponent<BuildWindow>().CardList.Add(card);
+            }
+        }
+
+        // The war office's cards, one for each unit type's branch; message 4's cards, one for each capital building it may ask for.
+        static void Sciences(Interface ui)
+        {
+            for (int type = 1; type <= 4; type++)
+            {
+                WarScienceCard card = Child(ui.WarOffice, "Branch" + type, typeof(WarScienceCard)).GetComponent<WarScienceCard>();
+                card.ID = type;
+                ui.WarOffice.GetComponent<WarOfficeWindow>().CardList.Add(card);
+            }
+            NeedBuildingWindow need = (NeedBuildingWindow)ui.GetMessageWindow(4);
+            need.CardList = new List<BuildingRequestCard>();
+            foreach (int id in UniqueBuildings.Concat(PlacedBuildings.Select(b => b[0]).Distinct()))
+            {
+                BuildingRequestCard card = Child(need.gameObject, "Building" + id, typeof(BuildingRequestCard)).GetComponent<BuildingRequestCard>();
+                card.BuildingID = id;
+                need.CardList.Add(card);
             }
         }
 

@@ -40,6 +40,9 @@ namespace GameServer
             CapitalCommands(commands);
             ClanCommands(); ClanWarCommands(); ChatCommands();
             MapCommands(); QuestCommands(); StorylineCommands();
+            ShopCommands(commands);
+            ExpeditionCommands(commands);
+            ArmyCommands(); ScienceCommands();
         }
 
         public void Start()

@@ -38,7 +38,7 @@ namespace GameServer
             return new JsonObject { ["user_model"] = user.Model(), ["units"] = User.List(user.Units), ["storyline"] = User.List(user.Storyline) };
         }
 
-        /// <summary>The reward of a tutorial step done (its experience and resources), collected once.</summary>
+        /// <summary>The reward of a tutorial step done (its experience and resources, its reward's squads), collected once.</summary>
         JsonObject TutorialReward(User user, NameValueCollection form)
         {
             var done = user.Tutorial.FirstOrDefault(t => (int)t["id"] == Int(form["user_tutorial_id"]));
@@ -50,6 +50,7 @@ namespace GameServer
             user.Gems += (int)info["reward_gems"];
             user.DonateCurrency += (int)info["reward_donate_currency"];
             user.AddExp((int)info["reward_exp"]);
+            GiveUnits(user, (int?)StaticRow("rewards", (int)info["reward_id"])?["unit_count"] ?? 0);
             return new JsonObject { ["user_model"] = user.Model(), ["tutorial"] = User.List(user.Tutorial), ["units"] = User.List(user.Units) };
         }
     }

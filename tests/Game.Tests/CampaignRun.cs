@@ -5,47 +5,55 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // A program run for the campaign's jobs: the start past the tutorial, the world map's cities captured as the player
-    // does it (the city tapped, the capture window, the battle fought).
+    // A program run for the campaign's jobs: the start past the tutorial; squads hired in the barracks and cities
+    // captured as the player does it (the city tapped, the capture window, the island's last city confirmed, the battle).
     public abstract class CampaignRun : ProgramRun
     {
         protected void Login(Action<GameServer.Server> setup = null)
         {
             server = Host.Program.Start(data, setup);
-            Assert.True(PlayerLoop.RunUntil(LoggedIn, 30f));
-            TutorialEngine.Instance.Skip();
+            ToCapital();
+        }
+
+        // A served island 1 of city 1 alone, island 2 open once it is captured.
+        protected static void OneCityIsland(GameServer.Server s)
+        {
+            s.StaticVersion++;
+            s.Static["islands"][0]["cities"].AsArray().RemoveRange(1, 3);
+            s.Static["islands"][1]["condition_city_id"] = 1;
+            s.Static["islands"][1]["cities"][0]["condition_city_id"] = 1;
         }
 
         protected static Building City(int id) => MapController.Instance.MapRootObject.GetComponentsInChildren<Building>().First(b => b.StaticCityID == id);
 
-        // The battle scene loaded with its enemies.
-        protected static void WaitForBattle()
+        // Squads of a unit hired in its barracks (the unit's card, its hire button once a squad), ready when their timers end.
+        protected static void Hire(int unitId, int count)
         {
-            Assert.True(PlayerLoop.RunUntil(() => BattleMap.Instance != null && BattleMap.Instance.MapLoaded && BattleController.Instance.EnemySquads.Count > 0, 30f));
+            int hired = Player.UserUnits.Values.Count(u => u.unitID == unitId && u.unitIsHired);
+            Interface.Instance.OpenSwordersWindow();
+            BarrackWindow.Instance.barrackCards.First(c => c.ID == unitId).PressCard();
+            for (int i = 0; i < count; i++)
+            {
+                int gold = Player.Gold;
+                BarrackWindow.Instance.RightCard.PressHire();
+                Assert.True(PlayerLoop.RunUntil(() => Player.Gold < gold, 10f));
+            }
+            Assert.True(PlayerLoop.RunUntil(() => Player.UserUnits.Values.Count(u => u.unitID == unitId && u.unitIsHired) == hired + count, 20f));
+            Interface.Instance.CloseBarackWindow();
         }
 
-        // The open city captured: every squad the battle's points allow placed, the fight won; the victory window shows.
+        // The open city captured with the army there is: the capture window's button (the island's last city confirmed),
+        // the battle won; the victory window shows.
         protected static void Capture(int id)
         {
             City(id).OnPress();
             Interface.Instance.CityCaptureWindow.GetComponent<CityCaptureWindow>().PressCapture();
-            if (Interface.Instance.GetMessageWindow(MsgType.DIALOG_WITH_NO).gameObject.activeSelf)
-                Interface.Instance.GetMessageWindow(MsgType.DIALOG_WITH_NO).GetComponent<CaptureConfirmDialog>().Confirm();
-            WaitForBattle();
-            Vector3 zone = PlayerZone.Instance.ZoneRect.transform.position;
-            UnitPanelCard[] cards = UnitPanel.Instance.CardsArray;
-            for (int placed = 0; cards.Any(c => UnitPanel.Instance.HasPointsForCurrentSquad(c.UnitID)); placed++)
-            {
-                UnitPanelCard card = cards[placed % cards.Length];
-                if (!UnitPanel.Instance.HasPointsForCurrentSquad(card.UnitID))
-                    continue;
-                card.CardButton.onClick.Invoke();
-                BattleInterface.Instance.CreateSquad(zone + new Vector3(-4f + 2f * (placed % 5), 0f, 2f * (placed / 5)), BattleInterface.Instance.SquadSelected, Vector3.zero, false);
-                BattleController.Instance.SubstractArmyPoints(card.Cost);
-            }
-            BattleInterface.Instance.StartBattle();
-            Time.timeScale = 10f;
-            Assert.True(PlayerLoop.RunUntil(() => Interface.Instance.VictoryWindow.activeSelf && BalanceController.Instance.GetCityBalance(id).Captured == 1, 120f));
+            WarningWindow confirm = Interface.Instance.GetMessageWindow(MsgType.DIALOG_WITH_NO);
+            if (confirm.gameObject.activeSelf)
+                confirm.GetComponent<CaptureConfirmDialog>().Confirm();
+            Assert.True(PlayerLoop.RunUntil(() => BattleMap.Instance != null && BattleMap.Instance.MapLoaded && BattleController.Instance.EnemySquads.Count > 0, 30f));
+            WinBattle();
+            Assert.True(PlayerLoop.RunUntil(() => BalanceController.Instance.GetCityBalance(id).Captured == 1, 10f));
             Time.timeScale = 1f;
         }
     }

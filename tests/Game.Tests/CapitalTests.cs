@@ -12,15 +12,6 @@ namespace Game.Tests
     {
         static JsonNode Condition(GameServer.Server s, int id) => s.Static["conditions"].AsArray().First(c => (int)c["id"] == id);
 
-        // Logged in, tutorial skipped (its steps stored: speed-ups are paid), the capital map shown.
-        void ToCapital()
-        {
-            Assert.True(PlayerLoop.RunUntil(LoggedIn, 30f));
-            TutorialEngine.Instance.Skip();
-            Interface.Instance.ToCapitalMap();
-            Assert.True(PlayerLoop.RunUntil(() => OnlineBuffer.Instance.MyTutorials.ContainsKey(320), 10f));
-        }
-
         static CapitalBuildingObject OnMap(string key) => CapitalController.Instance.capitalBuildingObjects[key];
 
         // The building window's build of a free place (the building on it tapped, then its build button).
@@ -48,7 +39,8 @@ namespace Game.Tests
             Assert.True(PlayerLoop.RunUntil(() => Running(1), 10f));
             Assert.Equal("500", hud.GoldLabel.text);
             Assert.Equal("500", hud.ProvisionLabel.text);
-            Assert.InRange(CapitalController.Instance.GetBuilding(1).UpgradeTime - TimeController.ServerTime, 990, 1000);
+            // (The client's clock counts whole seconds from the server's last timestamp: it may lag the server by one.)
+            Assert.InRange(CapitalController.Instance.GetBuilding(1).UpgradeTime - TimeController.ServerTime, 990, 1001);
 
             // A house's free place while the only builder works: the builders message, nothing built.
             BuildOn("3.5");

@@ -16,8 +16,10 @@ namespace Game.Tests
         [Fact]
         public void TwoClansRegisterAreMatchedFightAndAreRewarded()
         {
-            // The players start with the quarters, which open their units for a battle against a player.
-            StartGame(s => s.Static["capital_building"].AsArray().First(b => (int)b["id"] == 2)["is_default"] = 1);
+            // The quarters, which open their units for a battle against a player.
+            server = Host.Program.Start(data);
+            ToCapital();
+            Build(2);
 
             // No clan: the clan war button shows the game's message.
             Interface.Instance.PressClanWar();
@@ -79,8 +81,7 @@ namespace Game.Tests
 
             // The war's end: at the game's next start the clan window offers the reward of the clan's place and result.
             server.MoveClanWarStart(Constant("CLAN_WAR_PHASE_FIGHT"));
-            RestartGame();
-            Assert.True(PlayerLoop.RunUntil(LoggedIn, 30f));
+            Restart();
             JsonNode place = server.Static["clan_war"].AsArray().First(r => (int)r["place_from"] == 2);
             JsonNode reward = server.Static["rewards"].AsArray().First(r => (int)r["id"] == (int)place[won ? "win_reward_id" : "lose_reward_id"]);
             int gold = Player.Gold;

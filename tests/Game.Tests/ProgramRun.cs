@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using Xunit;
 
 namespace Game.Tests
 {
@@ -62,14 +63,62 @@ namespace Game.Tests
             Directory.Delete(data, true);
         }
 
-        // The units of level 1 open where the player has their buildings: a fresh player here has them from the start
-        // (the served static data, newer than the game's own, makes them default buildings).
-        protected static void WithUnitBuildings(GameServer.Server s)
+        // Logged in, the tutorial skipped (its steps stored: speed-ups are paid), the capital map shown.
+        protected void ToCapital()
         {
-            s.StaticVersion++;
-            foreach (System.Text.Json.Nodes.JsonNode building in s.Static["capital_building"].AsArray())
-                if ((int)building["id"] == 2 || (int)building["id"] == 7)
-                    building["is_default"] = 1;
+            Assert.True(PlayerLoop.RunUntil(LoggedIn, 30f));
+            TutorialEngine.Instance.Skip();
+            Interface.Instance.ToCapitalMap();
+            Assert.True(PlayerLoop.RunUntil(() => OnlineBuffer.Instance.MyTutorials.ContainsKey(320), 10f));
+        }
+
+        // Capital buildings built by the game's path: each one's place on the capital map tapped, its build button, the
+        // building window's build; tapped again in its last minutes (sped up for free) until it stands.
+        protected static void Build(params int[] ids)
+        {
+            foreach (int id in ids)
+            {
+                CapitalBuildingObject place = CapitalController.Instance.capitalBuildingObjects[id + ".0"];
+                place.ShowBuilding();
+                CapitalMap.Instance.BuildButtons.GetComponent<BuildButtons>().Build();
+                CapitalBuildingWindow.Instance.Build();
+                Assert.True(PlayerLoop.RunUntil(() => CapitalController.Instance.GetBuilding(id)?.UpgradeTime > 0, 10f));
+                place.ShowBuilding();
+                Assert.True(PlayerLoop.RunUntil(() => CapitalController.Instance.GetBuilding(id).Level == 1 && CapitalController.Instance.GetBuilding(id).UpgradeTime == 0, 10f));
+            }
+        }
+
+        // A city's capture begun from the world map: the city tapped, the capture window's button; the battle scene loaded.
+        protected static void EnterCapture(int cityId)
+        {
+            MapController.Instance.MapRootObject.GetComponentsInChildren<Building>().First(b => b.StaticCityID == cityId).OnPress();
+            Interface.Instance.CityCaptureWindow.GetComponent<CityCaptureWindow>().PressCapture();
+            Assert.True(PlayerLoop.RunUntil(() => BattleMap.Instance != null && BattleMap.Instance.MapLoaded && BattleController.Instance.EnemySquads.Count > 0, 30f));
+        }
+
+        // Each card tapped, then the field inside the player's zone, while the command points last.
+        protected static void PlaceArmy()
+        {
+            Vector3 zone = PlayerZone.Instance.ZoneRect.transform.position;
+            for (int placed = 0; UnitPanel.Instance.CardsArray.Any(c => UnitPanel.Instance.HasPointsForCurrentSquad(c.UnitID)); placed++)
+            {
+                UnitPanelCard card = UnitPanel.Instance.CardsArray[placed % UnitPanel.Instance.CardsArray.Length];
+                if (!UnitPanel.Instance.HasPointsForCurrentSquad(card.UnitID))
+                    continue;
+                card.CardButton.onClick.Invoke();
+                BattleInterface.Instance.CreateSquad(zone + new Vector3(-4f + 2f * (placed % 5), 0f, 0f), BattleInterface.Instance.SquadSelected, Vector3.zero, false);
+                BattleController.Instance.SubstractArmyPoints(card.Cost);
+            }
+        }
+
+        // The battle fought with the army placed, until its result shows on the main scene: a victory.
+        protected static void WinBattle()
+        {
+            PlaceArmy();
+            BattleInterface.Instance.StartBattle();
+            Time.timeScale = 5f;
+            Assert.True(PlayerLoop.RunUntil(() => Interface.Instance.VictoryWindow.activeSelf || Interface.Instance.LoseWindow.activeSelf, 120f));
+            Assert.True(Interface.Instance.VictoryWindow.activeSelf);
         }
 
         // Squads placed in the player's zone from the unit cards, as the cards are tapped and the field touched.
@@ -84,15 +133,18 @@ namespace Game.Tests
             }
         }
 
-        // The game started again, as a new process would start it, against the same server and data folder.
-        protected void RestartGame()
+        // The next start of the program: a fresh process's state, the same server and saved data; logged in again.
+        protected void Restart()
         {
             PlayerLoop.Reset();
             restore.ForEach(r => r());
             Player._Name = string.Empty;
             Player.Level = 0;
+            // No language loaded yet, whatever a rule test left.
+            typeof(ServerController).GetField("LanguageLoaded", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
             Host.Program.DropDestroyedHandlers();
             Host.Program.LoadMain();
+            Assert.True(PlayerLoop.RunUntil(LoggedIn, 30f));
         }
 
         // Logged in (loading panel hidden), the name the server gave set, and no request pending (spinner off).

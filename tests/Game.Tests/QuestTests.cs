@@ -11,7 +11,8 @@ namespace Game.Tests
         [Fact]
         public void AQuestWonPaysItsRewardAndOpensTheNextGroup()
         {
-            Login(s => { WithUnitBuildings(s); s.Static["quest_groups"][0]["reputation_max"] = 25; });
+            Login(s => s.Static["quest_groups"][0]["reputation_max"] = 25);
+            Build(2, 7);
             GameServer.Server.Clock = 3600;
             Interface.Instance.OpenQuestWindow();
             QuestWindow window = Interface.Instance.QuestWindow.GetComponent<QuestWindow>();
@@ -22,7 +23,7 @@ namespace Game.Tests
             Console.WriteLine("card " + window.questCard.Name.text + " " + window.questCard.rewardGold.text + " pts " + window.questCard.questPoints.text);
             int gold = Player.Gold;
             window.startQuest();
-            WaitForBattle();
+            Assert.True(PlayerLoop.RunUntil(() => BattleMap.Instance != null && BattleMap.Instance.MapLoaded && BattleController.Instance.EnemySquads.Count > 0, 30f));
             Console.WriteLine("cards " + UnitPanel.Instance.CardsArray.Length + " " + string.Join(",", UnitPanel.Instance.CardsArray.Select(c => c.UnitID + ":" + c.Cost)) + " pts " + BattleController.Instance.ArmyPoints);
             PlaceSquads(UnitPanel.Instance.CardsArray);
             Console.WriteLine("mine " + BattleController.Instance.MySquads.Count);

@@ -39,7 +39,7 @@ namespace Game.Tests
             foreach (int s in new[] { 1, 2, 3, 4, 10, 20, 30, 40, 50, 60, 70, 80, 90, 91 }) ServerController.Instance.AddTurorialChainStep(s);
             ServerController.Instance.StartTutorialChain();
             Assert.True(PlayerLoop.RunUntil(() => OnlineBuffer.Instance.MyTutorials.ContainsKey(91), 10f));
-            RestartGame();
+            Restart();
             Assert.True(PlayerLoop.RunUntil(LoggedIn, 30f));
             Tap(100, 110);
             Tap(110);
