@@ -14,11 +14,16 @@ namespace Game.Tests
 
         static T Field<T>(string name) => (T)typeof(StorylineController).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(story);
 
-        // A tap on the storyline once it takes taps (its blocker gone).
-        static void Tap()
+        // The storyline takes taps: its blocker is gone.
+        static void Ready()
         {
             GameObject blocker = story.transform.Find("blockPanel").gameObject;
             Assert.True(PlayerLoop.RunUntil(() => !blocker.activeSelf, 10f));
+        }
+
+        static void Tap()
+        {
+            Ready();
             Input.Tap(Vector3.zero);
             PlayerLoop.RunFrame();
         }
@@ -36,7 +41,7 @@ namespace Game.Tests
             Text text = Field<Text>("messageText");
             Assert.Equal("A new island lies ahead. How do we land?", text.text);
             Tap();
-            Assert.True(PlayerLoop.RunUntil(() => Field<GameObject>("buttonsContent").activeSelf, 5f));
+            Ready();
             Button[] answers = Field<GameObject>("buttonsContent").GetComponentsInChildren<Button>();
             Assert.Equal(new[] { "Land at dawn", "Land at night" }, answers.Select(b => b.GetComponentInChildren<Text>().text));
 
