@@ -24,6 +24,13 @@ namespace Game.Tests
             s.Static["islands"][1]["cities"][0]["condition_city_id"] = 1;
         }
 
+        // The requests sent are answered (the spinner off).
+        protected static void Wait()
+        {
+            PlayerLoop.RunFrame();
+            Assert.True(PlayerLoop.RunUntil(() => !Interface.Instance.loadingCircle.Spinner.activeSelf, 10f));
+        }
+
         protected static Building City(int id) => MapController.Instance.MapRootObject.GetComponentsInChildren<Building>().First(b => b.StaticCityID == id);
 
         // Squads of a unit hired in its barracks (the unit's card, its hire button once a squad), ready when their timers end.
