@@ -113,6 +113,14 @@ namespace Host
             {
                 Child(holder, "Plague", typeof(Spells.Plague)), Child(holder, "Artillery", typeof(Spells.Artillery)), Child(holder, "Heal", typeof(Spells.Heal)),
             };
+            // A spell button's icon, by magic id: its image is its first child.
+            storage.SpellIconPrefabs = new List<GameObject>();
+            for (int magic = 1; magic <= 2; magic++)
+            {
+                GameObject icon = Child(holder, "SpellIcon" + magic);
+                Child(icon, "Image", typeof(Image));
+                storage.SpellIconPrefabs.Add(icon);
+            }
 
             // The battle map's hexes, named by their type.
             BattleMap map = root.GetComponentInChildren<BattleMap>();
@@ -131,6 +139,9 @@ namespace Host
 
             // The placement mark's first child points where new squads face.
             Child(ui.PlacementImage, "Forward").transform.localPosition = Vector3.forward;
+            // Each spell button casts its spell once a battle.
+            foreach (SpellButton button in root.GetComponentInChildren<SpellController>().SpellButtons)
+                button.AviableCount = 1;
         }
 
         static AnimCharacter Character(GameObject unit, string name, int type, int projection)
