@@ -95,9 +95,9 @@ namespace Host
         const int BuildButton = 1, Upgrade = 2, OnlyButton = 3, NoButton = 4;
         static readonly int[][] Targets =
         {
-            new[] { 20, 0 }, new[] { 30, 0 }, new[] { 40, 0 }, new[] { 60, 0 }, new[] { 90, NoButton }, new[] { 110, 0 },
+            new[] { 20, 0 }, new[] { 30, 0 }, new[] { 40, 0 }, new[] { 60, 0 }, new[] { 70, 0 }, new[] { 80, OnlyButton }, new[] { 90, NoButton }, new[] { 110, 0 },
             new[] { 120, NoButton }, new[] { 130, NoButton }, new[] { 140, NoButton }, new[] { 150, NoButton }, new[] { 160, NoButton }, new[] { 180, 0 },
-            new[] { 200, Upgrade }, new[] { 210, OnlyButton }, new[] { 220, 0 }, new[] { 250, BuildButton }, new[] { 260, OnlyButton }, new[] { 270, 0 },
+            new[] { 200, Upgrade }, new[] { 210, OnlyButton }, new[] { 220, 0 }, new[] { 250, BuildButton }, new[] { 260, OnlyButton }, new[] { 270, 0 }, new[] { 310, OnlyButton },
         };
         const int TutorialHints = 7, TutorialPointers = 2;
 
@@ -137,6 +137,12 @@ namespace Host
             TutorialButton(capture.CaptureButton, capture.PressCapture, 0f, -300f);
             GameObject toCapital = root.GetComponentInChildren<MainPanel>().CapitalButton;
             TutorialButton(toCapital, ui.ToCapitalMap, -860f, 480f);
+            BarrackWindow barracks = ui.BarrackWindowObject.GetComponent<BarrackWindow>();
+            BarrackCard card = barracks.barrackCards[0];
+            TutorialButton(card.gameObject, card.PressCard, -500f, 200f);
+            TutorialButton(barracks.RightCard.gameObject, barracks.RightCard.PressHire, 500f, -300f);
+            AcademiaCard academy = ui.AcademiaWindow.GetComponent<AcademiaWindow>().UpgradeCardList[0];
+            TutorialButton(academy.UpgradeButton, academy.Upgrade, -500f, -200f);
 
             Dictionary<int, RectTransform> places = new Dictionary<int, RectTransform>
             {
@@ -144,7 +150,8 @@ namespace Host
                 { 40, (RectTransform)capital.BarrackObject.transform.Find("SpeedUpPanel/SpeedUpButton") }, { 60, (RectTransform)capital.BarrackObject.transform },
                 { 110, (RectTransform)capture.CaptureButton.transform }, { 180, (RectTransform)toCapital.transform }, { 210, (RectTransform)window.UpgradeButton.transform },
                 { 220, (RectTransform)capital.CityHallObject.transform.Find("SpeedUpPanel/SpeedUpButton") }, { 260, (RectTransform)window.BuildButton.transform },
-                { 270, (RectTransform)capital.AcademyObject.transform },
+                { 270, (RectTransform)capital.AcademyObject.transform }, { 70, (RectTransform)card.transform },
+                { 80, (RectTransform)barracks.RightCard.transform }, { 310, (RectTransform)academy.UpgradeButton.transform },
             };
             for (int i = 0; i < tutorial.Steps.Length; i++)
             {

@@ -53,7 +53,7 @@ namespace Game.Tests
             int gold = Player.Gold;
             WinBattle();
             Assert.True(PlayerLoop.RunUntil(() => BalanceController.Instance.GetCityBalance(1).Captured == 1, 10f));
-            Assert.Equal(gold + 100, Player.Gold);
+            Assert.Equal(gold + 1000, Player.Gold);
             Interface.Instance.VictoryWindow.GetComponent<VictoryWindow>().Close();
             Time.timeScale = 1f;
             Assert.Equal(BuildingStatus.Captured, City(1).CurrentStatus);

@@ -118,7 +118,7 @@ namespace Game.Tests
         [Fact]
         public void ACityBuildingIsRefusedWithoutItsGold()
         {
-            Login(s => s.Static["exp_level"][0]["reward_gold"] = 0);
+            Login(s => { s.Static["exp_level"][0]["reward_gold"] = 0; s.Static["rewards"][0]["gold"] = 100; });
             Capture(1);
             Interface.Instance.CloseVictoryWindow(false);
             City(1).OnPress();
@@ -150,7 +150,7 @@ namespace Game.Tests
             Assert.Equal("2", window.LevelLabel.text);
             Assert.Equal("500", window.GoldLabel.text);
             Assert.Equal("2", MainPanel.Instance.LevelLabel.text);
-            Assert.Equal(gold + 100 + 500, Player.Gold);
+            Assert.Equal(gold + 1000 + 500, Player.Gold);
 
             // Closed, it stays closed.
             window.Close();
