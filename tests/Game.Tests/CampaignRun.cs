@@ -56,6 +56,7 @@ namespace Game.Tests
             City(id).OnPress();
             Interface.Instance.CityCaptureWindow.GetComponent<CityCaptureWindow>().PressCapture();
             WarningWindow confirm = Interface.Instance.GetMessageWindow(MsgType.DIALOG_WITH_NO);
+            Assert.Equal(BalanceController.Instance.GetLastIslandCity() == id, confirm.gameObject.activeSelf);
             if (confirm.gameObject.activeSelf)
                 confirm.GetComponent<CaptureConfirmDialog>().Confirm();
             Assert.True(PlayerLoop.RunUntil(() => BattleMap.Instance != null && BattleMap.Instance.MapLoaded && BattleController.Instance.EnemySquads.Count > 0, 30f));
