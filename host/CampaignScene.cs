@@ -89,15 +89,15 @@ namespace Host
             tutor.TutorPanel.SetActive(false);
         }
 
-        // The tutorial's steps (those TutorialEngine.SwitchMethods handles): each shows its text; a step with a target puts
-        // the mask over it (a build button: its place on the building's build buttons), the others show the one button; an
-        // only-button step goes on only through the tagged button under the mask.
-        const int BuildButton = 1, Upgrade = 2, OnlyButton = 3, NoButton = 4;
-        static readonly int[][] Targets =
+        // The tutorial's steps (those TutorialEngine.SwitchMethods handles) each show their text; a step with a target puts
+        // the mask over it, the steps that wait for the battle or the server show nothing more, the others show the one
+        // button. An only-button step goes on only through the tagged button under the mask; a build buttons' step puts
+        // the mask where its building's build buttons show that button.
+        static readonly int[] Waiting = { 90, 120, 130, 140, 150, 160 };
+        static readonly int[] OnlyButtons = { 80, 210, 260, 310 };
+        static readonly Dictionary<int, TutorialEngine.FocusButton> BuildButtonSteps = new Dictionary<int, TutorialEngine.FocusButton>
         {
-            new[] { 20, 0 }, new[] { 30, 0 }, new[] { 40, 0 }, new[] { 60, 0 }, new[] { 70, 0 }, new[] { 80, OnlyButton }, new[] { 90, NoButton }, new[] { 110, 0 },
-            new[] { 120, NoButton }, new[] { 130, NoButton }, new[] { 140, NoButton }, new[] { 150, NoButton }, new[] { 160, NoButton }, new[] { 180, 0 },
-            new[] { 200, Upgrade }, new[] { 210, OnlyButton }, new[] { 220, 0 }, new[] { 250, BuildButton }, new[] { 260, OnlyButton }, new[] { 270, 0 }, new[] { 310, OnlyButton },
+            { 200, TutorialEngine.FocusButton.Upgrade }, { 250, TutorialEngine.FocusButton.Build },
         };
         const int TutorialHints = 7, TutorialPointers = 2;
 
@@ -114,7 +114,7 @@ namespace Host
             tutorial.RectMask.gameObject.AddComponent<Image>();
             tutorial.RectMask.gameObject.tag = "TutorialObject";
             foreach (RectTransform panel in new[] { tutorial.OneButtonContainer, tutorial.TwoButtonContainer })
-                for (int i = panel == tutorial.OneButtonContainer ? 1 : 0; i < 2; i++)
+                for (int i = 0; i < (panel == tutorial.OneButtonContainer ? 1 : 2); i++)
                     TutorialButton(Child(panel.gameObject, "Button" + i), () => tutorial.StartCoroutine("Pause", null), 0f, 0f);
             tutorial.maskArrows = new GameObject[TutorialPointers];
             for (int i = 0; i < TutorialPointers; i++)
@@ -144,31 +144,28 @@ namespace Host
             AcademiaCard academy = ui.AcademiaWindow.GetComponent<AcademiaWindow>().UpgradeCardList[0];
             TutorialButton(academy.UpgradeButton, academy.Upgrade, -500f, -200f);
 
+            // Each step's target.
+            Transform barrack = capital.BarrackObject.transform;
             Dictionary<int, RectTransform> places = new Dictionary<int, RectTransform>
             {
-                { 20, (RectTransform)capital.BarrackObject.transform.Find("Place") }, { 30, (RectTransform)window.BuildButton.transform },
-                { 40, (RectTransform)capital.BarrackObject.transform.Find("SpeedUpPanel/SpeedUpButton") }, { 60, (RectTransform)capital.BarrackObject.transform },
-                { 110, (RectTransform)capture.CaptureButton.transform }, { 180, (RectTransform)toCapital.transform }, { 210, (RectTransform)window.UpgradeButton.transform },
-                { 220, (RectTransform)capital.CityHallObject.transform.Find("SpeedUpPanel/SpeedUpButton") }, { 260, (RectTransform)window.BuildButton.transform },
-                { 270, (RectTransform)capital.AcademyObject.transform }, { 70, (RectTransform)card.transform },
-                { 80, (RectTransform)barracks.RightCard.transform }, { 310, (RectTransform)academy.UpgradeButton.transform },
+                { 20, barrack.Find("Place") as RectTransform }, { 30, window.BuildButton.transform as RectTransform },
+                { 40, barrack.Find("SpeedUpPanel/SpeedUpButton") as RectTransform }, { 60, barrack as RectTransform },
+                { 70, card.transform as RectTransform }, { 80, barracks.RightCard.transform as RectTransform },
+                { 110, capture.CaptureButton.transform as RectTransform }, { 180, toCapital.transform as RectTransform },
+                { 200, capital.UpgradeButton.transform as RectTransform }, { 210, window.UpgradeButton.transform as RectTransform },
+                { 220, capital.CityHallObject.transform.Find("SpeedUpPanel/SpeedUpButton") as RectTransform },
+                { 250, capital.BuildButton.transform as RectTransform }, { 260, window.BuildButton.transform as RectTransform },
+                { 270, capital.AcademyObject.transform as RectTransform }, { 310, academy.UpgradeButton.transform as RectTransform },
             };
             for (int i = 0; i < tutorial.Steps.Length; i++)
             {
                 TutorialEngine.StepsArray step = tutorial.Steps[i];
                 step.UseText = true;
                 step.TutorialText = "Tutorial.Name." + step.StepId;
-                int[] target = Array.Find(Targets, t => t[0] == step.StepId);
-                int kind = target == null ? 0 : target[1];
-                step.UseButtons = target == null;
-                if (kind == BuildButton || kind == Upgrade)
-                {
-                    step.UIReference = true;
-                    step.CapitalButton = kind == BuildButton ? TutorialEngine.FocusButton.Build : TutorialEngine.FocusButton.Upgrade;
-                    places[step.StepId] = (RectTransform)(kind == BuildButton ? capital.BuildButton : capital.UpgradeButton).transform;
-                }
-                step.OnlyButton = kind == OnlyButton;
                 step.UseMask = places.TryGetValue(step.StepId, out step.TargetPosition);
+                step.UseButtons = !step.UseMask && Array.IndexOf(Waiting, step.StepId) < 0;
+                step.OnlyButton = Array.IndexOf(OnlyButtons, step.StepId) >= 0;
+                step.UIReference = BuildButtonSteps.TryGetValue(step.StepId, out step.CapitalButton);
                 tutorial.Steps[i] = step;
             }
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -31,6 +32,14 @@ namespace Game.Tests
             Assert.True(PlayerLoop.RunUntil(() => !Interface.Instance.loadingCircle.Spinner.activeSelf, 10f));
         }
 
+        protected static JsonNode Row(GameServer.Server s, string table, int id) => s.Static[table].AsArray().First(c => (int)c["id"] == id);
+
+        // The battle scene loaded, its enemies there.
+        protected static void BattleLoaded()
+        {
+            Assert.True(PlayerLoop.RunUntil(() => BattleMap.Instance != null && BattleMap.Instance.MapLoaded && BattleController.Instance.EnemySquads.Count > 0, 30f));
+        }
+
         protected static Building City(int id) => MapController.Instance.MapRootObject.GetComponentsInChildren<Building>().First(b => b.StaticCityID == id);
 
         // Squads of a unit hired in its barracks (the unit's card, its hire button once a squad), ready when their timers end.
@@ -59,7 +68,7 @@ namespace Game.Tests
             Assert.Equal(BalanceController.Instance.GetLastIslandCity() == id, confirm.gameObject.activeSelf);
             if (confirm.gameObject.activeSelf)
                 confirm.GetComponent<CaptureConfirmDialog>().Confirm();
-            Assert.True(PlayerLoop.RunUntil(() => BattleMap.Instance != null && BattleMap.Instance.MapLoaded && BattleController.Instance.EnemySquads.Count > 0, 30f));
+            BattleLoaded();
             WinBattle();
             Assert.True(PlayerLoop.RunUntil(() => BalanceController.Instance.GetCityBalance(id).Captured == 1, 10f));
             Time.timeScale = 1f;

@@ -1,5 +1,3 @@
-using System.Linq;
-using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -11,8 +9,6 @@ namespace Game.Tests
     // window refuses an army smaller than the city's points.
     public class CaptureTests : CampaignRun
     {
-        static JsonNode Row(GameServer.Server s, string table, int id) => s.Static[table].AsArray().First(c => (int)c["id"] == id);
-
         [Fact]
         public void CitiesAreTakenOneAfterAnotherWithTheArmyHiredForThem()
         {
@@ -46,7 +42,7 @@ namespace Game.Tests
             Hire(1, 4);
             City(1).OnPress();
             window.PressCapture();
-            Assert.True(PlayerLoop.RunUntil(() => BattleMap.Instance != null && BattleMap.Instance.MapLoaded && BattleController.Instance.EnemySquads.Count > 0, 30f));
+            BattleLoaded();
             PlaceArmy();
             Assert.Equal(5, BattleController.Instance.MySquads.Count);
             Assert.False(UnitPanel.Instance.HasPointsForCurrentSquad(1));

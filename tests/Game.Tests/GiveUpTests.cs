@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -10,8 +9,6 @@ namespace Game.Tests
     // the squads sent lie in the hospital.
     public class GiveUpTests : CampaignRun
     {
-        static JsonNode Row(GameServer.Server s, string table, int id) => s.Static[table].AsArray().First(c => (int)c["id"] == id);
-
         [Fact]
         public void TheSelectedSpellIsCastThenGivingUpLeavesTheCityFree()
         {
@@ -31,7 +28,7 @@ namespace Game.Tests
             Hire(1, 2);
             City(2).OnPress();
             Interface.Instance.CityCaptureWindow.GetComponent<CityCaptureWindow>().PressCapture();
-            Assert.True(PlayerLoop.RunUntil(() => BattleMap.Instance != null && BattleMap.Instance.MapLoaded && BattleController.Instance.EnemySquads.Count > 0, 30f));
+            BattleLoaded();
             SpellButton fireball = SpellController.Instance.SpellButtons[0];
             Assert.Equal(1, fireball.ID);
             PlaceArmy();

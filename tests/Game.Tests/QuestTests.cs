@@ -38,7 +38,7 @@ namespace Game.Tests
             // The quest's battle (its map and enemies from group 1's bundle) won: a point spent, its reward paid and shown.
             int gold = Player.Gold;
             window.startQuest();
-            Assert.True(PlayerLoop.RunUntil(() => BattleMap.Instance != null && BattleMap.Instance.MapLoaded && BattleController.Instance.EnemySquads.Count > 0, 30f));
+            BattleLoaded();
             Assert.Equal(new[] { 2, 10, 18 }, BattleController.Instance.EnemySquads.Select(q => q.UnitID).OrderBy(id => id));
             WinBattle();
             Time.timeScale = 1f;

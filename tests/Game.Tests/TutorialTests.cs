@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -38,7 +37,7 @@ namespace Game.Tests
         public void ANewPlayerIsLedFromTheFirstBattleToTheStoryline()
         {
             // A swordsman's hire lasts a second.
-            server = Host.Program.Start(data, s => s.Static["conditions"].AsArray().First(c => (int)c["id"] == 19)["time"] = 1);
+            server = Host.Program.Start(data, s => Row(s, "conditions", 19)["time"] = 1);
             Assert.True(PlayerLoop.RunUntil(LoggedIn, 30f));
             Time.timeScale = 5f;
 
@@ -128,7 +127,7 @@ namespace Game.Tests
             City(1).OnPress();
             Assert.Equal(new[] { false, true }, hints.Select(h => h.activeSelf));
             Interface.Instance.CityCaptureWindow.GetComponent<CityCaptureWindow>().PressCapture();
-            Assert.True(PlayerLoop.RunUntil(() => BattleMap.Instance != null && BattleMap.Instance.MapLoaded && BattleController.Instance.EnemySquads.Count > 0, 30f));
+            BattleLoaded();
             WinBattle();
             Time.timeScale = 1f;
             Assert.True(PlayerLoop.RunUntil(() => tutor.RewardButton.activeSelf, 10f));
