@@ -99,6 +99,7 @@ namespace UnityEngine
     {
         // Stand-in only: the start or a test points where a tap lands (screen pixels).
         public static Vector3 mousePosition { get; set; }
+        static int tapFrame = -1;
         public static int touchCount => 0;
 
         public static Touch GetTouch(int index)
@@ -115,7 +116,6 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) { return pressed.TryGetValue(key, out int frame) && frame == Time.frameCount; }
         public static bool GetKeyUp(KeyCode key) { return false; }
         public static bool GetMouseButton(int button) { return false; }
-        static int tapFrame = -1;
 
         // Stand-in only: a tap at a screen point (the main button goes down there during the next frame).
         public static void Tap(Vector3 position)
