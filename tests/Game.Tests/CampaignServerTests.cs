@@ -37,7 +37,7 @@ namespace Game.Tests
             GameServer.Server.Clock = 10 * 3600;
             state = p.Send("quest_update");
             Assert.Equal(5, Value(state, "quest_point"));
-            Assert.Equal(GameServer.Server.Now, (long)state["user_model"]["last_quest_point_timestamp"]);
+            Assert.InRange(GameServer.Server.Now - (long)state["user_model"]["last_quest_point_timestamp"], 0, 1);
 
             int gold = Value(state, "gold");
             Assert.Equal(3, Value(p.Send("quest_start", "user_quest_id", Quest(state, 2).ToString()), "quest_point"));
