@@ -133,9 +133,11 @@ namespace Game.Tests
             }
         }
 
-        // The next start of the program: a fresh process's state, the same server and saved data; logged in again.
+        // The next start of the program, once the requests sent are answered (the server keeps what they did): a fresh
+        // process's state, the same server and saved data; logged in again.
         protected void Restart()
         {
+            Assert.True(PlayerLoop.RunUntil(() => !Interface.Instance.loadingCircle.Spinner.activeSelf, 10f));
             PlayerLoop.Reset();
             restore.ForEach(r => r());
             Player._Name = string.Empty;

@@ -85,7 +85,6 @@ namespace Game.Tests
             // A restart resumes at the step after the last one the server keeps.
             Interface.Instance.CloseVictoryWindow(false);
             Tap(170, 180);
-            Wait();
             Restart();
             Time.timeScale = 5f;
             WaitFor(180);
