@@ -196,7 +196,7 @@ namespace GameServer
         /// </summary>
         JsonObject HospitalHeal(User user, NameValueCollection form)
         {
-            var ids = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(form["units"] ?? string.Empty)).Split(',').Select(Int).ToList();
+            var ids = UnitIds(form);
             var wounded = user.Hospital.Where(u => ids.Contains((int)u["id"])).ToList();
             if (wounded.Count == 0)
                 return Error(504, "no such wounded units");

@@ -132,8 +132,7 @@ namespace GameServer
         /// <summary>The tax is gathered into gold and provision once TAX_MIN_TIME_PAST has passed since the last collection.</summary>
         JsonObject TaxCollect(User user, NameValueCollection form)
         {
-            var minTime = Static["constants"].AsArray().FirstOrDefault(c => (string)c["name"] == "TAX_MIN_TIME_PAST");
-            if (Now - user.LastTaxTimestamp <= ((int?)minTime?["value"] ?? 0))
+            if (Now - user.LastTaxTimestamp <= Constant("TAX_MIN_TIME_PAST"))
                 return Error(410, "tax collected too recently");
             user.Gold += Tax(user, 1);
             user.Gems += Tax(user, 2);
@@ -230,6 +229,8 @@ namespace GameServer
             Gems += (int?)reward["gems"] ?? 0;
             DonateCurrency += (int?)reward["donate_currency"] ?? 0;
             MagicDust += (int?)reward["magic_point"] ?? 0;
+            QuestPoint += (int?)reward["quest_point"] ?? 0;
+            ExpeditionExp += (int?)reward["expedition_exp"] ?? 0;
             AddExp((int?)reward["exp"] ?? 0);
         }
 

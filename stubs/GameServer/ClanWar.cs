@@ -50,7 +50,7 @@ namespace GameServer
         /// <summary>The war now: the first starts at the day's start (UTC); a war over is settled and followed by the next.</summary>
         ClanWar CurrentClanWar()
         {
-            long search = ClanConstant("CLAN_WAR_PHASE_SEARCH"), length = search + ClanConstant("CLAN_WAR_PHASE_FIGHT");
+            long search = (int)Constant("CLAN_WAR_PHASE_SEARCH"), length = search + (int)Constant("CLAN_WAR_PHASE_FIGHT");
             if (clanWars.Count == 0)
                 clanWars.Add(new ClanWar { Id = 1, Start = Now - Now % 86400 });
             var war = clanWars[clanWars.Count - 1];
@@ -67,7 +67,7 @@ namespace GameServer
 
         int ClanWarPhase(ClanWar war)
         {
-            return Now < war.Start + ClanConstant("CLAN_WAR_PHASE_SEARCH") ? 1 : 2;
+            return Now < war.Start + (int)Constant("CLAN_WAR_PHASE_SEARCH") ? 1 : 2;
         }
 
         /// <summary>The registered clans that still exist, by clan-war rating (their places).</summary>
@@ -256,7 +256,7 @@ namespace GameServer
             var places = ClanWarPlaces(war);
             int difference = places.IndexOf(clan) - places.IndexOf(enemy);
             var row = Static["clan_war_battle"].AsArray().Where(r => (int)r["diff_place"] <= Math.Max(0, difference)).OrderBy(r => (int)r["diff_place"]).Last();
-            ClanWarPay(user, (int)row[win ? "win_reward_id" : "lose_reward_id"]);
+            user.Reward(StaticRow("rewards", (int)row[win ? "win_reward_id" : "lose_reward_id"]));
             user.Trophies = Math.Max(0, user.Trophies + (int)row[win ? "win_personal_clan_rating" : "lose_personal_clan_rating"]);
             return new JsonObject
             {
@@ -272,7 +272,7 @@ namespace GameServer
             var reward = user.ClanWarRewards.FirstOrDefault(r => (int)r["id"] == Int(form["clan_war_reward_id"]));
             if (reward == null || (int)reward["is_rewarded"] == 1)
                 return Error(425, "no such reward to take");
-            ClanWarPay(user, (int)reward["reward_id"]);
+            user.Reward(StaticRow("rewards", (int)reward["reward_id"]));
             reward["is_rewarded"] = 1;
             return new JsonObject { ["user_model"] = user.Model(), ["clan_war_rewards"] = User.List(new[] { reward }) };
         }
@@ -282,16 +282,6 @@ namespace GameServer
         {
             CurrentClanWar();
             return User.List(user.ClanWarRewards);
-        }
-
-        void ClanWarPay(User user, int rewardId)
-        {
-            var reward = Static["rewards"].AsArray().First(r => (int)r["id"] == rewardId);
-            user.Gold += (int?)reward["gold"] ?? 0;
-            user.Gems += (int?)reward["gems"] ?? 0;
-            user.DonateCurrency += (int?)reward["donate_currency"] ?? 0;
-            user.MagicDust += (int?)reward["magic_point"] ?? 0;
-            user.Exp += (int?)reward["exp"] ?? 0;
         }
     }
 }

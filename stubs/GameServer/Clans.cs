@@ -41,7 +41,7 @@ namespace GameServer
             commands["clan_list"] = (u, f) => new JsonObject
             {
                 ["user_model"] = u.Model(),
-                ["clans_list"] = new JsonArray(clans.Values.OrderByDescending(ClanGlory).Take(ClanConstant("CLANS_IN_TOP_COUNT")).Select(c => (JsonNode)ClanModel(c, false)).ToArray())
+                ["clans_list"] = new JsonArray(clans.Values.OrderByDescending(ClanGlory).Take((int)Constant("CLANS_IN_TOP_COUNT")).Select(c => (JsonNode)ClanModel(c, false)).ToArray())
             };
             commands["clan_search"] = ClanSearch;
             commands["clan_request_send"] = ClanRequestSend;
@@ -56,11 +56,6 @@ namespace GameServer
             commands["clan_member_demote"] = (u, f) => ClanMemberChange(u, f, -1);
             commands["clan_member_kick"] = (u, f) => ClanMemberChange(u, f, 0);
             commands["user_get_profile"] = Profile;
-        }
-
-        int ClanConstant(string name)
-        {
-            return (int)Static["constants"].AsArray().First(c => (string)c["name"] == name)["value"];
         }
 
         JsonNode ClanLevel(Clan clan)
@@ -122,7 +117,7 @@ namespace GameServer
                 return Error(408, "clan not found");
             if (user.ClanId > 0)
                 return Error(401, "already in a clan");
-            if (user.ClanLeaveTimestamp > 0 && Now - user.ClanLeaveTimestamp < ClanConstant("CLAN_LEAVE_COOLDOWN"))
+            if (user.ClanLeaveTimestamp > 0 && Now - user.ClanLeaveTimestamp < (int)Constant("CLAN_LEAVE_COOLDOWN"))
                 return Error(404, "the clan was left too recently");
             if (clan.Members.Count >= (int)ClanLevel(clan)["members_count"])
                 return Error(409, "the clan is full");
@@ -142,7 +137,7 @@ namespace GameServer
         JsonObject ClanCreate(User user, NameValueCollection form)
         {
             string name = (form["name"] ?? string.Empty).Trim();
-            var clan = new Clan { Name = name, WarRating = ClanConstant("DEFAULT_CLAN_WAR_CLAN_RATING") };
+            var clan = new Clan { Name = name, WarRating = (int)Constant("DEFAULT_CLAN_WAR_CLAN_RATING") };
             var refused = CannotEnter(user, clan);
             if (refused != null)
                 return refused;
@@ -150,7 +145,7 @@ namespace GameServer
                 return Error(402, "the clan name must have 3 to 20 characters");
             if (clans.Values.Any(c => string.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase)))
                 return Error(403, "the clan name is taken");
-            int price = ClanConstant("CLAN_CREATE_GOLD_PRICE");
+            int price = (int)Constant("CLAN_CREATE_GOLD_PRICE");
             if (user.Gold < price)
                 return Error(405, "not enough gold");
             user.Gold -= price;

@@ -109,7 +109,7 @@ namespace GameServer
         JsonObject CityCaptureStart(User user, NameValueCollection form)
         {
             int cityId = Int(form["city_id"]);
-            var city = Static["islands"].AsArray().SelectMany(i => i["cities"].AsArray()).FirstOrDefault(c => (int)c["id"] == cityId);
+            var city = City(cityId);
             if (city == null)
                 return Error(301, "city not found");
             int condition = (int)city["condition_city_id"];
@@ -138,8 +138,7 @@ namespace GameServer
             {
                 owned["is_under_attack"] = 0;
                 owned["capture_timestamp"] = Now;
-                var city = Static["islands"].AsArray().SelectMany(i => i["cities"].AsArray()).First(c => (int)c["id"] == (int)owned["city_id"]);
-                user.Reward(Static["rewards"].AsArray().FirstOrDefault(r => (int)r["id"] == (int)city["occupation_reward_id"]));
+                user.Reward(StaticRow("rewards", (int)City((int)owned["city_id"])["occupation_reward_id"]));
                 answer["user_city_model"] = owned.DeepClone();
             }
             else
@@ -148,11 +147,16 @@ namespace GameServer
             return answer;
         }
 
-        /// <summary>The units sent into a battle (Base64 of "id,id,…") leave the army, for the hospital if it may take them.</summary>
+        /// <summary>The unit ids a request sends (Base64 of "id,id,…").</summary>
+        static List<int> UnitIds(NameValueCollection form)
+        {
+            return System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(form["units"] ?? string.Empty)).Split(',').Select(Int).ToList();
+        }
+
+        /// <summary>The units sent into a battle leave the army, for the hospital if it may take them.</summary>
         JsonObject RemoveUnits(User user, NameValueCollection form)
         {
-            var ids = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(form["units"] ?? string.Empty)).Split(',').Select(Int).ToList();
-            user.LoseUnits(ids, Int(form["is_possible_hospital"]) == 1);
+            user.LoseUnits(UnitIds(form), Int(form["is_possible_hospital"]) == 1);
             return new JsonObject { ["user_model"] = user.Model(), ["units"] = User.List(user.Units) };
         }
     }

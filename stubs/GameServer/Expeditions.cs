@@ -69,7 +69,7 @@ namespace GameServer
             var army = units.Select(u => user.Units.FirstOrDefault(o => (int)o["id"] == (int)u["user_unit_id"] && (int)o["unit_id"] == (int)u["unit_id"])).ToList();
             if (units.Count == 0 || army.Contains(null) || army.Distinct().Count() != army.Count)
                 return Error(503, "units not in the army");
-            var points = units.GroupBy(u => (int)u["slot_id"]).Select(slot => slot.Sum(u => (int)Item("units", (int)u["unit_id"])["command_points"])).ToList();
+            var points = units.GroupBy(u => (int)u["slot_id"]).Select(slot => slot.Sum(u => (int)StaticRow("units", (int)u["unit_id"])["command_points"])).ToList();
             if (points.Sum() > (int)level["expedition_command_points"] || points.Max() > (int)level["command_points_per_slot"])
                 return Error(504, "too many command points");
             var leaders = commanders.Select(c => user.Commanders.FirstOrDefault(o => (int)o["id"] == (int)c && (int)o["user_expedition_id"] == 0)).ToList();
@@ -106,7 +106,7 @@ namespace GameServer
         /// <summary>The sum of a bonus of the expedition's commanders.</summary>
         float CommanderBonus(User user, int expeditionId, string bonus)
         {
-            return user.Commanders.Where(c => (int)c["user_expedition_id"] == expeditionId).Sum(c => (float)Item("expedition_commander", (int)c["commander_id"])[bonus]);
+            return user.Commanders.Where(c => (int)c["user_expedition_id"] == expeditionId).Sum(c => (float)StaticRow("expedition_commander", (int)c["commander_id"])[bonus]);
         }
 
         /// <summary>
@@ -166,7 +166,7 @@ namespace GameServer
             {
                 if (time > finish)
                     break;
-                var complexity = Item("expedition_complexity", (int)e["expedition_complexity_id"]);
+                var complexity = StaticRow("expedition_complexity", (int)e["expedition_complexity_id"]);
                 revenue += (int)complexity["revenue"];
                 exp += (int)complexity["expedition_exp"];
                 time += ExpeditionMessageTime * Static["expedition_event"].AsArray().Count(s => (int)s["event_number"] == (int)e["expedition_event_id"]);
@@ -200,7 +200,7 @@ namespace GameServer
         /// </summary>
         JsonObject BuyCommander(User user, NameValueCollection form)
         {
-            int points = user.Commanders.Sum(c => (int)Item("expedition_commander_rank", (int)Item("expedition_commander", (int)c["commander_id"])["rank_id"])["commander_points"]);
+            int points = user.Commanders.Sum(c => (int)StaticRow("expedition_commander_rank", (int)StaticRow("expedition_commander", (int)c["commander_id"])["rank_id"])["commander_points"]);
             var prices = Static["expedition_commander_price"].AsArray();
             var price = prices.Last(p => (int)p["commanders_points_from"] <= points || p == prices[0]);
             int cost = (int)price["donate_currancy"];

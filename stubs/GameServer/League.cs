@@ -55,11 +55,6 @@ namespace GameServer
             return (float)Static["constants"].AsArray().First(c => (string)c["name"] == name)["value"];
         }
 
-        JsonNode League(int id)
-        {
-            return Static["league"].AsArray().FirstOrDefault(l => (int)l["id"] == id);
-        }
-
         /// <summary>1 while members join, 2 while they fight, 3 for the rewards: timed from the start by the static data.</summary>
         int Phase(Tournament t)
         {
@@ -183,12 +178,12 @@ namespace GameServer
             User winner = win ? user : users[opponentId], loser = win ? users[opponentId] : user;
             winner.Trophies += (int)Constant("TOURNAMENT_FIGHT_WIN_TROPHIES");
             loser.Trophies = Math.Max(0, loser.Trophies - (int)Constant("TOURNAMENT_FIGHT_LOSE_TROPHIES"));
-            var league = League(t.LeagueId);
+            var league = StaticRow("league", t.LeagueId);
             string result = win ? "win" : "lose";
             user.DonateCurrency += (int)league["tourn_fight_" + result + "_donate_currency"];
             user.Gems += (int)league["tourn_fight_" + result + "_gems"];
             if (win)
-                user.Exp += (int)Constant("TOURNAMENT_FIGHT_WIN_EXP_REWARD");
+                user.AddExp((int)Constant("TOURNAMENT_FIGHT_WIN_EXP_REWARD"));
             return new JsonObject { ["user_model"] = user.Model(), ["tournament"] = TournamentModel(user) };
         }
 
@@ -204,12 +199,12 @@ namespace GameServer
             var ranked = t.Members.OrderByDescending(Wins).ThenBy(Losses).ThenBy(m => (int)m["user_id"]).ToList();
             int place = ranked.FindIndex(m => (int)m["user_id"] == user.Id) + 1;
             string prize = place <= 3 ? place.ToString() : "other";
-            var league = League(t.LeagueId);
+            var league = StaticRow("league", t.LeagueId);
             user.DonateCurrency += (int)league["tourn_win_" + prize + "_donate_currency"];
             user.Gems += (int)league["tourn_win_" + prize + "_gems"];
-            user.Exp += place == 1 ? (int)Constant("TOURNAMENT_PLACE_1_EXP_REWARD") : place <= 3 ? (int)Constant("TOURNAMENT_PLACE_2_3_EXP_REWARD") : 0;
+            user.AddExp(place == 1 ? (int)Constant("TOURNAMENT_PLACE_1_EXP_REWARD") : place <= 3 ? (int)Constant("TOURNAMENT_PLACE_2_3_EXP_REWARD") : 0);
             TournamentMember(t, user.Id)["is_rewarded"] = 1;
-            if (League(t.LeagueId + 1) != null)
+            if (StaticRow("league", t.LeagueId + 1) != null)
                 user.LeagueId = t.LeagueId + 1;
             return new JsonObject { ["user_model"] = user.Model() };
         }

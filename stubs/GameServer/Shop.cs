@@ -55,17 +55,15 @@ namespace GameServer
             if (user.Chain.Count > 0 && (int)user.Chain.Last()["is_purchased"] == 0)
                 state["inapp_chain"] = User.List(user.Chain);
             foreach (var chest in user.Chests)
-                if ((int)chest["is_purchased"] == 1 && Long(chest["timestamp"]) + (int)Item("inapp_chest", (int)chest["chest_id"])["cooldown"] <= Now)
+                if ((int)chest["is_purchased"] == 1 && Long(chest["timestamp"]) + (int)StaticRow("inapp_chest", (int)chest["chest_id"])["cooldown"] <= Now)
                     chest["is_purchased"] = 0;
             state["inapp_chests"] = User.List(user.Chests);
         }
 
-        long StockEnd(JsonObject stock) => Long(stock["start_timestamp"]) + (int)Item("inapp_stock", (int)stock["stock_id"])["time_length"];
+        long StockEnd(JsonObject stock) => Long(stock["start_timestamp"]) + (int)StaticRow("inapp_stock", (int)stock["stock_id"])["time_length"];
 
         /// <summary>A number kept as int or long (timestamps).</summary>
         static long Long(JsonNode value) => long.Parse(value.ToJsonString());
-
-        JsonNode Item(string table, int id) => Static[table].AsArray().FirstOrDefault(i => (int)i["id"] == id);
 
         /// <summary>The product a store purchase paid: the productId of its signed purchase data (Base64 JSON).</summary>
         static string PaidProduct(NameValueCollection form)
@@ -89,7 +87,7 @@ namespace GameServer
             {
                 if (user.Stock == null || (int)user.Stock["id"] != Int(form["user_stock_id"]) || StockEnd(user.Stock) <= Now)
                     return Error(401, "no such stock offer");
-                var offer = Item("inapp_stock", (int)user.Stock["stock_id"]);
+                var offer = StaticRow("inapp_stock", (int)user.Stock["stock_id"]);
                 if ((string)offer["name"] != product)
                     return Error(402, "the purchase is not this offer");
                 Pay(user, offer);
@@ -114,14 +112,14 @@ namespace GameServer
             var open = user.Chain.LastOrDefault();
             if (open == null || (int)open["id"] != Int(form["inapp_chain_id"]) || (int)open["is_purchased"] == 1)
                 return Error(403, "no such chain chest open");
-            var chest = Item("inapp_chain", (int)open["inapp_chain_id"]);
+            var chest = StaticRow("inapp_chain", (int)open["inapp_chain_id"]);
             int price = (int)chest["price_donate_currency"];
             if (user.DonateCurrency < price)
                 return Error(404, "not enough crystals");
             user.DonateCurrency -= price;
             Pay(user, chest);
             open["is_purchased"] = 1;
-            var next = Item("inapp_chain", (int)chest["id"] + 1);
+            var next = StaticRow("inapp_chain", (int)chest["id"] + 1);
             if (next != null)
                 user.Chain.Add(new JsonObject { ["id"] = user.NextId(), ["inapp_chain_id"] = (int)next["id"], ["is_purchased"] = 0 });
             var answer = new JsonObject { ["user_model"] = user.Model() };
@@ -136,7 +134,7 @@ namespace GameServer
             var owned = user.Chests.FirstOrDefault(c => (int)c["id"] == Int(form["user_chest_id"]));
             if (owned == null || (int)owned["is_purchased"] == 1)
                 return Error(405, "chest not available");
-            var chest = Item("inapp_chest", (int)owned["chest_id"]);
+            var chest = StaticRow("inapp_chest", (int)owned["chest_id"]);
             if ((string)chest["package_id"] != PaidProduct(form))
                 return Error(402, "the purchase is not this chest");
             Pay(user, chest);
@@ -152,10 +150,10 @@ namespace GameServer
             var bonus = user.DailyBonus.LastOrDefault();
             if (bonus == null || (int)bonus["id"] != Int(form["user_bonus_id"]))
                 return Error(406, "no such bonus");
-            var daily = Item("daily_bonus", (int)bonus["daily_bonus_id"]);
+            var daily = StaticRow("daily_bonus", (int)bonus["daily_bonus_id"]);
             if (Long(bonus["timestamp"]) + (int)daily["cooldown"] > Now)
                 return Error(407, "bonus not due yet");
-            GiveReward(user, (int)daily["reward_id"]);
+            user.Reward(StaticRow("rewards", (int)daily["reward_id"]));
             var list = Static["daily_bonus"].AsArray();
             var next = list[(list.IndexOf(daily) + 1) % list.Count];
             user.DailyBonus.Add(new JsonObject { ["id"] = user.NextId(), ["daily_bonus_id"] = (int)next["id"], ["timestamp"] = Now });
@@ -175,8 +173,8 @@ namespace GameServer
         {
             user.DonateCurrency += (int?)pack["donate_currency"] ?? 0;
             user.MagicDust += (int?)pack["magic_dust"] ?? 0;
-            user.Gold += ((int?)pack["gold"] ?? 0) + HourlyIncome(user, 1) * ((int?)pack["gold_tax_hour"] ?? 0);
-            user.Gems += ((int?)pack["gems"] ?? 0) + HourlyIncome(user, 2) * ((int?)pack["gems_tax_hour"] ?? 0);
+            user.Gold += ((int?)pack["gold"] ?? 0) + Income(user, 1) * ((int?)pack["gold_tax_hour"] ?? 0);
+            user.Gems += ((int?)pack["gems"] ?? 0) + Income(user, 2) * ((int?)pack["gems_tax_hour"] ?? 0);
         }
 
         /// <summary>Squads of the player's strongest unit (the highest unit id it holds).</summary>
@@ -187,36 +185,6 @@ namespace GameServer
             int unitId = user.Units.Max(u => (int)u["unit_id"]);
             for (int i = 0; i < count; i++)
                 user.Units.Add(new JsonObject { ["id"] = user.NextId(), ["unit_id"] = unitId, ["is_built"] = 1, ["building_timestamp"] = 0 });
-        }
-
-        void GiveReward(User user, int rewardId)
-        {
-            var reward = Item("rewards", rewardId);
-            if (reward == null)
-                return;
-            user.Gold += (int?)reward["gold"] ?? 0;
-            user.Gems += (int?)reward["gems"] ?? 0;
-            user.DonateCurrency += (int?)reward["donate_currency"] ?? 0;
-            user.MagicDust += (int?)reward["magic_point"] ?? 0;
-            user.QuestPoint += (int?)reward["quest_point"] ?? 0;
-            user.Exp += (int?)reward["exp"] ?? 0;
-            user.ExpeditionExp += (int?)reward["expedition_exp"] ?? 0;
-        }
-
-        /// <summary>The player's income per hour (stat 1 gold, 2 provision): the capital's, and the tax bonus of each captured city and its buildings.</summary>
-        int HourlyIncome(User user, int statId)
-        {
-            string key = statId == 1 ? "tax_gold_bonus" : "tax_gems_bonus";
-            float sum = user.CapitalStat(statId);
-            var cities = Static["islands"].AsArray().SelectMany(i => i["cities"].AsArray()).ToDictionary(c => (int)c["id"]);
-            foreach (var owned in user.Cities.Where(c => (int)c["is_under_attack"] == 0))
-            {
-                var rewards = new List<int> { (int)cities[(int)owned["city_id"]]["occupation_reward_id"] };
-                foreach (var building in owned["buildings"]?.AsArray() ?? new JsonArray())
-                    rewards.Add((int)Item("city_buildings", (int)building["building_id"])["reward_id"]);
-                sum += rewards.Sum(id => (int?)Item("rewards", id)?[key] ?? 0);
-            }
-            return (int)sum;
         }
     }
 }

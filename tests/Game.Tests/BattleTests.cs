@@ -21,9 +21,7 @@ namespace Game.Tests
             int gold = Player.Gold;
 
             // Island 1's open city (no condition city): tap it, then the capture window's button.
-            MapController.Instance.MapRootObject.GetComponentsInChildren<Building>().First(b => b.StaticCityID == 1).OnPress();
-            Interface.Instance.CityCaptureWindow.GetComponent<CityCaptureWindow>().PressCapture();
-            Assert.True(PlayerLoop.RunUntil(() => BattleMap.Instance != null && BattleMap.Instance.MapLoaded && BattleController.Instance.EnemySquads.Count > 0, 30f));
+            EnterCapture(1);
 
             // The army placed while the command points last; then the start button.
             BattleController battle = BattleController.Instance;

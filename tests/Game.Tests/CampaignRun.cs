@@ -25,22 +25,7 @@ namespace Game.Tests
             s.Static["islands"][1]["cities"][0]["condition_city_id"] = 1;
         }
 
-        // The requests sent are answered (the spinner off).
-        protected static void Wait()
-        {
-            PlayerLoop.RunFrame();
-            Assert.True(PlayerLoop.RunUntil(() => !Interface.Instance.loadingCircle.Spinner.activeSelf, 10f));
-        }
-
         protected static JsonNode Row(GameServer.Server s, string table, int id) => s.Static[table].AsArray().First(c => (int)c["id"] == id);
-
-        // The battle scene loaded, its enemies there.
-        protected static void BattleLoaded()
-        {
-            Assert.True(PlayerLoop.RunUntil(() => BattleMap.Instance != null && BattleMap.Instance.MapLoaded && BattleController.Instance.EnemySquads.Count > 0, 30f));
-        }
-
-        protected static Building City(int id) => MapController.Instance.MapRootObject.GetComponentsInChildren<Building>().First(b => b.StaticCityID == id);
 
         // Squads of a unit hired in its barracks (the unit's card, its hire button once a squad), ready when their timers end.
         protected static void Hire(int unitId, int count)

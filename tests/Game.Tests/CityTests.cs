@@ -7,40 +7,8 @@ namespace Game.Tests
 {
     // What captured cities give: their tax in the treasury, their buildings, the level their experience brings. Each
     // city is captured as the player does it: the city tapped, the capture window, the battle fought.
-    public class CityTests : ProgramRun
+    public class CityTests : CampaignRun
     {
-        void Login(Action<GameServer.Server> setup = null)
-        {
-            server = Host.Program.Start(data, setup);
-            Assert.True(PlayerLoop.RunUntil(LoggedIn, 30f));
-            TutorialEngine.Instance.Skip();
-        }
-
-        static Building City(int id) => MapController.Instance.MapRootObject.GetComponentsInChildren<Building>().First(b => b.StaticCityID == id);
-
-        // Island 1's city captured: every squad the battle's points allow placed, the fight won; the victory window shows.
-        static void Capture(int id)
-        {
-            City(id).OnPress();
-            Interface.Instance.CityCaptureWindow.GetComponent<CityCaptureWindow>().PressCapture();
-            Assert.True(PlayerLoop.RunUntil(() => BattleMap.Instance != null && BattleMap.Instance.MapLoaded && BattleController.Instance.EnemySquads.Count > 0, 30f));
-            Vector3 zone = PlayerZone.Instance.ZoneRect.transform.position;
-            UnitPanelCard[] cards = UnitPanel.Instance.CardsArray;
-            for (int placed = 0; cards.Any(c => UnitPanel.Instance.HasPointsForCurrentSquad(c.UnitID)); placed++)
-            {
-                UnitPanelCard card = cards[placed % cards.Length];
-                if (!UnitPanel.Instance.HasPointsForCurrentSquad(card.UnitID))
-                    continue;
-                card.CardButton.onClick.Invoke();
-                BattleInterface.Instance.CreateSquad(zone + new Vector3(-4f + 2f * (placed % 5), 0f, 0f), BattleInterface.Instance.SquadSelected, Vector3.zero, false);
-                BattleController.Instance.SubstractArmyPoints(card.Cost);
-            }
-            BattleInterface.Instance.StartBattle();
-            Time.timeScale = 5f;
-            Assert.True(PlayerLoop.RunUntil(() => Interface.Instance.VictoryWindow.activeSelf && BalanceController.Instance.GetCityBalance(id).Captured == 1, 120f));
-            Time.timeScale = 1f;
-        }
-
         [Fact]
         public void TreasuryShowsAndCollectsTheTaxOfTheHoursPast()
         {

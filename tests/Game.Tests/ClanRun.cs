@@ -15,13 +15,6 @@ namespace Game.Tests
             TutorialEngine.Instance.Skip();
         }
 
-        // The requests sent are answered (the spinner off).
-        protected static void Wait()
-        {
-            PlayerLoop.RunFrame();
-            Assert.True(PlayerLoop.RunUntil(() => !Interface.Instance.loadingCircle.Spinner.activeSelf, 10f));
-        }
-
         // Another player who leads a new clan (join type 1 open, 2 by request, 3 closed).
         protected OtherPlayer ClanLeader(string name, int joinType)
         {

@@ -107,6 +107,10 @@ namespace Game.Tests
             editor.JoinTypeField.NextValue();
             editor.Save();
             Wait();
+            // The window the editor reopens asks for the clan alongside the edit: opened again, it shows the saved clan.
+            Interface.Instance.CloseClanWindow();
+            Interface.Instance.OpenMyClan();
+            Wait();
             Assert.Equal("Strong and friendly", ClanWindow.Instance.DecriptionLabel.text);
             Assert.Equal("By request", ClanWindow.Instance.JoinTypeLabel.text);
 

@@ -57,7 +57,7 @@ namespace Game.Tests
 
             // A battle against a member of the other clan, fought to its end: the result, the glory and the match's score.
             war.StartBattle();
-            Assert.True(PlayerLoop.RunUntil(() => BattleMap.Instance != null && BattleMap.Instance.MapLoaded && BattleController.Instance.EnemySquads.Count > 0, 30f));
+            BattleLoaded();
             Vector3 zone = PlayerZone.Instance.ZoneRect.transform.position;
             foreach (UnitPanelCard card in UnitPanel.Instance.CardsArray.Where(c => UnitPanel.Instance.HasPointsForCurrentSquad(c.UnitID)))
             {

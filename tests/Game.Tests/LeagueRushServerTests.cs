@@ -42,7 +42,10 @@ namespace Game.Tests
             {
                 int crystals = Value(p.Send("tournament_update"), "donate_currency");
                 JsonNode reward = p.Send("tournament_reward");
-                Assert.Equal(crystals + (int)league["tourn_win_" + prize + "_donate_currency"], Value(reward, "donate_currency"));
+                // The first place's experience brings level 2, with its crystals.
+                int levelCrystals = prize == "1" ? (int)server.Static["exp_level"][1]["reward_donate_currency"] : 0;
+                Assert.Equal(prize == "1" ? 2 : 1, Value(reward, "level"));
+                Assert.Equal(crystals + (int)league["tourn_win_" + prize + "_donate_currency"] + levelCrystals, Value(reward, "donate_currency"));
                 Assert.Equal(2, Value(reward, "league_id"));
             }
             Assert.Equal("error", Status(a.Send("tournament_reward")));

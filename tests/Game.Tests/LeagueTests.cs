@@ -94,7 +94,9 @@ namespace Game.Tests
             int crystals = Player.DonateCurrency;
             reward.CollectReward();
             Assert.True(PlayerLoop.RunUntil(() => LeagueController.RewardCollected, 30f));
-            Assert.Equal(crystals + (int)server.Static["league"][1]["tourn_win_1_donate_currency"], Player.DonateCurrency);
+            // The first place's experience brings level 2, with its crystals.
+            Assert.Equal(crystals + (int)server.Static["league"][1]["tourn_win_1_donate_currency"] + (int)server.Static["exp_level"][1]["reward_donate_currency"], Player.DonateCurrency);
+            Assert.Equal(2, Player.Level);
             Assert.Equal(2, Player.LeagueID);
             Interface.Instance.PressLeagueButton();
             Assert.True(join.gameObject.activeSelf);

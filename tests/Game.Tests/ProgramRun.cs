@@ -88,12 +88,20 @@ namespace Game.Tests
             }
         }
 
+        // The battle scene loaded, its enemies there.
+        protected static void BattleLoaded()
+        {
+            Assert.True(PlayerLoop.RunUntil(() => BattleMap.Instance != null && BattleMap.Instance.MapLoaded && BattleController.Instance.EnemySquads.Count > 0, 30f));
+        }
+
+        protected static Building City(int id) => MapController.Instance.MapRootObject.GetComponentsInChildren<Building>().First(b => b.StaticCityID == id);
+
         // A city's capture begun from the world map: the city tapped, the capture window's button; the battle scene loaded.
         protected static void EnterCapture(int cityId)
         {
-            MapController.Instance.MapRootObject.GetComponentsInChildren<Building>().First(b => b.StaticCityID == cityId).OnPress();
+            City(cityId).OnPress();
             Interface.Instance.CityCaptureWindow.GetComponent<CityCaptureWindow>().PressCapture();
-            Assert.True(PlayerLoop.RunUntil(() => BattleMap.Instance != null && BattleMap.Instance.MapLoaded && BattleController.Instance.EnemySquads.Count > 0, 30f));
+            BattleLoaded();
         }
 
         // Each card tapped, then the field inside the player's zone, while the command points last.
@@ -133,11 +141,18 @@ namespace Game.Tests
             }
         }
 
+        // The requests sent are answered (the spinner off).
+        protected static void Wait()
+        {
+            PlayerLoop.RunFrame();
+            Assert.True(PlayerLoop.RunUntil(() => !Interface.Instance.loadingCircle.Spinner.activeSelf, 10f));
+        }
+
         // The next start of the program, once the requests sent are answered (the server keeps what they did): a fresh
         // process's state, the same server and saved data; logged in again.
         protected void Restart()
         {
-            Assert.True(PlayerLoop.RunUntil(() => !Interface.Instance.loadingCircle.Spinner.activeSelf, 10f));
+            Wait();
             PlayerLoop.Reset();
             restore.ForEach(r => r());
             Player._Name = string.Empty;
