@@ -45,6 +45,7 @@ namespace Host
             { "BattleInterface.SquadRectPrefab", new[] { typeof(SpriteRenderer), typeof(SquadRectComponent) } },
             { "BattleInterface.PlacementImage", new[] { typeof(SpriteRenderer), typeof(BoxCollider) } },
             { "BattleInterface.StartButton", new[] { typeof(Image) } },
+            { "EditDefenceController.SaveButton", new[] { typeof(Image) } },
             { "BattleMap.GenerationPointPrefab", new[] { typeof(GenerationPoint) } },
             { "BattleMap.EnviromentPrefab", new[] { typeof(SpriteRenderer) } },
             { "BattleMap.AreaPrefab", new[] { typeof(SpriteRenderer) } },

@@ -55,7 +55,9 @@ namespace Game.Tests
             Assert.Equal("0:0", war.Scores.text);
             Assert.Equal(2, ClanWarController.Instance.Clan2MemberList.Count);
 
-            // A battle against a member of the other clan, fought to its end: the result, the glory and the match's score.
+            // A battle against a member of the other clan, fought to its end: the result, the gold paid (on the victory
+            // window), the glory and the match's score.
+            int goldBefore = Player.Gold;
             war.StartBattle();
             BattleLoaded();
             Vector3 zone = PlayerZone.Instance.ZoneRect.transform.position;
@@ -72,6 +74,10 @@ namespace Game.Tests
             Wait();
             JsonNode row = server.Static["clan_war_battle"][0];
             bool won = MainController.LastBattleResult == 1;
+            int paid = (int)server.Static["rewards"].AsArray().First(r => (int)r["id"] == (int)row[won ? "win_reward_id" : "lose_reward_id"])["gold"];
+            Assert.Equal(goldBefore + paid, Player.Gold);
+            if (won)
+                Assert.Equal(paid.ToString(), Interface.Instance.VictoryWindow.GetComponent<VictoryWindow>().GoldLabel.text);
             Assert.Equal(won ? (int)row["win_personal_clan_rating"] : 0, Player.Glory);
             Assert.Equal(won ? "1:0" : "0:0", war.Scores.text);
             Interface.Instance.OpenClanWarMain();

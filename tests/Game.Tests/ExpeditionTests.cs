@@ -98,7 +98,7 @@ namespace Game.Tests
             TutorialEngine.Instance.Skip();
             NewExpeditionWindow window = OpenFromTheShip();
             int squads = Player.UserUnits.Count, crystals = Player.DonateCurrency;
-            AddUnits(window, 0, 1);
+            int unit = AddUnits(window, 0, 1);
             window.SendExpedition();
             CurExpeditionWindow under = Interface.Instance.GetComponentInChildren<CurExpeditionWindow>(true);
             Assert.True(PlayerLoop.RunUntil(() => under.gameObject.activeSelf && Idle(), 10f));
@@ -115,10 +115,12 @@ namespace Game.Tests
             Assert.Equal(crystals - (int)server.Static["expedition_return_price"][0]["donate_currency"] + (int)(float)revenue["donate_currency"], Player.DonateCurrency);
             Assert.Equal(squads, Player.UserUnits.Count);
 
-            // Sent again and abandoned: the squad is lost.
-            AddUnits(window, 0, 1);
+            // The window reopened empty: the returned squad is offered again; put into the second slot, it alone is sent.
+            // Abandoned: the squad is lost.
+            Assert.Equal(unit, AddUnits(window, 1, 1));
             window.SendExpedition();
             Assert.True(PlayerLoop.RunUntil(() => under.gameObject.activeSelf && Idle(), 10f));
+            Assert.Equal(new[] { unit }, ExpeditionController.Instance.CurExpedition.units.Select(u => u.unit_id));
             under.Abandon();
             Assert.True(PlayerLoop.RunUntil(() => ExpeditionController.Instance.ExpeditionsCount == 0 && Idle(), 10f));
             Assert.Equal(squads - 1, Player.UserUnits.Count);

@@ -19,7 +19,8 @@ namespace Game.Tests
             ToCapital();
             Build(2, 7);
 
-            // No defence army: message 8, whose button opens the defence editor; closing the editor saves three squads.
+            // No defence army: message 8, whose button opens the defence editor; three squads placed light its save
+            // button, pressed: greyed, the army saved; closing the editor saves it again.
             Interface.Instance.PressLeagueButton();
             WarningWindow message = Interface.Instance.GetMessageWindow(8);
             Assert.True(message.gameObject.activeSelf);
@@ -27,6 +28,11 @@ namespace Game.Tests
             Assert.True(PlayerLoop.RunUntil(() => BattleMap.Instance != null && BattleMap.Instance.MapLoaded && !Interface.Instance.LoadingPanel.activeSelf, 30f));
             Assert.Equal(MainController.MapModes.Editor, MainController.Instance.MapMode);
             PlaceSquads(UnitPanel.Instance.CardsArray.Take(3).ToArray());
+            Image save = EditDefenceController.Instance.SaveButton.GetComponent<Image>();
+            Assert.NotSame(Interface.Instance.GreyMaterial, save.material);
+            BattleInterface.Instance.SaveButton();
+            Assert.Same(Interface.Instance.GreyMaterial, save.material);
+            Assert.True(PlayerLoop.RunUntil(() => Player.UserTournamentDefenceUnits.Count == 3 && Idle("tournament_defence_save"), 30f));
             BattleInterface.Instance.CloseEditorBattle();
             Assert.True(PlayerLoop.RunUntil(() => Player.UserTournamentDefenceUnits.Count == 3 && BattleController.Instance == null, 30f));
 

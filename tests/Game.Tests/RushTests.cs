@@ -54,7 +54,10 @@ namespace Game.Tests
             PlaceSquads(Enumerable.Range(0, 10).Select(i => UnitPanel.Instance.CardsArray[i % 2]).ToArray());
             BattleInterface.Instance.StartBattle();
             Time.timeScale = 5f;
-            Assert.True(PlayerLoop.RunUntil(() => Interface.Instance.VictoryWindow.activeSelf && Player.Gold == gold + available, 120f));
+            // The victory window shows the gold the finish's answer paid.
+            Assert.True(PlayerLoop.RunUntil(() => Interface.Instance.VictoryWindow.activeSelf, 120f));
+            Assert.Equal(gold + available, Player.Gold);
+            Assert.Equal(available.ToString(), Interface.Instance.VictoryWindow.GetComponent<VictoryWindow>().GoldLabel.text);
             Assert.Equal(1500 - available, (int)victim.Send("rush_list")["user_model"]["gold"]);
             Interface.Instance.VictoryWindow.GetComponent<VictoryWindow>().Close();
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -185,12 +186,21 @@ public class MainController : MonoBehaviour
         }
     }
 
-    /// <summary>Opens the victory or the defeat window of the last battle.</summary>
+    /// <summary>Opens the victory or the defeat window of the last battle; after a fight, once its finish is answered, as the window shows what the answer paid.</summary>
     public void ShowBattleResult()
     {
         if (StaticContent.Instance != null)
         {
             StaticContent.Instance.Show();
+        }
+        StartCoroutine(OpenBattleResult());
+    }
+
+    IEnumerator OpenBattleResult()
+    {
+        while (!ServerController.Instance.IsCommandReady("tournament_fight_finish") || !ServerController.Instance.IsCommandReady("clan_war_fight_finish") || !ServerController.Instance.IsCommandReady("rush_fight_finish"))
+        {
+            yield return null;
         }
         if (LastBattleResult == 1)
         {

@@ -4507,6 +4507,7 @@ public class ServerController : MonoBehaviour
         m.Add("is_win", result);
         m.Add("stars_count", starsCount);
         m.Add("percents_count", percentsCount);
+        SetCommandFlag(cmdKey, true);
         StartCoroutine(Request(m, (res) => RushFightFinishOK(res)));
 
         MainController.LastGoldValue = Player.Gold;

@@ -63,11 +63,12 @@ public class NewExpeditionWindow : MonoBehaviour
     {
         for (int i = 0; i < unitSlots.Length; i++)
         {
-            unitSlots[i].SetSlot(ExpeditionSlotState.ADD);
+            unitSlots[i].SetData(-1, 0);
         }
         int actSlotNumber = StaticData.Instance.Get.CurExpeditoinLevel().commander_slots;
         for (int i = 0; i < commanderSlots.Length; i++)
         {
+            commanderSlots[i].SetData(-1, 0);
             commanderSlots[i].SetSlot(i < actSlotNumber ? ExpeditionSlotState.ADD : ExpeditionSlotState.CLOSED);
         }
     }
