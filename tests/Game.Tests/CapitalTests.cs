@@ -47,8 +47,10 @@ namespace Game.Tests
             Assert.True(Interface.Instance.GetMessageWindow((int)WindowMessegeType.ModelConvert).gameObject.activeSelf);
             Assert.Null(CapitalController.Instance.GetBuilding(3));
 
-            // The running upgrade tapped: sped up for the crystals its time left costs; level 2 gives 40 command points.
+            // The running upgrade tapped: its speed-up button, pressed, pays the crystals its time left costs; level 2
+            // gives 40 command points.
             OnMap("1.0").ShowBuilding();
+            CapitalMap.Instance.BuildButtons.GetComponent<BuildButtons>().SpeedUp();
             Assert.True(PlayerLoop.RunUntil(() => CapitalController.Instance.GetBuilding(1).Level == 2, 10f));
             Assert.False(Running(1));
             Assert.Equal("45", hud.CrystalLabel.text);
@@ -61,6 +63,7 @@ namespace Game.Tests
             Assert.Null(CapitalController.Instance.GetBuilding(3));
 
             // The barracks from the town hall's list: paid, built by its timer, standing on the map instead of its place.
+            Assert.True(OnMap("2.0").GetComponentInChildren<BuildingPlace>(true).gameObject.activeSelf);
             Interface.Instance.OpenTownHallWindow();
             Interface.Instance.TownhallWindow.GetComponentsInChildren<TownHallBuilding>().First(c => c.buildID == 2).OpenCurrent();
             CapitalBuildingWindow.Instance.Build();

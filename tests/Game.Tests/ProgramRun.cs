@@ -63,13 +63,16 @@ namespace Game.Tests
             Directory.Delete(data, true);
         }
 
-        // Logged in, the tutorial skipped (its steps stored: speed-ups are paid), the capital map shown.
+        // A returning player who finished the tutorial (its steps stored on the server: speed-ups are paid), logged in
+        // again; the capital map shown.
         protected void ToCapital()
         {
             Assert.True(PlayerLoop.RunUntil(LoggedIn, 30f));
             TutorialEngine.Instance.Skip();
-            Interface.Instance.ToCapitalMap();
             Assert.True(PlayerLoop.RunUntil(() => OnlineBuffer.Instance.MyTutorials.ContainsKey(320), 10f));
+            Restart();
+            Interface.Instance.ToCapitalMap();
+            Wait();
         }
 
         // Capital buildings built by the game's path: each one's place on the capital map tapped, its build button, the
