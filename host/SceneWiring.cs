@@ -96,6 +96,9 @@ namespace Host
                             key = t.Name + "." + f.Name;
                         if (f.FieldType == typeof(GameObject))
                         {
+                            Type[] kept;
+                            if (value == null && holds.TryGetValue(key, out kept) && kept.Length == 0)
+                                continue;
                             f.SetValue(target, Holding(owner, (GameObject)value, f.Name, key));
                             continue;
                         }
