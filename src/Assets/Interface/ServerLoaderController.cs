@@ -89,7 +89,7 @@ public class ServerLoaderController : MonoBehaviour
     public string UpdateStaticFile(string request)
     {
         LogController.Log("Unzip Start:" + Time.realtimeSinceStartup, LogController.LogType.Warning);
-        File.WriteAllText(PathToStaticZip, request);
+        File.WriteAllText(PathToStatic, request);
         staticDest = StaticDest.FOLDER;
         return GetStaticText();
     }
