@@ -397,6 +397,7 @@ public class MapController : MonoBehaviour
 		float diameter = radius * 2;
 		int hexCounter = 0;
 		int rowCounter = 0;
+		FreeHexList.Clear ();
 		IslandParent = new GameObject ();
 		//local map parentObject
 		IslandParent.name = "Island"+IslandID;
