@@ -33,6 +33,11 @@ public class CitizenSound : MonoBehaviour
         audioSource.enabled = false;
     }
 
+    void OnDestroy()
+    {
+        SoundManager.OnSoundVolChange -= OnSoundChange;
+    }
+
     void OnBecameVisible()
     {
         targetVol = SoundManager.SoundVolume;
