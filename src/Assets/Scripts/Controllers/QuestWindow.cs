@@ -41,6 +41,11 @@ public class QuestWindow : MonoBehaviour
         ServerController.OnQuestUpdate += OnServerUpdate;//подписка на событие
     }
 
+    void OnDestroy()
+    {
+        ServerController.OnQuestUpdate -= OnServerUpdate;
+    }
+
     private void OnEnable()
     {
         if (this.groupGardsContainer.childCount == 0)
@@ -207,7 +212,7 @@ public class QuestWindow : MonoBehaviour
 
         this.QuestPointTimeLeft.text = "+1 " + inMin + " " + str;
 
-        if (passed <= 0)
+        if (left == 0)
         {
             ServerController.Instance.UpdateQuests();
         }
