@@ -378,7 +378,7 @@ public class ChatController : MonoBehaviour
 
         if (TotalMsgFieldsCount[0] == 0)    // Первая инициализация сообщений
         {
-            for (int i = _generalChatList.Count; i > 0; i--)
+            for (int i = Mathf.Min(_generalChatList.Count, MessagesCountLimit); i > 0; i--)
             {
                 if (TotalMsgFieldsCount[0] <= MessagesCountLimit)
                 {
@@ -418,7 +418,7 @@ public class ChatController : MonoBehaviour
 
         if (TotalMsgFieldsCount[1] == 0)    // Первая инициализация сообщений
         {
-            for (int i = _countryChatList.Count; i > 0; i--)
+            for (int i = Mathf.Min(_countryChatList.Count, MessagesCountLimit); i > 0; i--)
             {
                 if (TotalMsgFieldsCount[1] <= MessagesCountLimit)
                 {
@@ -457,7 +457,7 @@ public class ChatController : MonoBehaviour
         CurrentResponseMsgCount[2] = _clanChatList.Count;
         if (TotalMsgFieldsCount[2] == 0)    // Первая инициализация сообщений
         {
-            for (int i = _clanChatList.Count; i > 0; i--)
+            for (int i = Mathf.Min(_clanChatList.Count, MessagesCountLimit); i > 0; i--)
             {
                 if (TotalMsgFieldsCount[2] <= MessagesCountLimit)
                 {
@@ -606,7 +606,10 @@ public class ChatController : MonoBehaviour
         ChatAdditionalSystem.Instance.panel.gameObject.SetActive(false);
         ChatAdditionalSystem.Instance.panel.transform.parent = ChatAdditionalSystem.Instance.transform;
         AlreadyReaded.Add(message.sendTime);
-        _clanChatList.RemoveAt(index__clanChatList);
+        if (index__clanChatList >= 0)
+        {
+            _clanChatList.RemoveAt(index__clanChatList);
+        }
     }
 
     public void RemoveRequest(ChatMessage message)
@@ -616,7 +619,10 @@ public class ChatController : MonoBehaviour
         ChatAdditionalSystem.Instance.panel.gameObject.SetActive(false);
         ChatAdditionalSystem.Instance.panel.transform.parent = ChatAdditionalSystem.Instance.transform;
         AlreadyReaded.Add(message.sendTime);
-        _clanChatList.RemoveAt(index__clanChatList);
+        if (index__clanChatList >= 0)
+        {
+            _clanChatList.RemoveAt(index__clanChatList);
+        }
     }
 
     public void openSupport()
@@ -633,6 +639,15 @@ public class ChatController : MonoBehaviour
     {
         _countryChatList.Clear();
         countryChatHash.Clear();
+
+        Transform countryParent = MessagesParent[(int)ChatType.Locale - 1];
+        for (int i = countryParent.childCount - 1; i >= 0; i--)
+        {
+            Destroy(countryParent.GetChild(i).gameObject);
+        }
+        TotalMsgFieldsCount[1] = 0;
+        lastResponseMsgCount[1] = 0;
+        CurrentResponseMsgCount[1] = 0;
 
         ServerController.Instance.UpdateChat();
     }
