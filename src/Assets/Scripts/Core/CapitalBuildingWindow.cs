@@ -363,6 +363,10 @@ public bool CheckBuildCondition(int buildLevel, bool is_create, out int result)
 {
 	CapitalBuildingLevel building_level = CurrentBuilding.GetLevelInfo(buildLevel);
 	result = 0;
+	if (building_level == null)
+	{
+		return false;
+	}
 
 	for (int i = 0; i < 5; i++) 
 	{
@@ -370,9 +374,9 @@ public bool CheckBuildCondition(int buildLevel, bool is_create, out int result)
 		{
 			Debug.Log("Condition:" + i + "="+building_level.BuildConditionID [i]);
 			ConditionInfo condition = BalanceController.Instance.getConditionInfo (building_level.BuildConditionID [i]);
-			if(condition.CapitalBuildingID > 0 && condition.CapitalBuildingLevel > 0)
+			if(condition != null)
 			{
-				if (CapitalController.Instance.HasBuilding(condition.CapitalBuildingID, condition.CapitalBuildingLevel)) 
+				if (condition.CapitalBuildingID <= 0 || condition.CapitalBuildingLevel <= 0 || CapitalController.Instance.HasBuilding(condition.CapitalBuildingID, condition.CapitalBuildingLevel)) 
 				{
 					bool is_science = false;
 					if(condition.ScienceCommonID > 0) 
