@@ -29,6 +29,11 @@ void Start ()
 	SetParametersVertical(StartPos, OffsetY, visible_count);
 	UpdateList();
 }
+void OnDestroy()
+{
+	ClanController.OnMembersUpdate -= UpdateList;
+	ServerController.OnClanUpdate -= UpdateList;
+}
 public void OnMemberSelect(ListElement member)
 {
 	LogController.Log("Member Selected", LogController.LogType.Info);
