@@ -131,7 +131,7 @@ public class HouseBuildingWindow : MonoBehaviour
                 if (levelInfo != null)
                 {
                     var s = levelInfo.GetStat(1);
-                    int sdif = s.Value - stat.Value;
+                    int sdif = s.Value - (stat != null ? stat.Value : 0);
                     IncomeNextLevel.text = "+" + sdif;
                 }
                 ResourceImage.SetActive(0);
@@ -151,7 +151,7 @@ public class HouseBuildingWindow : MonoBehaviour
                 if (levelInfo != null)
                 {
                     var s = levelInfo.GetStat(2);
-                    int sdif = s.Value - stat.Value;
+                    int sdif = s.Value - (stat != null ? stat.Value : 0);
                     IncomeNextLevel.text = "+" + sdif;
                 }
                 CitizensCount.text = "" + (Level * 100); ;
