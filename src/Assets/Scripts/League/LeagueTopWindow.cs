@@ -18,6 +18,11 @@ public class LeagueTopWindow : MonoBehaviour
         LeagueController.OnLeagueUpdate += UpdateWindow;
     }
 
+    void OnDisable()
+    {
+        LeagueController.OnLeagueUpdate -= UpdateWindow;
+    }
+
     // Use this for initialization
     void Start()
     {
