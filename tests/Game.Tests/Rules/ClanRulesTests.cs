@@ -39,9 +39,9 @@ namespace Game.Tests.Rules
             return JSONNode.Parse(RuleScene.J(json));
         }
 
-        // The member window's buttons: an elder may kick and promote members only (the elder panel), and not past the
-        // clan level's co-leader count; a leader may kick and demote anyone below him (the admin panel) and may not
-        // leave a clan that has other members; nobody acts on an equal or higher rank.
+        // The member window's buttons: an elder may kick and promote members only (the elder panel); a leader may kick
+        // and demote anyone below him (the admin panel), may make no more co-leaders than the clan level's count, and may
+        // not leave a clan that has other members; nobody acts on an equal or higher rank.
         [Fact]
         public void Ranks_decide_who_may_kick_promote_and_demote()
         {
@@ -57,14 +57,15 @@ namespace Game.Tests.Rules
             Assert.False(clans.CanKick(elder, out result));
             Assert.Equal("msg.clan.7", result);
             Assert.False(clans.CanUpDown(elder, out result) || clans.CanDemote(elder, out result));
-            Assert.False(clans.CanPromote(member, out result));
-            Assert.Equal("msg.clan.6", result);
+            Assert.True(clans.CanPromote(member, out result));
 
             OnlineBuffer.Instance.ParseMyClan(Node(Clan(50, Member(50, 1, 4, 0) + "," + others)));
             ServerController.OnClanUpdate();
             Assert.Equal(4, ClanController.CurrentRank);
             Assert.False(clans.CanUpDown(coLeader, out result));
-            Assert.True(clans.CanDemote(coLeader, out result) && clans.CanKick(coLeader, out result) && clans.CanPromote(elder, out result));
+            Assert.True(clans.CanDemote(coLeader, out result) && clans.CanKick(coLeader, out result));
+            Assert.False(clans.CanPromote(elder, out result));
+            Assert.Equal("msg.clan.6", result);
             Assert.False(clans.CanLeaveClan(clans.CurrentClan, out result));
             Assert.Equal("msg.clan.8", result);
         }

@@ -480,7 +480,7 @@ public class ClanController : MonoBehaviour
 	{
 		result = "0";
 		//check free slots
-		if(CurrentRank == 2) //1- member 2- elder 3- co leader 4- leader
+		if(member.Rank == 2) //1- member 2- elder 3- co leader 4- leader
 		{
 			ClanLevelInfo info = BalanceController.Instance.GetClanLevel(this.CurrentClan.Level);
 			int coleader_limit = info.coleader_count;
