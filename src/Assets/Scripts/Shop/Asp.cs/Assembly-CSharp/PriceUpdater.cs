@@ -40,6 +40,11 @@ public class PriceUpdater : MonoBehaviour
         UpdatePrice();
     }
 
+    void OnDestroy()
+    {
+        ShopController.PricesUpdate -= UpdatePrice;
+    }
+
     void UpdatePrice()
     {
         Debug.Log("Price updated " + bundleID);
