@@ -101,10 +101,13 @@ namespace Game.Tests
             Assert.Equal("Red Foxes", ClanWindow.Instance.ClanName.text);
             Assert.True(ClanWindow.Instance.EditButton.activeSelf);
 
-            // Edited: by request, a new description.
+            // Edited: by request, a new description, the last country of the selector.
             ClanWindow.Instance.Edit();
             editor.FinishDescInput("Strong and friendly");
             editor.JoinTypeField.NextValue();
+            editor.CountryField.PrevValue();
+            int country = editor.CountryField.GetCurrentKey();
+            Assert.NotEqual(MainController.CurrentLanguage, country);
             editor.Save();
             Wait();
             // The window the editor reopens asks for the clan alongside the edit: opened again, it shows the saved clan.
@@ -113,6 +116,7 @@ namespace Game.Tests
             Wait();
             Assert.Equal("Strong and friendly", ClanWindow.Instance.DecriptionLabel.text);
             Assert.Equal("By request", ClanWindow.Instance.JoinTypeLabel.text);
+            Assert.Equal(country, ClanController.Instance.CountryID);
 
             // Two players ask to join: their requests in the clan chat, one accepted, one declined.
             foreach (OtherPlayer asker in askers)

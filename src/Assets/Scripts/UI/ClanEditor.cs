@@ -136,6 +136,7 @@ public class ClanEditor : MonoBehaviour
 		{
 			countryID = ClanController.Instance.CountryID;
 		}
+		CountryField.SetCurrentKey(countryID);
 		Sprite icon = Storage.Instance.GetLanguageIcon(countryID);
 		if(icon != null)
 		{
@@ -273,8 +274,8 @@ public class ClanEditor : MonoBehaviour
 		result = CheckMessage(Name, NameBack, true);
 		result = CheckMessage(Desc, DescBack, true) && result;
 		
-		MinLevel = int.Parse(MinLevelField.text);
-		Country = MainController.CurrentLanguage;
+		int.TryParse(MinLevelField.text, out MinLevel);
+		Country = CountryField.GetCurrentKey();
 		JoinType = JoinTypeField.GetCurrentKey();
 		
 		return result;
