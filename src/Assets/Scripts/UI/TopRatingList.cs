@@ -17,6 +17,11 @@ public class TopRatingList : MonoBehaviour {
         ServerController.OnTopListUpdate += UpdateList;
     }
 
+    public void OnDestroy()
+    {
+        ServerController.OnTopListUpdate -= UpdateList;
+    }
+
     public void SwithcTopRequest(int type)
     {
         switch (type)
