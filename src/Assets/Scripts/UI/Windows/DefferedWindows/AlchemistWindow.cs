@@ -287,7 +287,7 @@ public class AlchemistWindow : MonoBehaviour
         if(CurrentSelectedUpgrade!=null)
         {
             int state = BalanceController.Instance.GetCommonScienceUpgradeState(CurrentSelectedUpgrade);
-            ConditionInfo condition = BalanceController.Instance.getConditionInfo(CurrentSelectedUpgrade.unlock_condition_ID);
+            ConditionInfo condition = BalanceController.Instance.getConditionInfo(CurrentSelectedUpgrade.upgrade_condition_ID);
 
             switch (state)
             {
