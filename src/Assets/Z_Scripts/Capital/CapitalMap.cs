@@ -41,6 +41,8 @@ public class CapitalMap : MonoBehaviour
 
     public static float BuildPanelWidth = 330.0f;
     public static float BuildPanelHeight = 250.0f;
+    private static readonly float BaseBuildPanelWidth = BuildPanelWidth;
+    private static readonly float BaseBuildPanelHeight = BuildPanelHeight;
     private float BuildWindowOffsetY = 0.0f;
 
     private Vector2 referenceResolution = new Vector2(853f, 533f);
@@ -60,8 +62,8 @@ public class CapitalMap : MonoBehaviour
         LogController.Log("factorx"+ FactorX, LogController.LogType.Info);
         LogController.Log("factory"+ FactorY, LogController.LogType.Info);
 
-        BuildPanelWidth *= FactorX * ScreenCooficient;
-        BuildPanelHeight *= FactorY * ScreenCooficient;
+        BuildPanelWidth = BaseBuildPanelWidth * FactorX * ScreenCooficient;
+        BuildPanelHeight = BaseBuildPanelHeight * FactorY * ScreenCooficient;
         LogController.Log(Screen.width, LogController.LogType.Info);
         LogController.Log(Screen.height, LogController.LogType.Info);
     }
