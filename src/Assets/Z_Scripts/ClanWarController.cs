@@ -369,6 +369,12 @@ public class ClanWarController : MonoBehaviour
         int Fights2 = 0;
         PlayerBattlesCount = 0;
 
+        foreach (ClanMember member in MemberHash.Values)
+        {
+            member.ClanWarLooses = 0;
+            member.ClanWarWins = 0;
+            member.FightPerformed = 0;
+        }
 
         for (int i = 0; i < FightHistory.Count; i++)
         {
