@@ -561,7 +561,6 @@ public class Squad : MonoBehaviour
                                         {
                                             if ((Speed <= squad.Speed))
                                             {
-                                                if (Time.time - ApriciateTimer < 1.0f)
                                                 {
 
                                                     AproxTargetPoint = squad.transform.position - transform.position;
