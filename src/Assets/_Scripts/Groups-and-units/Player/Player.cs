@@ -144,7 +144,7 @@ public class Player : MonoBehaviour
     {
         foreach (var unit in UserUnits)
         {
-            var konoID = unit.Value.unitID;
+            var konoID = unit.Key;
             ServerController.Instance.removeUnit(konoID);
         }
     }
