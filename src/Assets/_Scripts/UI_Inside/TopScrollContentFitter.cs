@@ -92,7 +92,10 @@ public class TopScrollContentFitter : MonoBehaviour
 
             DownUpdateTreshHold = Step2 + 175;
             UpUpdateTreshHold = Step2 - 175;
-            ScrollDown();
+            do
+            {
+                ScrollDown();
+            } while (TopUpdateIndex < StepS);
         }
         else if (thisRect.anchoredPosition.y < UpUpdateTreshHold + 10f)
         {
@@ -106,7 +109,10 @@ public class TopScrollContentFitter : MonoBehaviour
 
             DownUpdateTreshHold = Step2 + 175;
             UpUpdateTreshHold = Step2 - 175;
-            ScrollUp();
+            do
+            {
+                ScrollUp();
+            } while (TopUpdateIndex > StepS);
         }
     }
 }
