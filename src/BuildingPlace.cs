@@ -27,6 +27,12 @@ public class BuildingPlace : MonoBehaviour
         UpdateInfo();
     }
 
+    void OnDestroy()
+    {
+        ServerController.OnCapitalUpdate -= UpdateInfo;
+        ServerController.OnLanguageChange -= UpdateInfo;
+    }
+
 
     public void UpdateInfo()
     {
