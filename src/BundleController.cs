@@ -80,7 +80,10 @@ public class BundleController : MonoBehaviour {
         {
             yield return www;
             if (www.error != null)
+            {
+                Interface.Instance.ServerLoading(false);
                 throw new Exception("WWW download had an error:" + www.error);
+            }
             if (TypeOfBundle == BundleType.Island)
             {
                 IslandBundle = www.assetBundle;
@@ -122,6 +125,7 @@ public class BundleController : MonoBehaviour {
         if (IslandBundle == null)
         {
             Debug.Log("Bundle destroyed");
+            return;
         }
         var example = IslandBundle.LoadAsset<TextAsset>(resource_name);
         LogController.Log(example, LogController.LogType.Info);
@@ -147,7 +151,7 @@ public class BundleController : MonoBehaviour {
     }
     public void OpenQuestAsset(string bundle_name, string resource_name)
     {
-        if (CheckBundle(bundle_name))
+        if (CheckBundle(bundle_name) || !QuestBundleList.ContainsKey(bundle_name))
         {
             Debug.Log("Loaded from cache");
 
@@ -163,6 +167,7 @@ public class BundleController : MonoBehaviour {
             {
                 LastGroupName = bundle_name;
                 LastQuestName = resource_name;
+                OnQuestPreloaded -= OpenLastQuest;
                 OnQuestPreloaded += OpenLastQuest;
                 PreLoadBundle(bundle_name, BundleType.Quests, true);
             }
