@@ -24,14 +24,14 @@ public class SlotContainer : MonoBehaviour
 
        
         for (int i = 0; i < 4; i++)
-            slots[i].gameObject.SetActive((i <= maxCount));
+            slots[i].gameObject.SetActive((i < maxCount));
 
         grid.spacing = new Vector2(spacingPos[maxCount - 1], 0f);
 
-        for (int i = 0; i <= maxCount; ++i)
+        for (int i = 0; i < maxCount; ++i)
         {
             
-            slots[i].sprite = i <= count ? greenSprite : blueSprite;
+            slots[i].sprite = i < count ? greenSprite : blueSprite;
         }
     }
 }

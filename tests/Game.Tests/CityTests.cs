@@ -62,6 +62,9 @@ namespace Game.Tests
                 // The captured city tapped: its window, one free slot; the first building's card, the dialog, its OK.
                 City(city).OnPress();
                 Assert.Equal("Built:0/1", window.BuildedLabel.text);
+                SlotContainer slots = window.slotContainer;
+                Assert.Equal(1, slots.slots.Count(s => s.gameObject.activeSelf));
+                Assert.Same(slots.blueSprite, slots.slots[0].sprite);
                 window.CardList.First(c => c.ID == 1).OnPress();
                 Assert.True(window.ConfirmWindow.gameObject.activeSelf);
                 string price = city == 1 ? "200" : "400";
@@ -69,6 +72,7 @@ namespace Game.Tests
                 window.PressOk();
                 Assert.True(PlayerLoop.RunUntil(() => MainController.Instance.CurrentCity.buildingsInCity.Count == 1, 5f));
                 Assert.Equal("Built:1/1", window.BuildedLabel.text);
+                Assert.Same(slots.greenSprite, slots.slots[0].sprite);
                 Assert.Equal((gold - int.Parse(price)).ToString(), MainPanel.Instance.GoldLabel.text);
 
                 // The city is full: another card opens no dialog.
