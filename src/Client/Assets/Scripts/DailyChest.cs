@@ -23,6 +23,12 @@ public class DailyChest : SpriteButton
         OnChestUpdate += UpdateData;
     }
 
+    private void OnDestroy()
+    {
+        OnChestOpened -= StartBonusAnim;
+        OnChestUpdate -= UpdateData;
+    }
+
     private void OnEnable()
     {
         TimerActive(true);
