@@ -42,6 +42,8 @@ namespace Game.Tests
             Assert.True(PlayerLoop.RunUntil(LoggedIn, 30f));
             TutorialEngine.Instance.Skip();
 
+            // The world map button pressed while a window is open: that window closes, and the ship answers a tap.
+            Interface.Instance.OpenArmyWindow();
             NewExpeditionWindow window = OpenFromTheShip();
             Assert.True(window.gameObject.activeSelf);
             // Sent empty: the message the code shows.

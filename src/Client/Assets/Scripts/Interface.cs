@@ -518,7 +518,7 @@ public class Interface : MonoBehaviour
 
     public void OpenClanListWindow()
     {
-        DisableWindow(ClanListWindow);
+        EnableWindow(ClanListWindow, string.Empty);
     }
 
     public void CloseClanListWindow()
@@ -714,6 +714,9 @@ public class Interface : MonoBehaviour
         }
 
         WindowList.Clear();
+
+        MainPanel.Instance.SetPanelMode(MainPanel.PanelMode.Normal);
+        isSomeWindowActive = false;
 
         backButton.LastMessageWindow = null;
         backButton.LastWindow = null;
