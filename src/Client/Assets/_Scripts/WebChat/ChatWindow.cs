@@ -85,11 +85,13 @@ public class ChatWindow : MonoBehaviour
 
 	public void EnableGeneralChat()
 	{
+		CurrentChat = ChatType.General;
 		
 	}
 
 	public void EnableCountryChat()
 	{
+		CurrentChat = ChatType.Locale;
 		
 	}
 
