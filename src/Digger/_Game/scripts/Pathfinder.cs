@@ -176,13 +176,16 @@ public class Pathfinder : MonoBehaviour
         float _checkDX = initX;
         float _checkDY = initY;
 
-        while (!flag)
+        while (!flag && _Direction != Vector2.zero)
         {
             _checkDX += _Direction.x;
             _checkDY += _Direction.y;
 
             _checkDirX = Mathf.RoundToInt(_checkDX);
             _checkDirY = Mathf.RoundToInt(_checkDY);
+
+            if ((_checkDirX < 0) || (_checkDirY < 0) || (_checkDirX >= CheckGrid.GetLength(0)) || (_checkDirY >= CheckGrid.GetLength(1)))
+                break;
 
            
 
@@ -343,12 +346,15 @@ public class Pathfinder : MonoBehaviour
 
                 if (((_currDirection.x == finalX) && (_currDirection.y == finalY)) || (_distance2 > _max_distance))
                 {
-                    CurrCell.value = _distance2;
-                    CurrCell.SearhID = SearchID;
-                    CheckGrid[_checkDirX, _checkDirY] = CurrCell;
+                    if ((_distance2 < CurrCell.value) || (CurrCell.value == 0) || (SearchID != CurrCell.SearhID))
+                    {
+                        CurrCell.value = _distance2;
+                        CurrCell.SearhID = SearchID;
+                        CheckGrid[_checkDirX, _checkDirY] = CurrCell;
+                    }
 
                     GameObject _CurrNewCell = SpriteGrid[_checkDirX, _checkDirY];
-                    return;
+                    continue;
                 }
                 else {
                     if (!CurrCell.isBlock)
@@ -375,8 +381,12 @@ public class Pathfinder : MonoBehaviour
         Vector2 NextPosition = new Vector2(initX,initY);
 
         for (int i = 0; i < CheckDirectionsEVEN.Length; i++) {
-            int _checkDirX = initX + (int)CheckDirectionsEVEN[i].x;
-            int _checkDirY = initY + (int)CheckDirectionsEVEN[i].y;
+            Vector2 _dir = (initX % 2 == 0) ? CheckDirectionsEVEN[i] : CheckDirectionsODD[i];
+            int _checkDirX = initX + (int)_dir.x;
+            int _checkDirY = initY + (int)_dir.y;
+
+            if ((_checkDirX < 0) || (_checkDirY < 0) || (_checkDirX >= CheckGrid.GetLength(0)) || (_checkDirY >= CheckGrid.GetLength(1)))
+                continue;
 
             Cell CurrCell = CheckGrid[_checkDirX, _checkDirY];
 
