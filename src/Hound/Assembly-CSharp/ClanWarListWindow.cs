@@ -84,6 +84,12 @@ public class ClanWarListWindow : MonoBehaviour
 		ServerController.OnClanWarListUpdate += UpdateWindow;
 	}
 
+	void OnDestroy()
+	{
+		ServerController.OnClanWarUpdate -= UpdateWindow;
+		ServerController.OnClanWarListUpdate -= UpdateWindow;
+	}
+
 	void FixedUpdate()
 	{
 		if ((Time.time - LastUpdateTime) > 1F)
