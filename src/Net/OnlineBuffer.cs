@@ -1576,7 +1576,7 @@ public class OnlineBuffer : MonoBehaviour
             RatingMember rm = ParseRatingMember(member_node);
             if (RatingTopWindow.Instance != null)
             {
-                if (rm.ID == ServerController.UserID)
+                if (member_node["user_id"].AsInt == ServerController.UserID)
                 {
                     RatingTopWindow.Instance.CurrentRank = i + 1;
                 }
