@@ -42,14 +42,14 @@ public class ResourcesParticles : MonoBehaviour
         float h = endTransform.GetHeight();
         for (int i = 0; i < particlesTransform.Length; i++)
         {
+            particlesTransform[i].transform.position = startPoints[i].position;
             if (rewType == AdditionalTutor.RewardType.UNITS && i != 0)
             {
-                break;
+                continue;
             }     
             particlesTransform[i].SetWidth(w);
             particlesTransform[i].SetHeight(h);
             particlesTransform[i].GetComponent<Image>().sprite = flyTypes[(int)rewType].ico;
-            particlesTransform[i].transform.position = startPoints[i].position;
             particlesTransform[i].gameObject.SetActive(true);
         }
         Vector3 endScale = new Vector3(flyTypes[(int)rewType].scale, flyTypes[(int)rewType].scale, 1);
