@@ -178,16 +178,18 @@ public class QuestGroupCard : MonoBehaviour
     public int getFirstActive()
     {
         QuestGroup curQG = BalanceController.Instance.GetQuestGroup(ID);
-        curQuestIndex = 1;
+        curQuestIndex = 0;
+        int index = 0;
         foreach (int item in curQG.QuestList)
         {
             Quest curQuest = BalanceController.Instance.GetQuest(item);
             if (curQuest.Avaliable)
             {
-                curQuestIndex = item;
+                curQuestIndex = index;
                 SelectedQuestID = item;
                 return SelectedQuestID;
             }
+            index++;
         }
         return -1;
     }
