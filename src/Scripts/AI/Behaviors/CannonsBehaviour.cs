@@ -61,7 +61,7 @@ public class CannonAI : HeroAI
                     HeroAI enemyManager = enemy.Value;
                     float eff_rad = 1f;
                     float distance = enemy.Key;
-                    float dist = distance / eff_rad;
+                    float dist = 1f - distance / eff_rad;
                     dist += 0.2f;
                     if (dist > 1f)
                         dist = 1f;
