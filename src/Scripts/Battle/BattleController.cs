@@ -121,6 +121,7 @@ public class BattleController : MonoBehaviour {
                 {
                     var Squad = CreateSquad(BattleMap.Instance.GetPvPEnemyBase(), PlayerZone.Instance.ZoneRect.transform.position, 2, info, true, false);
                     EnemySquads.Add(Squad);
+                    AllSquads.Add(Squad);
                     EnemyArmyPoints -= Points;
 
                     ReinforcementTryGetIndexValue += 1;
@@ -329,6 +330,7 @@ public class BattleController : MonoBehaviour {
                 Squad Squad = BattleController.Instance.CreateSquad(currentPoint, PlayerZone.Instance.ZoneRect.transform.position, 2, info, true, false);
                 Squad.InitialPos = currentPoint;
                 EnemySquads.Add(Squad);
+                AllSquads.Add(Squad);
             }
             else
             {
@@ -423,7 +425,7 @@ public class BattleController : MonoBehaviour {
         pos1.y = 0.5f;
         Vector3 target = finalTarget;
         target.y = 0.5f;
-        Ray ray = new Ray(pos1, target);
+        Ray ray = new Ray(pos1, target - pos1);
         RaycastHit hit;
         
         if (Physics.Raycast(ray, out hit, 100))
@@ -443,7 +445,7 @@ public class BattleController : MonoBehaviour {
         pos1.y = 5f;
         Vector3 target = pos;
         target.y = -5.0f;
-        Ray ray = new Ray(pos1, target);
+        Ray ray = new Ray(pos1, target - pos1);
         RaycastHit hit;
         if (Physics.Raycast(ray, out hit, 100))
         {
@@ -606,8 +608,11 @@ public class BattleController : MonoBehaviour {
         dist = Mathf.Clamp(dist, 10, dist);
 
         CheckThisCell(SearchID, initX, initY, indexX, indexY, 0, (int)dist);
-        GameObject g = SpriteGrid[indexX, indexY];
-        g.GetComponent<SpriteRenderer>().color = Color.blue;
+        if (indexX < SpriteGrid.GetLength(0) && indexY < SpriteGrid.GetLength(1) && SpriteGrid[indexX, indexY] != null)
+        {
+            GameObject g = SpriteGrid[indexX, indexY];
+            g.GetComponent<SpriteRenderer>().color = Color.blue;
+        }
         return RestorePath(initX, initY, indexX, indexY, (int)dist);
     }
 
@@ -671,8 +676,11 @@ public class BattleController : MonoBehaviour {
             indX = CurrX;
             indY = CurrY;
 
-            GameObject g = SpriteGrid[indX, indY];
-            g.GetComponent<SpriteRenderer>().color = Color.yellow;
+            if (indX < SpriteGrid.GetLength(0) && indY < SpriteGrid.GetLength(1) && SpriteGrid[indX, indY] != null)
+            {
+                GameObject g = SpriteGrid[indX, indY];
+                g.GetComponent<SpriteRenderer>().color = Color.yellow;
+            }
 
             Counter++;
             if (Counter > MaxDistance)
@@ -1006,7 +1014,7 @@ public class BattleController : MonoBehaviour {
                 }
                 else if (AnimScript.UnitType == 4)
                 {
-                    return;
+                    continue;
                 }
                 else
                 {
