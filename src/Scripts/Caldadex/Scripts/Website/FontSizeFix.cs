@@ -15,6 +15,11 @@ public class FontSizeFix : MonoBehaviour {
         ServerController.OnLanguageChange += TryResize;
     }
 
+    private void OnDestroy()
+    {
+        ServerController.OnLanguageChange -= TryResize;
+    }
+
     private void TryResize()
     {
         int newSize = TimeToChangeSize();
