@@ -443,7 +443,7 @@ public class HeroAI : MonoBehaviour
 
                 if (EnemyTarget.MySquad.Type == 3 && DamageBoost > 0)
                 {
-                    Damage = (DamageRanged * MySquad.DamageBoost) * fKick;
+                    Damage = (DamageMelee + DamageBoost) * fKick;
                 }
 
                 DoDamage(Damage, EnemyTarget);
