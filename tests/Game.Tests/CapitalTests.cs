@@ -65,7 +65,9 @@ namespace Game.Tests
             // The barracks from the town hall's list: paid, built by its timer, standing on the map instead of its place.
             Assert.True(OnMap("2.0").GetComponentInChildren<BuildingPlace>(true).gameObject.activeSelf);
             Interface.Instance.OpenTownHallWindow();
-            Interface.Instance.TownhallWindow.GetComponentsInChildren<TownHallBuilding>().First(c => c.buildID == 2).OpenCurrent();
+            TownHallBuilding barracks = Interface.Instance.TownhallWindow.GetComponentsInChildren<TownHallBuilding>().First(c => c.buildID == 2);
+            Assert.Equal("450", barracks.transform.Find("buildCost").GetComponent<Text>().text);
+            barracks.OpenCurrent();
             CapitalBuildingWindow.Instance.Build();
             Assert.True(PlayerLoop.RunUntil(() => Running(2), 10f));
             Assert.Equal("50", hud.GoldLabel.text);

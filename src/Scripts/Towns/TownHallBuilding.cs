@@ -69,7 +69,7 @@ public class TownHallBuilding : MonoBehaviour, IComparable
         // verify build availability for player and choose card button
         curBuildAvailableStatus = CheckBuildAvailStatus(userBuild);
 
-        if (userBuild != null)
+        if (balanceBuild != null)
         {
             var nextLevelInfo = balanceBuild.GetLevelInfo(curLevel + 1);
             var curLevelInfo = balanceBuild.GetLevelInfo(curLevel);
