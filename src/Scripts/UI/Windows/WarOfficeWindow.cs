@@ -13,6 +13,11 @@ public class WarOfficeWindow : MonoBehaviour
         ServerController.OnWarScienceUpdate += UpdateWindow;
     }
 
+    private void OnDestroy()
+    {
+        ServerController.OnWarScienceUpdate -= UpdateWindow;
+    }
+
     private void OnEnable()
     {
         UISound.PlaySoundData(soundData);
