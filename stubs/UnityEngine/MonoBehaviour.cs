@@ -51,6 +51,12 @@ namespace UnityEngine
                     PlayerLoop.Finish(c);
         }
 
+        public void StopCoroutine(Coroutine routine)
+        {
+            if (routine != null && ReferenceEquals(routine.owner, this))
+                PlayerLoop.Finish(routine);
+        }
+
         public void StopAllCoroutines()
         {
             foreach (Coroutine c in PlayerLoop.coroutines.ToArray())

@@ -70,6 +70,8 @@ public class CurExpeditionWindow : MonoBehaviour
 
 	private CurExpeditionWindow.CommadersBonus commandersBonus;
 
+    private Coroutine returningRoutine;
+
     private const int MAX_VISIBLE = 20;
 
     private WaitForSeconds minute = new WaitForSeconds(30f);
@@ -203,7 +205,7 @@ public class CurExpeditionWindow : MonoBehaviour
 
     private int ConvertResourcesBonuses(float bonusEventRevenue, float bonusStaticValues, float bonusCommaderValue)
     {
-        float bonus2 = (bonusCommaderValue == 0) ? 1 : bonusEventRevenue * (1 + bonusCommaderValue);
+        float bonus2 = (bonusCommaderValue == 0) ? 1 : (1 + bonusCommaderValue);
         return (int)((int)(bonusEventRevenue * bonusStaticValues) * bonus2);
     }
 
@@ -234,9 +236,13 @@ public class CurExpeditionWindow : MonoBehaviour
 		buttonsContainer.SetActiveSafe (!returnActive);
 		returningContainer.SetActiveSafe (returnActive);
 
-        StopCoroutine(ReturningTimer());
+        if (returningRoutine != null)
+        {
+            StopCoroutine(returningRoutine);
+            returningRoutine = null;
+        }
 		if (returnActive) {
-			StartCoroutine (ReturningTimer ());
+			returningRoutine = StartCoroutine (ReturningTimer ());
 		}
 	}
 
@@ -278,7 +284,8 @@ public class CurExpeditionWindow : MonoBehaviour
     public void ChangePage(int direction)
     {
         curPage += direction;
-        UpdateWindow();
+        UpdateEvents();
+        UpdatePrevNextCards();
         scroll.velocity = Vector2.zero;
         scroll.verticalNormalizedPosition = Mathf.Clamp01(direction);
     }
