@@ -423,6 +423,7 @@ public class BarrackWindow : MonoBehaviour {
     {
         UnitInfo info = BalanceController.Instance.UnitsList[unitID];
 
+        CurID = unitID;
         RightCard.SetInfo(info, unitID, false);
         bool isReady = BalanceController.Instance.IsUnitOpened(unitID);
 
