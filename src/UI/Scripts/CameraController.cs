@@ -43,7 +43,19 @@ public class CameraController : MonoBehaviour, IBeginDragHandler, IDragHandler, 
         {
             transform.localPosition = new Vector3(transform.localPosition.x - 1, transform.localPosition.y, 0);
         }
-        else if (transform.localPosition.x >= -fixedHorizontal || transform.localPosition.y >= -fixedVertical)
+        else if (transform.localPosition.x < -fixedHorizontal)
+        {
+            transform.localPosition = new Vector3(transform.localPosition.x + 1, transform.localPosition.y, 0);
+        }
+        else if (transform.localPosition.y > fixedVertical)
+        {
+            transform.localPosition = new Vector3(transform.localPosition.x, transform.localPosition.y - 1, 0);
+        }
+        else if (transform.localPosition.y < -fixedVertical)
+        {
+            transform.localPosition = new Vector3(transform.localPosition.x, transform.localPosition.y + 1, 0);
+        }
+        else
         {
             LogController.Log(transform.position, LogController.LogType.Info);
             if (Input.touchCount > 1) return;
