@@ -207,6 +207,11 @@ public class HeroAI : MonoBehaviour
         }
     }
 
+    void OnDestroy()
+    {
+        BattleController.OnTimeResume -= Resume;
+    }
+
     public void Resume()
     {
         Character.SetTime(1);
