@@ -144,8 +144,8 @@ public class Player : MonoBehaviour
     {
         foreach (var unit in UserUnits)
         {
-            var konoID = unit.Key;
-            ServerController.Instance.removeUnit(konoID);
+            var userUnitID = unit.Key;
+            ServerController.Instance.removeUnit(userUnitID);
         }
     }
 
@@ -158,10 +158,10 @@ public class Player : MonoBehaviour
 
             if (unit.Value.unitID == ID)
             {
-                var konoID = unit.Key;
-                ServerController.Instance.removeUnit(konoID);
+                var userUnitID = unit.Key;
+                ServerController.Instance.removeUnit(userUnitID);
 
-                UserUnits.Remove(konoID);
+                UserUnits.Remove(userUnitID);
                 UnitsPendingRemoval.Add(unit.Key, unit.Value);
 
                 return;
