@@ -95,6 +95,14 @@ namespace Game.Tests
             EmbassyCard[] cards = window.HireListRoot.GetComponentsInChildren<EmbassyCard>();
             cards[0].PressCard();
             Assert.Equal("500", window.RightPanelCard.PriceLabel.text);
+
+            // The server out of reach: the hire's tries all fail, the spinner stops and the hire may be sent again.
+            string url = ServerController.ServerURL;
+            ServerController.ServerURL = "http://127.0.0.1:1";
+            window.PressHire();
+            Assert.True(PlayerLoop.RunUntil(() => !Interface.Instance.loadingCircle.Spinner.activeSelf, 10f));
+            Assert.True(ServerController.Instance.IsCommandReady("unit_donate_create"));
+            ServerController.ServerURL = url;
             window.PressHire();
             Assert.True(PlayerLoop.RunUntil(() => Player.PremiumUnits.Count == 1, 10f));
             Assert.Equal(1, Player.PremiumUnits.Values.Single().unitID);

@@ -1061,6 +1061,11 @@ public class ServerController : MonoBehaviour
         {
             callback.InvokeSafe(request.text);
         }
+        else
+        {
+            Interface.Instance.ServerLoading(false);
+            SetCommandFlag(m.DataForm[0].Substring("cmd_id:".Length), false);
+        }
     }
     /// <summary>
     /// Parses the answer.
