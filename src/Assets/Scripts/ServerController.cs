@@ -3639,6 +3639,7 @@ public class ServerController : MonoBehaviour
     /// <param name="m">The string.</param>
     public void LeaveClanWarOk(string m)
     {
+        SetCommandFlag("clan_war_leave", false);
         if (!CheckError(m))
         {
             var sn = JSONNode.Parse(m);
