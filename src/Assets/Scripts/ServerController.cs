@@ -3687,12 +3687,12 @@ public class ServerController : MonoBehaviour
             var um = sn["user_model"];
             if (um != null)
                 OnlineBuffer.Instance.ParseUserModel(um);
-            if (sn["clan_wars_list"] != null && sn["clan_wars_list"] != "null")
+            if (sn["clan_wars_match"] != null && sn["clan_wars_match"] != "null")
             {
                 var cwm = sn["clan_wars_match"];
                 OnlineBuffer.Instance.ParseClanWarMatches(cwm);
             }
-            if (sn["clan_wars_match"] != null && sn["clan_wars_match"] != "null")
+            if (sn["clan_wars_list"] != null && sn["clan_wars_list"] != "null")
             {
                 var cwl = sn["clan_wars_list"];
                 OnlineBuffer.Instance.ParseClanWarList(cwl);
