@@ -86,6 +86,27 @@ namespace Game.Tests
             Assert.True(window.gameObject.activeSelf);
         }
         [Fact]
+        public void TwoSlotsOfOneUnitTypeSendTwoSquads()
+        {
+            // A swordsman's hire lasts a second: a second one hired in the quarters.
+            server = Host.Program.Start(data, s => s.Static["conditions"].AsArray().First(c => (int)c["id"] == 19)["time"] = 1);
+            ToCapital();
+            Build(2);
+            Interface.Instance.OpenSwordersWindow();
+            BarrackWindow.Instance.barrackCards.First(c => c.ID == 1).PressCard();
+            BarrackWindow.Instance.RightCard.PressHire();
+            Assert.True(PlayerLoop.RunUntil(() => Player.UserUnits.Values.Count(u => u.unitID == 1 && u.unitIsHired) == 2, 10f));
+
+            // One swordsman in each of two slots: both squads go, each in its own slot.
+            NewExpeditionWindow window = OpenFromTheShip();
+            int squads = Player.UserUnits.Count;
+            Assert.Equal(AddUnits(window, 0, 1), AddUnits(window, 1, 1));
+            window.SendExpedition();
+            Assert.True(PlayerLoop.RunUntil(() => ExpeditionController.Instance.ExpeditionsCount == 1 && Idle(), 10f));
+            Assert.Equal(squads - 2, Player.UserUnits.Count);
+        }
+
+        [Fact]
         public void ALostExpeditionIsBroughtBackForCrystalsAndAnAbandonedOneLosesItsUnits()
         {
             // One event only: the expedition is past all its events (lost) as soon as it leaves.

@@ -4617,7 +4617,7 @@ public class ServerController : MonoBehaviour
             int iterNum = units[i].unitsCount;
             foreach (KeyValuePair<int, Player.UserUnitInfo> userUnit in tmpUserUnits)
             {
-                if (units[i].unitID == userUnit.Value.unitID)
+                if (units[i].unitID == userUnit.Value.unitID && !owmemmyDeleteDummy.Contains(userUnit.Key))
                 {
                     result += MutableString.Start
                         .Add("{")
