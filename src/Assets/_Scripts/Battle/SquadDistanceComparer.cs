@@ -12,6 +12,10 @@ public class SquadDistanceComparer : IComparer<Squad>
         {
             return -1;
         }
+        else if(Vector3.Distance(castlePosition, sq1.transform.position) == Vector3.Distance(castlePosition, sq2.transform.position))
+        {
+            return 0;
+        }
         else
         {
             return 1;
