@@ -771,12 +771,14 @@ public class ServerController : MonoBehaviour
                 {
 
                     LogController.Log("Localization file is empty", LogController.LogType.Info);
+                    return false;
                 }
             }
             else
             {
 
                 LogController.Log("Localization file not finded", LogController.LogType.Info);
+                return false;
 
             }
         }
