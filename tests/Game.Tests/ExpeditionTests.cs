@@ -2,6 +2,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text.Json.Nodes;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -38,7 +39,12 @@ namespace Game.Tests
         [Fact]
         public void UnitsAndABoughtCommanderGoOnAnExpeditionAndComeBackWithItsRevenue()
         {
-            server = Host.Program.Start(data);
+            // The first rank's commander raises the expedition value of its units by half.
+            server = Host.Program.Start(data, s =>
+            {
+                s.StaticVersion++;
+                s.Static["expedition_commander"][0]["expedition_value_bonus"] = 0.5f;
+            });
             Assert.True(PlayerLoop.RunUntil(LoggedIn, 30f));
             TutorialEngine.Instance.Skip();
 
@@ -84,6 +90,14 @@ namespace Game.Tests
             Assert.Equal(gold + (int)((int)complexity["revenue"] * (float)revenue["gold"] * (1f + (float)commander["gold_bonus"])), Player.Gold);
             Assert.Equal((int)complexity["expedition_exp"], Player.expeditionExp);
             Assert.True(window.gameObject.activeSelf);
+
+            // The same squad sent again with no commander: its card's health is its plain expedition value.
+            AddUnits(window, 0, 1);
+            window.SendExpedition();
+            Assert.True(PlayerLoop.RunUntil(() => under.gameObject.activeSelf && Idle(), 10f));
+            JsonNode row = server.Static["units"].AsArray().First(u => (int)u["id"] == unit);
+            Slider health = Field<Slider>(Field<CurExpeditionUnit[]>(under, "curExpeditionUnits")[0], "hpLine");
+            Assert.Equal((int)row["squad_units_count"] * (int)row["levels"][0]["expedition_value"], health.maxValue);
         }
         [Fact]
         public void TwoSlotsOfOneUnitTypeSendTwoSquads()

@@ -18,12 +18,12 @@ public class CurExpeditionUnit : ExpeditionUnitBase
         {
             curUnit = unitID;
             SetUnit(curUnit);
-            UnitInfo unitInfo = BalanceController.Instance.GetUnitInfo(unitID);
-            float expVal = unitInfo.GetUnitLevel(unitLevel).expeditionValue;
-            int allBonus = (int)(unitBonus * expVal);
-            int expVal2 = (int)(expVal + expVal *  expValBonus);
-            unitsExpeditionVal = unitInfo.squad_units_count * expVal2 + allBonus;
         }
+        UnitInfo unitInfo = BalanceController.Instance.GetUnitInfo(unitID);
+        float expVal = unitInfo.GetUnitLevel(unitLevel).expeditionValue;
+        int allBonus = (int)(unitBonus * expVal);
+        int expVal2 = (int)(expVal + expVal *  expValBonus);
+        unitsExpeditionVal = unitInfo.squad_units_count * expVal2 + allBonus;
 		this.gameObject.SetActiveSafe(true);
         unitInSlotCount = unitCount;
         this.unitCount.text = unitCount.ToString();
