@@ -109,13 +109,14 @@ public class EmbassyWindow : MonoBehaviour
 		int counter = 5;
 		foreach (EmbassyCard person in HireCardList)
 		{
-			person.SetUnitType(counter);
+			person.SetUnitType(counter++);
 			person.UpdateInfo();
 		}
 
+		counter = 5;
 		foreach (EmbassyCard person in HireCardListBottom)
 		{
-			person.SetUnitType(counter);
+			person.SetUnitType(counter++);
 			person.UpdateInfo();
 		}
 	}
