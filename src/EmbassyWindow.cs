@@ -153,7 +153,7 @@ public class EmbassyWindow : MonoBehaviour
 
 	void UpdateProfileInfo()
 	{
-		BigIcon.sprite = Storage.Instance.getUnitIco(SelectedType, false);
+		BigIcon.sprite = Storage.Instance.getUnitIco(SelectedType + SelectedUnit.ID - 1, false);
 		BigIcon.SetNativeSize();
 	}
 

@@ -111,6 +111,9 @@ namespace Game.Tests
             // The second costs 900 gold of the 700: nothing is sent. The first again: the server refuses its 30 crystals.
             cards[1].PressCard();
             Assert.Equal("900", window.RightPanelCard.PriceLabel.text);
+            // The second card shows the next unit's icon, and the big icon is the chosen card's unit.
+            Assert.Same(Storage.Instance.UnitIconsSmall[5], cards[1].HeroIcon.sprite);
+            Assert.Same(Storage.Instance.UnitIconsBig[5], window.BigIcon.sprite);
             window.PressHire();
             Assert.True(ServerController.Instance.IsCommandReady("unit_donate_create"));
             cards[0].PressCard();
