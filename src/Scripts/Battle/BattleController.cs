@@ -1116,7 +1116,7 @@ public class BattleController : MonoBehaviour {
 
             foreach (var Squad in EnemySquads)
             {
-                float dist = Vector3.Distance(pos, Squad.transform.position);
+                float dist = Vector2.Distance(pos, new Vector2(Squad.transform.position.x, Squad.transform.position.z));
                 if (dist < min_distance || min_distance == -1)
                 {
                     min_distance = dist;
@@ -1132,7 +1132,7 @@ public class BattleController : MonoBehaviour {
 
             foreach (var Squad in MySquads)
             {
-                float dist = Vector3.Distance(pos, Squad.transform.position);
+                float dist = Vector2.Distance(pos, new Vector2(Squad.transform.position.x, Squad.transform.position.z));
                 if (dist < min_distance || min_distance == -1)
                 {
                     min_distance = dist;
